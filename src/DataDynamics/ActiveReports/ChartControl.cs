@@ -53,6 +53,11 @@ namespace DataDynamics.ActiveReports
 		private ImageTypes _imageType;
 		#endregion
 
+		public ChartControl()
+		{
+			CreateGraph();
+		}
+
         /// <summary>
         /// A visual action that can be performed on ChartControl control 
         /// </summary>
