@@ -236,7 +236,7 @@ namespace DataDynamics.ActiveReports.Chart
 		/// </summary>
 		public void DrawContent( System.Drawing.Graphics g, Rectangle rect )
 		{
-			if ( Backdrop.Color != Color.Empty && Backdrop.Color != Color.Transparent )
+			if ( Backdrop.Color.A != 0 )
 			{
 				using ( Brush b = new SolidBrush( Shade( Backdrop.Color ) ) )
 				{
@@ -290,7 +290,7 @@ namespace DataDynamics.ActiveReports.Chart
 				}
 				g.DrawLine( axis, plot.Left, plot.Top, plot.Left, plot.Bottom );
 			}
-			if ( Border.Line.Color != Color.Empty && Border.Line.Color != Color.Transparent && Border.Line.Weight > 0 )
+			if ( Border.Line.Color.A != 0 && Border.Line.Weight > 0 )
 			{
 				using ( Pen pen = new Pen( Shade( Border.Line.Color ), Border.Line.Weight ) )
 				{
