@@ -256,7 +256,7 @@ namespace DataDynamics.ActiveReports
 			if ( this._lineStyle != LineStyle.Transparent )
 				XmlAttributeWriter.WriteIntAttribute( controlNode, "LineStyle", (int)(this._lineStyle) ); //Do not localize
 			if ( this._lineWeight != 1f )
-				XmlAttributeWriter.WriteStrAttribute( controlNode, "LineWeight", this._lineWeight.ToString() ); //Do not localize
+				XmlAttributeWriter.WriteStrAttribute( controlNode, "LineWeight", this._lineWeight.ToString( System.Globalization.CultureInfo.InvariantCulture ) ); //Do not localize
 			if ( this._hyperLink != null )
 				XmlAttributeWriter.WriteStrAttribute( controlNode, "HyperLink", this._hyperLink ); //Do not localize
 			if ( this._sizeMode != SizeModes.Clip )
@@ -365,8 +365,7 @@ namespace DataDynamics.ActiveReports
 			if ( XmlAttributeReader.GetIntAttribute( controlNode, "LineStyle", ref intTemp ) ) // Do not localize
 				this._lineStyle = (LineStyle)intTemp;
 			this._lineWeight = 1f;
-			if ( XmlAttributeReader.GetIntAttribute( controlNode, "LineWeight", ref intTemp ) ) // Do not localize
-				this._lineWeight = Convert.ToSingle( intTemp );
+			XmlAttributeReader.TryGetFloatAttribute( controlNode, "LineWeight", ref this._lineWeight ); // Do not localize
 			this._goesto = string.Empty;			XmlAttributeReader.GetStrAttribute( controlNode, "Description", ref this._goesto ); // Do not localize
 			this._title = string.Empty;				XmlAttributeReader.GetStrAttribute( controlNode, "Title", ref this._title ); // Do not localize
 			this._hyperLink = null;					XmlAttributeReader.GetStrAttribute( controlNode, "HyperLink", ref this._hyperLink ); // Do not localize
@@ -564,7 +563,7 @@ namespace DataDynamics.ActiveReports
                                 //* Right Top
                                 case PictureAlignment.TopRight:
                                     iPicDrawY = rect.Top;
-                                    iPicDrawX = rect.Right - currentImage.width;
+                                    iPicDrawX = rect.Right - picWidth;
                                     break;
                                 //* Center Center
                                 case PictureAlignment.Center:
@@ -574,12 +573,12 @@ namespace DataDynamics.ActiveReports
                                 //* Left Bottom
                                 case PictureAlignment.BottomLeft:
                                     iPicDrawX = rect.Left;
-                                    iPicDrawY = rect.Bottom - currentImage.height;
+                                    iPicDrawY = rect.Bottom - picHeight;
                                     break;
                                 //* Right Bottom
                                 case PictureAlignment.BottomRight:
-                                    iPicDrawX = rect.Right - currentImage.width;
-                                    iPicDrawY = rect.Bottom - currentImage.height;
+                                    iPicDrawX = rect.Right - picWidth;
+                                    iPicDrawY = rect.Bottom - picHeight;
                                     break;
                                 //* Left Top
                                 case PictureAlignment.TopLeft:

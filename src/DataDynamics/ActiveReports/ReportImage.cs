@@ -18,7 +18,7 @@ namespace DataDynamics.ActiveReports
     [Editor("DataDynamics.ActiveReports.ImageEditor", typeof(UITypeEditor))]
     internal class ReportImage : IDisposable, ISerializable 
     {
-        private static byte[] magicNumber;
+        protected static byte[] magicNumber = { 0x41, 0x52, 0x49, 0x4D };
         private System.IO.MemoryStream imageData = null;
         private System.Drawing.Image image = null;
         private bool disposed = false;
