@@ -2020,11 +2020,11 @@ namespace MivoVia
 				    {
 					    // Percentages are stored as fractions, so they are scaled here and the '%'
 					    // is added by the second switch. Example: 0.5 becomes 50, then "50%".
-					    aResult.Append(aValue.GetPercentValue() * 100.0f);
+					    aResult.Append((aValue.GetPercentValue() * 100.0f).ToString(CultureInfo.InvariantCulture));
 				    }
 				    else if (aValue.Unit >= eCSSUnit.Number) // all numbers.
 				    {
-					    aResult.Append(aValue.GetFloatValue());
+					    aResult.Append(aValue.GetFloatValue().ToString(CultureInfo.InvariantCulture));
 				    }
 				    break;
 		    }

@@ -128,10 +128,10 @@ namespace MivoVia
 				// A limit of two means only the first name is split off; the rest of the list is
 				// never parsed.
 				string[] firstTwo = family.Split(trimChars, 2);
-				return firstTwo[0];
+				return firstTwo[0].Trim('\'', '"', ' ');
 			}
 			else
-				return family;
+				return family.Trim('\'', '"', ' ');
 		}
 
 		/// <summary>

@@ -98,16 +98,16 @@ namespace MivoVia
 		/// </summary>
 		private bool quirksMode;          // need to parse htmlStyle attributes
 
-		private static eCSSProperty[] borderStyleIDs;
-		private static eCSSProperty[] borderWidthIDs;
-		private static eCSSProperty[] borderColorIDs;
-		private static eCSSProperty[] borderTopIDs;
-		private static eCSSProperty[] borderRightIDs;
-		private static eCSSProperty[] borderBottomIDs;
-		private static eCSSProperty[] borderLeftIDs;
-		private static eCSSProperty[] borderRadiusIDs;
-		private static eCSSProperty[] outlineRadiusIDs;
-		private static int[] backgroundPositionKeywords;
+		private static eCSSProperty[] borderStyleIDs = { eCSSProperty.Border_top_style, eCSSProperty.Border_right_style, eCSSProperty.Border_bottom_style, eCSSProperty.Border_left_style };
+		private static eCSSProperty[] borderWidthIDs = { eCSSProperty.Border_top_width, eCSSProperty.Border_right_width, eCSSProperty.Border_bottom_width, eCSSProperty.Border_left_width };
+		private static eCSSProperty[] borderColorIDs = { eCSSProperty.Border_top_color, eCSSProperty.Border_right_color, eCSSProperty.Border_bottom_color, eCSSProperty.Border_left_color };
+		private static eCSSProperty[] borderTopIDs = { eCSSProperty.Border_top_width, eCSSProperty.Border_top_style, eCSSProperty.Border_top_color };
+		private static eCSSProperty[] borderRightIDs = { eCSSProperty.Border_right_width, eCSSProperty.Border_right_style, eCSSProperty.Border_right_color };
+		private static eCSSProperty[] borderBottomIDs = { eCSSProperty.Border_bottom_width, eCSSProperty.Border_bottom_style, eCSSProperty.Border_bottom_color };
+		private static eCSSProperty[] borderLeftIDs = { eCSSProperty.Border_left_width, eCSSProperty.Border_left_style, eCSSProperty.Border_left_color };
+		private static eCSSProperty[] borderRadiusIDs = { eCSSProperty.border_radius_topLeft, eCSSProperty.border_radius_topRight, eCSSProperty.border_radius_bottomRight, eCSSProperty.border_radius_bottomLeft };
+		private static eCSSProperty[] outlineRadiusIDs = { eCSSProperty.outline_radius_topLeft, eCSSProperty.outline_radius_topRight, eCSSProperty.outline_radius_bottomRight, eCSSProperty.outline_radius_bottomLeft };
+		private static int[] backgroundPositionKeywords = { (int)CssTokenKind.Center, 1, (int)CssTokenKind.Top, 2, (int)CssTokenKind.Bottom, 4, (int)CssTokenKind.Left, 8, (int)CssTokenKind.Right, 16, -1 };
 
 		/// <summary>
 		/// The two helper calls must run before any parsing. The keyword lookup (bfl) and the
@@ -555,11 +555,11 @@ namespace MivoVia
                     if (-1 < (int)eKey)
                     {
                         // Only a positive index means the name was found. The colour is then read
-                        // from the slot just after the keyword.
+                        // from that value slot.
                         long l = FindKeywordIndex(eKey, CssPropertyHelper.cmi);
                         if (0L < l)
                         {
-                            aValue.SetColorValue(eCSSUnit.Color_System, Color.FromKnownColor((KnownColor)CssPropertyHelper.cmi[l + 1L]), token.cqr);
+                            aValue.SetColorValue(eCSSUnit.Color_System, Color.FromKnownColor((KnownColor)CssPropertyHelper.cmi[l]), token.cqr);
                             return true;
                         }
                     }
@@ -577,7 +577,7 @@ namespace MivoVia
                         if (((ExpectSymbol(ref nErrorCode, '(', false) && ParseColorComponent(ref nErrorCode, ref aComponent, ',')) && ParseColorComponent(ref nErrorCode, ref num3, ',')) && ParseColorComponent(ref nErrorCode, ref num4, ')'))
                         {
                             empty = Color.FromArgb(aComponent, num3, num4);
-                            aValue.SetColorValue(eCSSUnit.Color_Rgba, empty, "rgb(" + aComponent.ToString() + "," + num3.ToString() + "," + num4.ToString() + ")");
+                            aValue.SetColorValue(eCSSUnit.Color_RGBFunc, empty, "rgb(" + aComponent.ToString() + "," + num3.ToString() + "," + num4.ToString() + ")");
                             return true;
                         }
                         return false;
@@ -727,7 +727,7 @@ namespace MivoVia
                 }
                 if (CssParseState.Number == token.cqp)
                 {
-                    aValue.SetStringValue(token.cqs.ToString(), eCSSUnit.String);
+                    aValue.SetStringValue(token.cqs.ToString(CultureInfo.InvariantCulture), eCSSUnit.String);
                     return true;
                 }
             }
@@ -747,6 +747,7 @@ namespace MivoVia
             {
                 return true;
             }
+            UngetToken();
             return false;
         }
 
@@ -1935,7 +1936,7 @@ namespace MivoVia
         /// </summary>
         private bool ParseBackground(ref int nErrorCode, CSSDeclaration pDeclaration, ref int nChangeHint)
         {
-            eCSSProperty[] aPropIDs = new eCSSProperty[] { eCSSProperty.Background_image, eCSSProperty.Background_color, eCSSProperty.Background_repeat, eCSSProperty.Background_attachment, eCSSProperty.Background_x_position, eCSSProperty.Background_y_position };
+            eCSSProperty[] aPropIDs = new eCSSProperty[] { eCSSProperty.Background_color, eCSSProperty.Background_image, eCSSProperty.Background_repeat, eCSSProperty.Background_attachment, eCSSProperty.Background_x_position, eCSSProperty.Background_y_position };
             CSSValue[] values = new CSSValue[6];
             int num = this.ParseChoice(ref nErrorCode, ref values, aPropIDs, 6);
             if ((num < 1) || !this.CheckEndProperty(ref nErrorCode, true))
@@ -1984,7 +1985,7 @@ namespace MivoVia
                     }
                     else
                     {
-                        values[5].SetPercentValue(50f);
+                        values[5].SetPercentValue(0.5f);
                     }
                 }
                 else if (eCSSUnit.Enumerated == values[4].Unit)
@@ -2169,7 +2170,8 @@ namespace MivoVia
         {
             StringBuilder sbResult = new StringBuilder(20);
             char[] aStopSymbols = new char[] { ';', '}' };
-            this.CollectUntil(ref nErrorCode, ref sbResult, aStopSymbols);
+            if (this.GetToken(ref nErrorCode, true))
+                this.CollectUntil(ref nErrorCode, ref sbResult, aStopSymbols);
             pDeclaration.AppendUnknownValue(sPropName, sbResult.ToString());
         }
 
@@ -2187,7 +2189,7 @@ namespace MivoVia
                 switch (this.token.cqp)
                 {
                     case CssParseState.Unit:
-                        sbResult.Append(this.token.cqs.ToString());
+                        sbResult.Append(this.token.cqs.ToString(CultureInfo.InvariantCulture));
                         sbResult.Append(this.token.cqr);
                         break;
 
@@ -2206,11 +2208,11 @@ namespace MivoVia
                         break;
 
                     case CssParseState.Number:
-                        sbResult.Append(this.token.cqs.ToString());
+                        sbResult.Append(this.token.cqs.ToString(CultureInfo.InvariantCulture));
                         break;
 
                     case CssParseState.Percent:
-                        sbResult.Append(this.token.cqs * 100f);
+                        sbResult.Append((this.token.cqs * 100f).ToString(CultureInfo.InvariantCulture));
                         sbResult.Append('%');
                         break;
 

@@ -35,6 +35,10 @@ namespace MivoVia
 		/// The font that the style defines (as best as it can anyway).
 		/// </summary>
 		Font mFont = null;
+		/// <summary>
+		/// A class name set while no style sheet is attached; AttachStyleSheet resolves it.
+		/// </summary>
+		private string pendingClassName = null;
 
 		public CssRuleStyle()
 		{
@@ -52,7 +56,8 @@ namespace MivoVia
 			{
 				// Looks up the rule whose class name the current parent reports, or "Normal" when
 				// there is no parent yet.
-				intStyleRule = parentStyleSheet.GetRuleByClassName(ClassName2);
+				intStyleRule = parentStyleSheet.GetRuleByClassName(pendingClassName ?? ClassName2) ?? parentStyleSheet.GetRuleByClassName("Normal");
+				pendingClassName = null;
 			}
 			mbModified = true;
 		}
@@ -508,7 +513,7 @@ namespace MivoVia
 		/// <summary>
 		/// The set of CSS attributes for this rule in a CSSDeclaration object.
 		/// </summary>
-		public CSSDeclaration Declaration2
+		public CSSDeclaration Declaration
 		{
 			get
 			{
@@ -533,10 +538,15 @@ namespace MivoVia
 			}
 			set
 			{
+				if (meStyleSheet == null)
+				{
+					pendingClassName = value;
+					return;
+				}
 				if (String.Empty == value)
 				{
-					// An empty name and an unknown name both fall back to the "Normal" rule; this
-					// needs meStyleSheet to be set first.
+					// An empty name and an unknown name both fall back to the "Normal" rule; a
+					// name set before the sheet is attached waits for AttachStyleSheet.
 					intStyleRule = meStyleSheet.GetRuleByClassName("Normal");
 				}
 				else
@@ -608,7 +618,7 @@ namespace MivoVia
 		/// The Parent Rule of this rule which should be used to inherit from if the 
 		/// style values haven't been assigned.
 		/// </summary>
-		public IStyleSheetRule ParentRule
+		public IStyleSheetRule ParentStyleSheetRule
 		{
 			get
 			{
@@ -763,7 +773,7 @@ namespace MivoVia
 		/// <summary>
 		/// The style sheet which is the parent of this rule
 		/// </summary>
-		public StyleSheet OwnerStyleSheet
+		public StyleSheet ParentStyleSheet
 		{
 			get
 			{
@@ -777,6 +787,30 @@ namespace MivoVia
 		#endregion
 
 		#region IStyleSheetRule Members
+
+		Font IStyleSheetRule.Font
+		{
+			get
+			{
+				return DisplayFont;
+			}
+			set
+			{
+				DisplayFont = value;
+			}
+		}
+
+		string IStyleSheetRule.CSSText
+		{
+			get
+			{
+				return CssText;
+			}
+			set
+			{
+				CssText = value;
+			}
+		}
 
 		ddWhiteSpaceTypes IStyleSheetRule.WhiteSpace
 		{
@@ -951,7 +985,7 @@ namespace MivoVia
 				oStyle = oStyle | (FontStyle.Italic);
 			}
 			// Decoration is tested bit by bit, so one value can give both strikeout and underline.
-			if ((ddTextDecorationTypes.LineThrough & tdType) != 0)
+			if ((ddTextDecorationTypes.Linethrough & tdType) != 0)
 			{
 				oStyle = oStyle | (FontStyle.Strikeout);
 			}

@@ -463,7 +463,7 @@ namespace MivoVia
                 style |= System.Drawing.FontStyle.Italic;
 
             // Decoration is a set of flags, so line-through and underline can both apply.
-            if (ddTextDecorationTypes.LineThrough == (td & ddTextDecorationTypes.LineThrough))
+            if (ddTextDecorationTypes.Linethrough == (td & ddTextDecorationTypes.Linethrough))
                 style |= System.Drawing.FontStyle.Strikeout ;
 
             if (ddTextDecorationTypes.Underline == (td & ddTextDecorationTypes.Underline))

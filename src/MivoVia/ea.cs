@@ -9,21 +9,21 @@ namespace MivoVia
 	/// </summary>
 	internal enum CssParseState
 	{
-		Value0 = 0,
-		Value1 = 1,
-		Value2 = 2,
-		Value3 = 3,
-		Value4 = 4,
-		Value5 = 5,
-		Value6 = 6,
-		Value7 = 7,
-		Value8 = 8,
-		Value9 = 9,
-		Value10 = 10,
-		Value11 = 11,
-		Value12 = 12,
-		Value13 = 13,
-		Value14 = 14,
+		Identifier = 0,
+		AtKeyword = 1,
+		Number = 2,
+		Percent = 3,
+		Unit = 4,
+		String = 5,
+		Whitespace = 6,
+		Symbol = 7,
+		ID = 8,
+		Function = 9,
+		URL = 10,
+		HtmlComment = 11,
+		Includes = 12,
+		Dashmatch = 13,
+		Error = 14,
 	}
 
 	/// <summary>
