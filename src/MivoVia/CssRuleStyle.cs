@@ -54,8 +54,9 @@ namespace MivoVia
 			meStyleSheet = parentStyleSheet;
 			if (parentStyleSheet != null)
 			{
-				// Looks up the rule whose class name the current parent reports, or "Normal" when
-				// there is no parent yet.
+				// Looks up the class name set before the sheet was attached, else the one the
+				// current parent reports ("Normal" when there is no parent yet); an unknown name
+				// falls back to "Normal".
 				intStyleRule = parentStyleSheet.GetRuleByClassName(pendingClassName ?? ClassName2) ?? parentStyleSheet.GetRuleByClassName("Normal");
 				pendingClassName = null;
 			}
