@@ -40,8 +40,7 @@ namespace ReportEngine.Tests
 			{
 				Assert.Equal(new CSSValue(1f, eCSSUnit.Pixel), d.GetValue(side));
 			}
-			Assert.Equal(4, d.GetValue(eCSSProperty.Border_left_style).GetIntValue());
-			Assert.Equal("solid", CssPropertyHelper.LookupEnum(eCSSProperty.Border_left_style, 4));
+			Assert.Contains("border-left-style: solid; ", r.CSSText);
 			Assert.Equal(Color.Black.ToArgb(), d.GetValue(eCSSProperty.Border_bottom_color).GetColorValue().ToArgb());
 
 			var sheet = new StyleSheet(true);
