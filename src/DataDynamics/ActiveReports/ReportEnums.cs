@@ -28,6 +28,42 @@ namespace DataDynamics.ActiveReports
     }
 
     /// <summary>
+    /// Defines the symbology of a barcode. The numbers are stored in layouts; linear styles are
+    /// numbered below 24 and two-dimensional or stacked ones from 24.
+    /// </summary>
+    public enum BarCodeStyle
+    {
+        /// <summary>
+        /// Code 39 (3 of 9): digits, capital letters, space and - . $ / + %
+        /// </summary>
+        Ansi39 = 0,
+        /// <summary>
+        /// Code 128, switching code sets A, B and C as the data needs
+        /// </summary>
+        Code128 = 1,
+        /// <summary>
+        /// GS1-128 (UCC/EAN-128): Code 128 with FNC1 after the start character
+        /// </summary>
+        EAN128 = 2,
+        /// <summary>
+        /// GS1-128 where each line break of the text becomes an FNC1 separator
+        /// </summary>
+        EAN128FNC1 = 3,
+        /// <summary>
+        /// Code 49 (stacked)
+        /// </summary>
+        Code49 = 24,
+        /// <summary>
+        /// PDF417 (stacked)
+        /// </summary>
+        PDF417 = 25,
+        /// <summary>
+        /// QR Code (matrix)
+        /// </summary>
+        QRCode = 26
+    }
+
+    /// <summary>
     /// Defines the alignment of a cell's content
     /// </summary>
     public enum CellAlignmentTypes

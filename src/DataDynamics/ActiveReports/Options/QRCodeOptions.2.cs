@@ -37,4 +37,24 @@ namespace DataDynamics.ActiveReports.Options
         /// </summary>
         Model2 = 2
     }
+
+    /// <summary>
+    /// Determine the mask pattern of QRCode; the names are written as they are in the option string,
+    /// so every pattern begins with "Mask" and the number is the pattern's reference bits
+    /// </summary>
+    public enum QRCodeMask
+    {
+        /// <summary>
+        /// The encoder chooses the pattern with the lowest penalty
+        /// </summary>
+        Auto = -1,
+        Mask000 = 0,
+        Mask001 = 1,
+        Mask010 = 2,
+        Mask011 = 3,
+        Mask100 = 4,
+        Mask101 = 5,
+        Mask110 = 6,
+        Mask111 = 7
+    }
 }

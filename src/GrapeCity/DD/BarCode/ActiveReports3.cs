@@ -199,7 +199,7 @@ namespace GrapeCity.DD.BarCode
                             {
                                 // FNC2 to FNC4 have no code set of their own, so the set is chosen
                                 // from the next byte: B if it is lowercase, A otherwise.
-                                mode = i <= EncodedData.Length && IsLowerChar(EncodedData[datptrs + 1]) ? StartCodeB : StartCodeA;
+                                mode = i + 1 < EncodedData.Length && IsLowerChar(EncodedData[datptrs + 1]) ? StartCodeB : StartCodeA;
                             }
                         }
                         else if ((cur & 0x80) != 0)
@@ -321,8 +321,6 @@ namespace GrapeCity.DD.BarCode
                                 bc[pos++] = (byte)(cur - 32);
                                 continue;
                             }
-                            // In text mode, characters outside 32 to 95 that are not FNC markers
-                            // are dropped in code set A.
                             if (!IsBinaryValue)
                             {
                                 if (cur == Fnc1Marker)
@@ -347,10 +345,8 @@ namespace GrapeCity.DD.BarCode
                                     bc[pos++] = 101;
                                     continue;
                                 }
-                                continue;
                             }
-                            // In binary mode, control bytes 0 to 31 map to values 64 to 95 in code
-                            // set A.
+                            // Control bytes 0 to 31 map to values 64 to 95 in code set A.
                             bc[pos++] = (byte)(cur + 0x40);
                             continue;
 
@@ -610,7 +606,7 @@ namespace GrapeCity.DD.BarCode
         }
         #endregion
 
-        private struct ModulePattern
+        internal struct ModulePattern
         {
             public byte[] Widths;
 

@@ -296,6 +296,16 @@ namespace GrapeCity.DD.BarCode
 		}
 
 		/// <summary>
+		/// Returns the encoded symbol values, converting the value first if needed; lets a caller
+		/// draw the code its own way.
+		/// </summary>
+		internal byte[] GetEncodedBits()
+		{
+			EnsureCodeConverted();
+			return EncodedBits;
+		}
+
+		/// <summary>
 		/// ビットマップを生成し
 		/// System.Drawing.Imaging の列挙体 PixelFormat のパラメータで指定された DPI で、バーコードを描画します。
 		/// </summary>

@@ -4,11 +4,11 @@ namespace GrapeCity.DD.BarCode.ValueType
 {
     internal enum BarCodeMode
     {
-        Mode1 = 1,
-        Mode2 = 2,
-        Mode3 = 3,
-        Mode4 = 4,
-        Mode5 = 5
+        Milli = 1,
+        Inch = 2,
+        Point = 3,
+        Twips = 4,
+        Pixel = 5
     }
 
     internal enum BarCodeFormat
@@ -24,10 +24,10 @@ namespace GrapeCity.DD.BarCode.ValueType
         /// The values equal the angles in degrees, so a member can be cast to an int angle
         /// directly.
         /// </summary>
-        Degrees0 = 0,
-        Degrees90 = 90,
-        Degrees180 = 180,
-        Degrees270 = 270
+        Rotate0 = 0,
+        Rotate90 = 90,
+        Rotate180 = 180,
+        Rotate270 = 270
     }
 
     internal enum BarCodeSymbology
@@ -57,10 +57,10 @@ namespace GrapeCity.DD.BarCode.ValueType
         /// <summary>
         /// The numbering runs from 0 to 4 without gaps.
         /// </summary>
-        Encoding0 = 0,
-        Encoding1 = 1,
-        Encoding2 = 2,
-        Encoding3 = 3,
-        Encoding4 = 4
+        None = 0,
+        Default = 1,
+        Center = 2,
+        Right = 3,
+        Justify = 4
     }
 }
