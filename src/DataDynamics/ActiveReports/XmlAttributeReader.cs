@@ -320,5 +320,29 @@ namespace DataDynamics.ActiveReports
 			return true;
 		}
 		
+		// Other names callers use for the readers above.
+		public static bool jnl(XmlNode node, string name, ref string val) { return TryGetStringAttribute(node, name, ref val); }
+		public static bool jnm(XmlNode node, string name, ref bool val) { return TryGetBoolAttribute(node, name, ref val); }
+		public static bool jnn(XmlNode node, string name, ref int val) { return TryGetIntAttribute(node, name, ref val); }
+		public static bool ReadString(XmlNode node, string name, ref string val) { return TryGetStringAttribute(node, name, ref val); }
+		public static bool GetStrAttribute(XmlNode node, string name, ref string val) { return TryGetStringAttribute(node, name, ref val); }
+		public static bool GetNodeAttrStr(XmlNode node, string name, ref string val) { return TryGetStringAttribute(node, name, ref val); }
+		public static bool GetAttribute(XmlNode node, string name, ref string val) { return TryGetStringAttribute(node, name, ref val); }
+		public static bool ReadAttribute(XmlNode node, string name, ref string val) { return TryGetStringAttribute(node, name, ref val); }
+		public static bool ReadBool(XmlNode node, string name, ref bool val) { return TryGetBoolAttribute(node, name, ref val); }
+		public static bool TryReadBoolean(XmlNode node, string name, ref bool val) { return TryGetBoolAttribute(node, name, ref val); }
+		public static bool ReadAttributeBool(XmlNode node, string name, ref bool val) { return TryGetBoolAttribute(node, name, ref val); }
+		public static bool GetNodeAttrBool(XmlNode node, string name, ref bool val) { return TryGetBoolAttribute(node, name, ref val); }
+		public static bool GetAttribute(XmlNode node, string name, ref bool val) { return TryGetBoolAttribute(node, name, ref val); }
+		public static bool ReadAttribute(XmlNode node, string name, ref bool val) { return TryGetBoolAttribute(node, name, ref val); }
+		public static bool TryReadInt32(XmlNode node, string name, ref int val) { return TryGetIntAttribute(node, name, ref val); }
+		public static bool ReadInt(XmlNode node, string name, ref int val) { return TryGetIntAttribute(node, name, ref val); }
+		public static bool GetIntAttribute(XmlNode node, string name, ref int val) { return TryGetIntAttribute(node, name, ref val); }
+		public static bool GetNodeAttrInt(XmlNode node, string name, ref int val) { return TryGetIntAttribute(node, name, ref val); }
+		public static bool GetAttribute(XmlNode node, string name, ref int val) { return TryGetIntAttribute(node, name, ref val); }
+		public static bool ReadAttribute(XmlNode node, string name, ref int val) { return TryGetIntAttribute(node, name, ref val); }
+		public static bool ReadFloat(XmlNode node, string name, ref float val) { return TryGetFloatAttribute(node, name, ref val); }
+		public static bool GetNodeAttrFloat(XmlNode node, string name, ref float val) { return TryGetFloatAttribute(node, name, ref val); }
+		public static bool ReadAttribute(XmlNode node, string name, ref float val) { return TryGetFloatAttribute(node, name, ref val); }
 	}
 }
