@@ -85,6 +85,30 @@ namespace DataDynamics.ActiveReports
 		private System.Drawing.Font DefaultFont;
 		#endregion
 
+		/// <summary>
+		/// A Code 39 barcode with empty text, no caption, checksum and auto size on, in the default
+		/// size and the default caption font.
+		/// </summary>
+		public Barcode()
+		{
+			this.text = "";
+			this.barAlignment = StringAlignment.Center;
+			this.backColor = System.Drawing.Color.Transparent;
+			this.foreColor = System.Drawing.Color.Black;
+			this.barCodeStyle = BarCodeStyle.Ansi39;
+			this.barCodeDir = BarCodeDirection.LeftToRight;
+			this.barCaptionPos = BarCodeCaptionPosition.None;
+			this.isChecksumEnabled = true;
+			this.autoSize = true;
+			this.DefaultFont = new System.Drawing.Font(DefFont, 8f);
+			this.font = this.DefaultFont;
+			this._qrcode = new QRCodeOptions();
+			this._pdf417 = new PDF417Options();
+			this._code49 = new Code49Options();
+			this._code128 = new Code128Options();
+			this.size = new SizeF(1.5f, 0.5f);
+		}
+
 		[Category("Behavior"),
 		DefaultValue(typeof(BarCodeCaptionPosition), "None")]
 		public BarCodeCaptionPosition CaptionPosition
