@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using DataDynamics.ActiveReports;
+using DataDynamics.ActiveReports.Document;
 using GrapeCity.DD.BarCode;
 
 namespace Symbology
@@ -144,6 +145,21 @@ namespace Symbology
 			}
 			using(Brush fore = new SolidBrush(ForeColor))
 				Paint(m, rect, g.DpiX, (x, y, w, h) => g.FillRectangle(fore, x, y, w, h));
+		}
+
+		/// <summary>
+		/// Draws onto a report page in inches.
+		/// </summary>
+		public void Draw(Page page, RectangleF rect, string text)
+		{
+			bool[,] m = Encode(text);
+			if(BackColor != Color.Transparent && BackColor != Color.Empty)
+			{
+				page.BackColor = BackColor;
+				page.FillRect(rect.X, rect.Y, rect.Width, rect.Height);
+			}
+			page.BackColor = ForeColor;
+			Paint(m, rect, 1f, page.FillRect);
 		}
 
 		private bool IsVertical
