@@ -19,6 +19,18 @@ namespace ReportEngine.Tests
 		}
 
 		[Fact]
+		public void QRCodeOptionsRoundTripTheirMaskByName()
+		{
+			var options = new QRCodeOptions { ErrorLevel = QRCodeErrorLevel.H, Version = 5, Mask = QRCodeMask.Mask101 };
+			Assert.Equal("Err=H,Ver=5,Mask101", options.ToString());
+			var back = new QRCodeOptions(options.ToString());
+			Assert.Equal(QRCodeMask.Mask101, back.Mask);
+			Assert.Equal(QRCodeErrorLevel.H, back.ErrorLevel);
+			Assert.Equal(5, back.Version);
+			Assert.Equal(QRCodeMask.Auto, new QRCodeOptions("").Mask);
+		}
+
+		[Fact]
 		public void Code49OptionsKeepTheGroupOnlyWhileGrouping()
 		{
 			var options = new Code49Options("Group=5");
