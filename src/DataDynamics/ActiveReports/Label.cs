@@ -82,7 +82,7 @@ namespace DataDynamics.ActiveReports
                 }
                 // This matches Render: a single justified line is drawn left aligned in the
                 // designer as well.
-                if (lines.Length == 1 && Alignment == TextAlignment.Justified)
+                if (lines.Length == 1 && Alignment == TextAlignment.Justify)
                 {
                     textProcess.alignment = TextAlignment.Left;
                 }
@@ -172,7 +172,7 @@ namespace DataDynamics.ActiveReports
 
             // A single line of justified text would be stretched across the full width, so it is
             // drawn left aligned.
-            if (lines.Length == 1 && Alignment == TextAlignment.Justified)
+            if (lines.Length == 1 && Alignment == TextAlignment.Justify)
             {
                 // last line always needs come with left alignment.
                 page.TextAlignment = TextAlignment.Left;
@@ -181,7 +181,7 @@ namespace DataDynamics.ActiveReports
             {
                 page.TextAlignment = Alignment;
             }
-            if (page.TextAlignment == TextAlignment.Justified)
+            if (page.TextAlignment == TextAlignment.Justify)
             {
                 lines = textProcess.GetLinesForJustify(0);
             }

@@ -322,9 +322,9 @@ namespace DataDynamics.ActiveReports
 			// Pen width is the weight times DpiY / 144, so weight 1 on a 96 dpi device draws about
 			// 0.67 pixels wide.
 			Pen pen = new Pen(_lineColor, this._lineWeight * cache.DpiY / 144f);
-			if (_lineStyle != LineStyle.None)
+			if (_lineStyle != LineStyle.Transparent)
 			{
-				// Assumes each LineStyle value is one above its matching DashStyle value; None has
+				// Assumes each LineStyle value is one above its matching DashStyle value; Transparent has
 				// no DashStyle and is handled by the guard above.
 				pen.DashStyle = (DashStyle)this._lineStyle - 1;
 				cache.Graphics.DrawLine(pen, rectLine.X, rectLine.Y, rectLine.Width, rectLine.Height);
@@ -342,7 +342,7 @@ namespace DataDynamics.ActiveReports
 			r.Height = pageOffset.Y + _endY;
             page.ControlInfoBegin(ControlType.Line, Name, r);
 
-			if (_lineStyle != LineStyle.None)
+			if (_lineStyle != LineStyle.Transparent)
 			{
 				page.ForeColor = _lineColor;
                 page.PenStyle = this.LineStyle;

@@ -566,7 +566,7 @@ namespace DataDynamics.ActiveReports{
 				tp.LeftToRight=Alignment;
 				tp.TopDown=VerticalAlignment;
 				tp.IsMultiline=MultiLine;
-				tp.Wrap=WordWrap;
+				tp.WrapAttribute=WordWrap;
 				tp.IsRTL=rtl;
 				rectArea.Inflate(-(0.013888889f * horizontalBorderOffset),-(0.013888889f * verticalBorderOffset));
 				tp.Prepare(cache,rectArea.Width);
@@ -683,7 +683,7 @@ namespace DataDynamics.ActiveReports{
 				tp.TopDown=VerticalAlignment;
 				tp.IsMultiline=MultiLine;
 				tp.Pad=0f;
-				tp.Wrap=WordWrap;
+				tp.WrapAttribute=WordWrap;
 				
 				RectangleF newbounds=new RectangleF(pageOffset.X + location.X, pageOffset.Y + location.Y, size.Width, size.Height);
 				newbounds.Inflate(-(0.013888889f * horizontalBorderOffset),-(0.013888889f * verticalBorderOffset));
