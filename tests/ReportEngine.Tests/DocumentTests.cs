@@ -224,11 +224,122 @@ namespace ReportEngine.Tests
 				Assert.True(shows(Color.Blue));
 				Assert.False(shows(Color.Red));
 				Assert.Equal("Second", Assert.Single(viewer.TableOfContents.Nodes.Cast<TreeNode>()).Text);
+				view.CurrentPage = 9;
+				Assert.Equal(1, view.CurrentPage);
+				view.CurrentPage = -3;
+				Assert.Equal(0, view.CurrentPage);
 
 				form.ReportDocument = new Doc();
 				Assert.Null(view.Page);
 				Assert.False(shows(Color.White));
 			}
+		}
+
+		[Fact]
+		public void TextLinesLieAtTheControlsLinePitchInEachVerticalAlignment()
+		{
+			Font font = TestFont(20);
+			float lh = font.FontFamily.GetLineSpacing(font.Style) / (float)font.FontFamily.GetEmHeight(font.Style) * (font.SizeInPoints / 72f);
+			var page = new Page { Width = 4, Height = 3, Font = font, LineSpacing = 0.1f };
+			var aligns = new[] { VerticalTextAlignment.Top, VerticalTextAlignment.Middle, VerticalTextAlignment.Bottom };
+			for (int i = 0; i < 3; i++)
+			{
+				page.VerticalTextAlignment = aligns[i];
+				page.DrawText(new[] { "H", "H", "H" }, i + 0.5f, 0, 1, 3);
+			}
+			Bitmap bmp = Replay(page, 100);
+			Func<int, int, int> top = (col, line) => Ink(bmp, new Rectangle(col * 100 + 50, (int)(line * (lh + 0.1f) * 100) - 2, 100, (int)(lh * 100))).Top;
+			int t0 = top(0, 0);
+			Assert.InRange(top(0, 1) - t0, (lh + 0.1f) * 100 - 1.5f, (lh + 0.1f) * 100 + 1.5f);
+			Assert.InRange(top(0, 2) - t0, 2 * (lh + 0.1f) * 100 - 1.5f, 2 * (lh + 0.1f) * 100 + 1.5f);
+			float block = 3 * lh + 2 * 0.1f;
+			Assert.InRange(Ink(bmp, new Rectangle(150, 0, 100, 300)).Top - t0, (3 - block) / 2 * 100 - 1.5f, (3 - block) / 2 * 100 + 1.5f);
+			Assert.InRange(Ink(bmp, new Rectangle(250, 0, 100, 300)).Top - t0, (3 - block) * 100 - 1.5f, (3 - block) * 100 + 1.5f);
+		}
+
+		[Fact]
+		public void ClipsNestAndAnUnmatchedRestoreIsIgnored()
+		{
+			var page = new Page { Width = 4, Height = 4 };
+			page.SaveClip();
+			page.IntersectClip(1, 1, 2, 2);
+			page.SaveClip();
+			page.IntersectClip(new RectangleF(0, 0, 2, 2));
+			page.BackColor = Color.Red;
+			page.FillRect(0, 0, 4, 4);
+			page.RestoreClip();
+			page.BackColor = Color.Blue;
+			page.FillRect(2, 2, 2, 2);
+			page.RestoreClip();
+			page.RestoreClip();
+			page.BackColor = Color.Lime;
+			page.FillRect(3.5f, 0, 0.5f, 0.5f);
+			Bitmap bmp = Replay(page, 50);
+			Func<float, float, Color> at = (x, y) => bmp.GetPixel((int)(x * 50), (int)(y * 50));
+			Assert.True(Near(at(1.5f, 1.5f), Color.Red));
+			Assert.True(Near(at(0.5f, 0.5f), Color.White));
+			Assert.True(Near(at(2.5f, 2.5f), Color.Blue));
+			Assert.True(Near(at(3.5f, 3.5f), Color.White));
+			Assert.True(Near(at(3.7f, 0.2f), Color.Lime));
+		}
+
+		[Fact]
+		public void TextLayoutEdgeCases()
+		{
+			GraphicsCache cache = Cache();
+			Font font = TestFont(10);
+			var box = new TextLayout();
+			box.EnsureCharAttributes(0, 0, font, Color.Black);
+			box.EnsureMetrics(cache, 1f);
+			Assert.Null(box.GetContent());
+			box.text = "";
+			box.EnsureMetrics(cache, 1f);
+			Assert.Empty(box.GetContent());
+			Assert.Equal(0f, box.GetPreferredSize(cache, 1f).Height);
+
+			// A word wider than the line is broken between characters; spaces at a wrap point are dropped.
+			string word = "abcdefghijklmnopqrstuvwxyz";
+			box.text = word + "   end";
+			box.EnsureMetrics(cache, 0.5f);
+			string[] lines = box.GetContent();
+			Assert.True(lines.Length > 2);
+			Assert.Equal(word, string.Concat(lines.Take(lines.Length - 1)));
+			Assert.Equal("end", lines[lines.Length - 1]);
+			Assert.All(lines, l => Assert.True(TextLayout.Measure(cache.Graphics, l, font, cache.StringFormat, 0) / cache.DpiX <= 0.5f));
+
+			// Lines for justification mark each paragraph's last line, from the line asked for.
+			box.text = "one two three four five six\nseven";
+			box.EnsureMetrics(cache, 0.8f);
+			string[] all = box.GetContent();
+			string[] fromOne = box.GetLinesForJustify(1);
+			Assert.Equal(all.Length - 1, fromOne.Length);
+			Assert.Equal(new[] { "seven\n" }, fromOne.Skip(fromOne.Length - 1));
+			Assert.True(all.Length > 3);
+			Assert.Equal(2, box.GetLines(0).Count(l => l.EndsWith("\n")));
+			box.justifyLastLine = true;
+			Assert.DoesNotContain(box.GetLines(0), l => l.EndsWith("\n"));
+		}
+
+		[Fact]
+		public void BorderSpaceAndEmptiness()
+		{
+			Assert.True(new Border().IsEmpty());
+			Assert.False(new Border { Shadow = true }.IsEmpty());
+			var border = new Border { BottomStyle = BorderLineStyle.ThickSolid };
+			Border copy = border.Clone();
+			border.BottomStyle = BorderLineStyle.None;
+			Assert.Equal(BorderLineStyle.ThickSolid, copy.BottomStyle);
+			// Section adds -(Height + Top) of an inflated empty rectangle, in points, below a subreport.
+			RectangleF r = copy.Inflate(new Rectangle(0, 0, 0, 0));
+			Assert.Equal(copy.Margins.Bottom, -(r.Height + r.Top));
+			Assert.True(copy.Margins.Bottom > new Border { BottomStyle = BorderLineStyle.Solid }.Margins.Bottom);
+			// Stored in layouts.
+			Assert.Equal(13, (int)BorderLineStyle.ExtraThickSolid);
+
+			var page = new Page { Width = 2, Height = 2 };
+			page.DrawBorder(new Border { Style = BorderLineStyle.Solid, Shadow = true }, 0.5f, 0.5f, 1, 1);
+			Bitmap bmp = Replay(page, 100);
+			Assert.Equal(Rectangle.FromLTRB(50, 50, 153, 153), Ink(bmp, new Rectangle(0, 0, 200, 200)));
 		}
 	}
 }

@@ -209,11 +209,11 @@ namespace DataDynamics.ActiveReports
 					}
 					else
 					{
-						lines.Add(line);
+						// Spaces at a wrap point neither end this line nor start the next.
+						lines.Add(line.TrimEnd(' '));
 						line = word;
 						if (word.Length == 0)
 						{
-							// Spaces at a wrap point do not start the next line.
 							line = null;
 							continue;
 						}

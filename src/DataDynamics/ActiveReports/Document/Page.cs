@@ -290,10 +290,9 @@ namespace DataDynamics.ActiveReports.Document
 			{
 				_measure = Graphics.FromImage(new Bitmap(1, 1));
 			}
-			Font f = Font == null ? SystemFonts.DefaultFont : Font;
+			Font f = TextLayout.FontOrDefault(Font);
 			SizeF sz = _measure.MeasureString(text, f, PointF.Empty, StringFormat.GenericTypographic);
-			return new SizeF(TextLayout.Measure(_measure, text, f, StringFormat.GenericTypographic, CharacterSpacing * _measure.DpiX) / _measure.DpiX,
-				sz.Height / _measure.DpiY);
+			return new SizeF((sz.Width + CharacterSpacing * _measure.DpiX * Math.Max(text.Length - 1, 0)) / _measure.DpiX, sz.Height / _measure.DpiY);
 		}
 
 		public void SaveClip()

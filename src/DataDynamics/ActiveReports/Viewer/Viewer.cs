@@ -35,6 +35,7 @@ namespace DataDynamics.ActiveReports.Viewer
 			_toolbar.Items.Add(new ToolStripSeparator());
 			_toolbar.Items.Add(new ToolStripButton("-", null, delegate { _view.Zoom /= 1.25f; }));
 			_toolbar.Items.Add(new ToolStripButton("+", null, delegate { _view.Zoom *= 1.25f; }));
+			_toolbar.Items.Add(new ToolStripButton("#", null, delegate { _view.MultiplePages = !_view.MultiplePages; }));
 			Controls.Add(_view);
 			Controls.Add(_toc);
 			Controls.Add(_toolbar);
@@ -111,6 +112,7 @@ namespace DataDynamics.ActiveReports.Viewer
 		private int _cols = 1, _rows = 1;
 		private bool _multiple;
 		private float _zoom = 1f;
+		private float _dpi = 96f;
 
 		/// <summary>Raised when the current page or the document changes.</summary>
 		public event EventHandler PageChanged;
@@ -180,15 +182,17 @@ namespace DataDynamics.ActiveReports.Viewer
 		/// <summary>Scrolls so that page position y (inches) is at the top.</summary>
 		internal void ScrollToY(float y)
 		{
-			AutoScrollPosition = new Point(-AutoScrollPosition.X, (int)(y * PixelsPerInch()));
+			AutoScrollPosition = new Point(-AutoScrollPosition.X, (int)(y * _dpi * _zoom));
 		}
 
-		private float PixelsPerInch()
+		protected override void OnHandleCreated(EventArgs e)
 		{
+			base.OnHandleCreated(e);
 			using (Graphics g = CreateGraphics())
 			{
-				return g.DpiY * _zoom;
+				_dpi = g.DpiY;
 			}
+			Changed();
 		}
 
 		private void Changed()
@@ -196,7 +200,7 @@ namespace DataDynamics.ActiveReports.Viewer
 			Page p = Page;
 			if (p != null)
 			{
-				float s = PixelsPerInch();
+				float s = _dpi * _zoom;
 				int cols = _multiple ? _cols : 1, rows = _multiple ? _rows : 1;
 				AutoScrollMinSize = new Size((int)(p.Width * s + Gap) * cols + Gap, (int)(p.Height * s + Gap) * rows + Gap);
 			}
@@ -218,7 +222,7 @@ namespace DataDynamics.ActiveReports.Viewer
 			{
 				return;
 			}
-			float s = e.Graphics.DpiY * _zoom;
+			float s = _dpi * _zoom;
 			int cols = _multiple ? _cols : 1, rows = _multiple ? _rows : 1;
 			float x0 = AutoScrollPosition.X + Gap, y0 = AutoScrollPosition.Y + Gap;
 			for (int i = 0; i < cols * rows && _current + i < _document.Pages.Count; i++)
