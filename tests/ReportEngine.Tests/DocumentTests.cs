@@ -341,5 +341,28 @@ namespace ReportEngine.Tests
 			Bitmap bmp = Replay(page, 100);
 			Assert.Equal(Rectangle.FromLTRB(50, 50, 153, 153), Ink(bmp, new Rectangle(0, 0, 200, 200)));
 		}
+
+		[Fact]
+		public void RotationSpacingAndRightToLeftPlaceTextInItsBox()
+		{
+			var page = new Page { Width = 4, Height = 4, Font = TestFont(14) };
+			page.TextAngle = -900;
+			page.DrawText(new[] { "Upwards" }, 0.5f, 0.5f, 0.4f, 2);
+			page.TextAngle = 0;
+			page.DrawText(new[] { "Spaced" }, 1.5f, 0.5f, 2.5f, 0.5f);
+			page.CharacterSpacing = 0.1f;
+			page.DrawText(new[] { "Spaced" }, 1.5f, 1.5f, 2.5f, 0.5f);
+			page.CharacterSpacing = 0;
+			page.RightToLeft = true;
+			page.DrawText(new[] { "rtl" }, 1.5f, 2.5f, 2.5f, 0.5f);
+			Bitmap bmp = Replay(page, 100);
+			Rectangle up = Ink(bmp, new Rectangle(0, 0, 140, 400));
+			Assert.True(up.Height > 2 * up.Width, "rotated " + up);
+			Assert.True(up.Left >= 50 && up.Right <= 90 && up.Top >= 50 && up.Bottom <= 250, "in its box " + up);
+			int plain = Ink(bmp, new Rectangle(150, 40, 250, 60)).Width;
+			int spaced = Ink(bmp, new Rectangle(150, 140, 250, 60)).Width;
+			Assert.InRange(spaced - plain, 45, 55);
+			Assert.InRange(Ink(bmp, new Rectangle(150, 240, 250, 60)).Right, 396, 401);
+		}
 	}
 }
