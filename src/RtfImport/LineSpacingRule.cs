@@ -5,8 +5,8 @@ namespace RtfImport
     /// </summary>
     internal enum LineSpacingRule
     {
-        Value0 = 0,
-        Value1 = 1,
-        Value2 = 2,
+        normal = 0,
+        skip = 1,
+        ASCII = 2,
     }
 }

@@ -1096,7 +1096,7 @@ namespace RtfImport
 					break;
 
 				case KeywordTable.propSuperscript:
-					chp.gxp=-val;
+					chp.gxp=-(val/2);
 
 					this.MarkCharFormatDirty();
 					break;
@@ -1417,7 +1417,7 @@ namespace RtfImport
 					//finish with the last table cell
 					if(this.currentCell!=null)
 					{
-						currentCell.Options.guq=pap.gyu;
+						currentCell.Options.Alignment=pap.gyu;
 						if(this.cellShadingColor != -1) 
 						{
 							currentCell.BackColor= GetColor(cellShadingColor);
@@ -1435,10 +1435,10 @@ namespace RtfImport
 					switch (val)
 					{
 						case 0:
-							this.currentRow.kqw.gtq=false;
+							this.currentRow.kqw.IsDirty=false;
 							break;
 						case 1:
-							this.currentRow.kqw.gtq=true;
+							this.currentRow.kqw.IsDirty=true;
 							break;
 						default:
 							break;
@@ -1618,26 +1618,26 @@ namespace RtfImport
 					break;
 
 				case( KeywordTable.propNestingLevel ):
-					this.currentRow.kqw.gtl=(short) val;
+					this.currentRow.kqw.Offset=(short) val;
 					break;
 
 				case KeywordTable.propRightOutside:
-					this.currentRow.kqw.gtd=val;
+					this.currentRow.kqw.Top=val;
 					break;
 
 				case KeywordTable.propCellMergedWithFirst:
-					this.currentCell.Options.guj=true;
+					this.currentCell.Options.Italic=true;
 					break;
 
 				case KeywordTable.propCellMergedWithPrevious:
-					this.currentCell.Options.gui=true;
+					this.currentCell.Options.Bold=true;
 					break;
 
 				case KeywordTable.propThisColumnPositionTwips:
 					this.OpenExternalTable();
 					if(this.rowActive)
 					{
-						this.currentCell.Options.gug=val;
+						this.currentCell.Options.Padding=val;
 						this.unitValue.Value= val - this.lastCellRight;
 						this.unitValue.Type=UnitType.Twips;
 						this.lastCellRight=val;
@@ -1653,7 +1653,7 @@ namespace RtfImport
 
 				case KeywordTable.propWidthMeasure:
 					unitValue.Value=val;
-					this.currentCell.Options.guf.Value=unitValue.Value;
+					this.currentCell.Options.Unit.Value=unitValue.Value;
 					this.currentCell.CellAttributes.Width.Value= unitValue.Value;
 					break;
 
@@ -1661,42 +1661,42 @@ namespace RtfImport
 					switch(val)
 					{
 						case 0:
-							this.currentCell.Options.guf.Type=UnitType.Auto;
+							this.currentCell.Options.Unit.Type=UnitType.Auto;
 							break;
 						case 1:
-							this.currentCell.Options.guf.Type=UnitType.Auto;			
+							this.currentCell.Options.Unit.Type=UnitType.Auto;			
 							break;
 						case 2:
-							this.currentCell.Options.guf.Type=UnitType.Twips;		
+							this.currentCell.Options.Unit.Type=UnitType.Twips;		
 							break;
 						case 3:
-							this.currentCell.Options.guf.Type=UnitType.Twips;
+							this.currentCell.Options.Unit.Type=UnitType.Twips;
 							break;
 						default:
-							this.currentCell.Options.guf.Type=UnitType.Auto;
+							this.currentCell.Options.Unit.Type=UnitType.Auto;
 							break;
 					}
 				
-					this.currentCell.CellAttributes.Width.Type= this.currentCell.Options.guf.Type;
-					this.unitValue.Type=this.currentCell.Options.guf.Type;
+					this.currentCell.CellAttributes.Width.Type= this.currentCell.Options.Unit.Type;
+					this.unitValue.Type=this.currentCell.Options.Unit.Type;
 
 					break;
 
 				case KeywordTable.propTableJust:
-					currentRow.kqw.gte = val;
+					currentRow.kqw.Bottom = val;
 					break;
 
 				case KeywordTable.propTableJustVer:
 					switch (val)
 					{
 						case 0:
-							this.currentRow.kqw.gtm=0;
+							this.currentRow.kqw.Mode=0;
 							break;
 						case 2:
-							this.currentRow.kqw.gtm=1;
+							this.currentRow.kqw.Mode=1;
 							break;
 						case 1:
-							this.currentRow.kqw.gtm=2;
+							this.currentRow.kqw.Mode=2;
 							break;
 						default:
 							break;
@@ -1704,7 +1704,7 @@ namespace RtfImport
 					break;
 
 				case KeywordTable.propKeep:
-					this.currentRow.kqw.gto=true;
+					this.currentRow.kqw.IsLocked=true;
 					break;
 
 				case KeywordTable.propLTextFlow:
@@ -1927,27 +1927,27 @@ namespace RtfImport
 
 				case KeywordTable.propCellFitText:
 					if(null != this.currentCell) 
-						this.currentCell.Options.guh= val;
+						this.currentCell.Options.Spacing= val;
 					break;
 
 				case KeywordTable.propCellNoWrap:
 					if(null != this.currentCell)
-						this.currentCell.Options.guk = true;
+						this.currentCell.Options.Underline = true;
 					break;
 				
 				case KeywordTable.propCellHideMark:
 					if(null != this.currentCell)
-						this.currentCell.Options.gul = true;
+						this.currentCell.Options.Strikeout = true;
 					break;
 
 				case KeywordTable.propVertAlignBottom:
 					if(null != this.currentCell)
-						this.currentCell.Options.gum = true;
+						this.currentCell.Options.WordWrap = true;
 					break;
 
 				case KeywordTable.propVertAlignCenter:
 					if(null != this.currentCell)
-						this.currentCell.Options.gun = true;
+						this.currentCell.Options.Hidden = true;
 					break;
 
 				//-------------------------------------------------------------------//
@@ -2036,55 +2036,55 @@ namespace RtfImport
 				//-------------------------------------------------------------------//
 
 				case KeywordTable.propBrdrleftandrightofcellmrg:
-					this.currentRow.kqw.gtu= val;
+					this.currentRow.kqw.Scale= val;
 					break;
 
 				case KeywordTable.propBrdrL:
-					this.currentRow.kqw.gtf=val;
+					this.currentRow.kqw.Height=val;
 					break;
 
 				case KeywordTable.propBrdrLType:
-					this.currentRow.kqw.gtg=(byte) val;
+					this.currentRow.kqw.Alignment=(byte) val;
 					break;
 
 				case KeywordTable.propBrdrT:
-					this.currentRow.kqw.gth=val;
+					this.currentRow.kqw.Padding=val;
 					break;
 
 				case KeywordTable.propBrdrTType:
-					this.currentRow.kqw.gti=(byte) val;
+					this.currentRow.kqw.Flags=(byte) val;
 					break;
 
 				case KeywordTable.propBrdrR:
-					this.currentRow.kqw.gtj=val;
+					this.currentRow.kqw.Spacing=val;
 					break;
 
 				case KeywordTable.propBrdrRType:
-					this.currentRow.kqw.gtk=(byte) val;
+					this.currentRow.kqw.Style=(byte) val;
 					break;
 
  				case KeywordTable.propClCfPatSet:
-					this.currentRow.kqw.gtv=val;
+					this.currentRow.kqw.Index=val;
 					break;
 
 				case KeywordTable.propClShdWForeCol:
-					this.currentRow.kqw.gtw=val;
+					this.currentRow.kqw.Count=val;
 					break;
 
 				case KeywordTable.propClShdWBackCol:
-					this.currentRow.kqw.gty=val;
+					this.currentRow.kqw.Depth=val;
 					break;
 
 				case KeywordTable.propClShdrowpatternid:
-					this.currentRow.kqw.gtz=val;
+					this.currentRow.kqw.Order=val;
 					break;
 
 				case KeywordTable.propClShdrowforegroundcolor:
-					this.currentRow.kqw.gtx=val;
+					this.currentRow.kqw.Level=val;
 					break;
 
 				case KeywordTable.propClShdrowbackgroundcolor:
-					this.currentRow.kqw.gua=val;
+					this.currentRow.kqw.Id=val;
 					break;
 
 				//-------------------------------------------------------------------//

@@ -5,11 +5,11 @@ namespace RtfImport
     /// </summary>
     internal enum ShadingPattern
     {
-        Value0 = 0,
-        Value1 = 1,
-        Value2 = 2,
-        Value3 = 3,
-        Value4 = 4,
-        Value5 = 5,
+        Property = 0, cwf = Property,
+        Character = 1, cwd = Character,
+        UnicodeCharacter = 2, cwc = UnicodeCharacter,
+        Destination = 3, cws = Destination,
+        Header = 4, cwp = Header,
+        Special = 5, cwi = Special,
     }
 }

@@ -5,14 +5,14 @@ namespace RtfImport
     /// </summary>
     internal enum TableProperty
     {
-        Value0 = 0,
-        Value1 = 1,
-        Value2 = 2,
-        Value3 = 3,
-        Value4 = 4,
-        Value5 = 5,
-        Value6 = 6,
-        Value7 = 7,
+        dkf = 0,
+        dkg = 1,
+        dkh = 2,
+        dki = 3,
+        dkj = 4,
+        dkk = 5,
+        dkl = 6,
+        dkm = 7,
         Value8 = 8,
     }
 }

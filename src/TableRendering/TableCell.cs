@@ -682,7 +682,7 @@ get
 	/// stop once a piece starts below the rectangle bottom or once endOffset inches have been
 	/// drawn.
 	/// </summary>
-	private void DrawLines(System.Drawing.Graphics g, System.Drawing.RectangleF outRect, float startOffset, float endOffset)
+	internal void DrawLines(System.Drawing.Graphics g, System.Drawing.RectangleF outRect, float startOffset, float endOffset)
 	{
 		if (_lines == null)
 		{
@@ -745,12 +745,10 @@ get
 						format.FormatFlags |= System.Drawing.StringFormatFlags.FitBlackBox;
 					} else {
 						format.Alignment = System.Drawing.StringAlignment.Near;
-						// This horizontal offset is scaled by vertDpi instead of horzDpi, so the
-						// result differs when the two DPIs differ.
-						float left = (outRect.Width-line.fqx)* vertDpi;
+						float left = (outRect.Width-line.fqx)* horzDpi;
 						pieceRect.X += left;
 						pieceRect.Width -= left;
-						pieceRect.X -= line.fqv;
+						pieceRect.X -= line.fqv * horzDpi;
 
 					}
 					
@@ -778,7 +776,7 @@ get
 						if (fragment.frr != System.Drawing.Color.Empty)
 						{
 							var backBrush = new System.Drawing.SolidBrush(fragment.frr);
-							g.FillRectangle(backBrush, loc.X, oldTop, fragment.fro, line.fqt);
+							g.FillRectangle(backBrush, loc.X, oldTop, fragment.fro * horzDpi, line.fqt * vertDpi);
 							backBrush.Dispose();
 							backBrush = null;
 						}
@@ -801,7 +799,7 @@ get
 							if (fragment.frr != System.Drawing.Color.Empty)
 							{
 								var backBrush = new System.Drawing.SolidBrush(fragment.frr);
-								g.FillRectangle(backBrush, pieceRect.Left, oldTop, fragment.fro, line.fqt);
+								g.FillRectangle(backBrush, pieceRect.Left, oldTop, fragment.fro * horzDpi, line.fqt * vertDpi);
 								backBrush.Dispose();
 								backBrush = null;
 							}
@@ -837,7 +835,7 @@ get
 							if (fragment.frr != System.Drawing.Color.Empty)
 							{
 								var backBrush = new System.Drawing.SolidBrush(fragment.frr);
-								g.FillRectangle(backBrush, pieceRect.Left, oldTop, fragment.fro, line.fqt);
+								g.FillRectangle(backBrush, pieceRect.Left, oldTop, fragment.fro * horzDpi, line.fqt * vertDpi);
 								backBrush.Dispose();
 								backBrush = null;
 							}
@@ -877,7 +875,7 @@ get
 	/// Page coordinates are in inches and are not scaled by DPI. Lines that end above the page
 	/// offset are skipped, and drawing stops once a line starts past endPos.
 	/// </summary>
-	private void DrawLinesToPage(DataDynamics.ActiveReports.Document.Page page, System.Drawing.PointF pageOffset, float docWidth, float startPos, float endPos)
+	internal void DrawLinesToPage(DataDynamics.ActiveReports.Document.Page page, System.Drawing.PointF pageOffset, float docWidth, float startPos, float endPos)
 	{
 		if (_lines == null)
 		{

@@ -25,7 +25,7 @@ namespace DataDynamics.ActiveReports
         /// </summary>
         [Browsable(false)]
         event PropertyChangedEventHandler PropertyChanged;
-        TableCellAttributes Attributes{get; set;}
+        TableCellAttributes CellAttributes{get; set;}
         string CellText { get; }
         RectangleF ContentBounds { get; }
         bool IsSelected{get; set;}

@@ -1128,8 +1128,8 @@ namespace DataDynamics.ActiveReports
 		{
 			System.ComponentModel.Design.IComponentChangeService csvc = null;
 
-			if(this.Site != null)
-				csvc = this.Site.GetService(typeof(System.ComponentModel.Design.IComponentChangeService)) as System.ComponentModel.Design.IComponentChangeService;
+			if(((IComponent)this).Site != null)
+				csvc = ((IComponent)this).Site.GetService(typeof(System.ComponentModel.Design.IComponentChangeService)) as System.ComponentModel.Design.IComponentChangeService;
 
 			// Change notifications surround the whole read, and every return path, including a
 			// failure, raises the matching changed event.
@@ -1349,7 +1349,7 @@ namespace DataDynamics.ActiveReports
 			{
 				if(CanShrink)
 				{
-					size.Height = realHeight;
+					size.Height = realHeight + (PointsToInches * verticalBorderOffset) * 2;
 					return true;
 				}
 			}
@@ -1357,7 +1357,7 @@ namespace DataDynamics.ActiveReports
 			{
 				if(CanGrow)
 				{
-					size.Height = realHeight;
+					size.Height = realHeight + (PointsToInches * verticalBorderOffset) * 2;
 					return true;
 				}
 			}

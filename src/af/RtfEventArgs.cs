@@ -1,0 +1,9 @@
+namespace af
+{
+    /// <summary>
+    /// Data of an RtfEventHandler event.
+    /// </summary>
+    internal class RtfEventArgs : System.EventArgs
+    {
+    }
+}
