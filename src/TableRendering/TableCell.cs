@@ -892,7 +892,7 @@ get
 		for (int l = 0; l < lineCount; l++)
 		{
 			TextLayout2.TextLine line = (TextLayout2.TextLine) (_lines[l]);
-			if ((pieceRect.Y + line.fqt) < pageOffset.Y)
+			if ((pieceRect.Y + line.fqt) < pageOffset.Y + 1e-005f)
 			{
 				pieceRect.Y += line.fqt;
 				continue;

@@ -191,7 +191,7 @@ namespace TableRendering
 				if (end < 0)
 				{
 					end = text.Length;
-					if (i == end && p > 0)
+					if (i == end)
 						break;
 				}
 				ParaFormat pf = (ParaFormat)paras[p];

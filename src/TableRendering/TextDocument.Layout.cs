@@ -116,8 +116,8 @@ namespace TableRendering
 					if (end < 0)
 					{
 						end = s.Length;
-						// The empty paragraph after the last paragraph mark has no line.
-						if (start == end && p > 0)
+						// An empty last paragraph (after the last paragraph mark, or of an empty text) has no line.
+						if (start == end)
 							break;
 					}
 					LayoutParagraph(g, fmt, lines, (ParaFormat)paras[p], s, start, end, widthIn);

@@ -44,18 +44,17 @@ namespace TableRendering
 			{
 				char ch = text[i];
 				CharFormat cf = (CharFormat)chars[i];
-				if (ch == '\n')
-				{
-					sb.Append("\\par\r\n");
-					WritePara(sb, (ParaFormat)paras[++p]);
-					continue;
-				}
 				if (last == null || !Same(last, cf))
 				{
 					WriteChar(sb, cf);
 					last = cf;
 				}
-				if (cf is PictureFormat)
+				if (ch == '\n')
+				{
+					sb.Append("\\par\r\n");
+					WritePara(sb, (ParaFormat)paras[++p]);
+				}
+				else if (cf is PictureFormat)
 					WritePicture(sb, knq[((PictureFormat)cf).pic]);
 				else if (ch == '\t')
 					sb.Append("\\tab ");
