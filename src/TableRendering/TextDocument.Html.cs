@@ -66,7 +66,7 @@ namespace TableRendering
 					case "div":
 					case "li":
 						EndHtmlParagraph(false);
-						string align = close ? null : Attribute(m, "align");
+						string align = close ? null : (Attribute(m, "align") ?? "").ToLowerInvariant();
 						((ParaFormat)paras[paras.Count - 1]).gyu = (byte)(align == "center" ? 1 : align == "right" ? 2 : align == "justify" ? 3 : 0);
 						break;
 					case "b":
@@ -148,7 +148,7 @@ namespace TableRendering
 			foreach (Match a in attrPattern.Matches(m.Groups[3].Value))
 			{
 				if (string.Equals(a.Groups[1].Value, name, StringComparison.OrdinalIgnoreCase))
-					return WebUtility.HtmlDecode(a.Groups[2].Value.Trim('"', '\'')).ToLowerInvariant();
+					return WebUtility.HtmlDecode(a.Groups[2].Value.Trim('"', '\''));
 			}
 			return null;
 		}

@@ -1,3 +1,4 @@
+using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Drawing;
@@ -143,6 +144,146 @@ namespace ReportEngine.Tests
 			TextDocument back = new TextDocument();
 			back.Html = doc.Html;
 			Assert.Equal(Describe(doc), Describe(back));
+		}
+			[Fact]
+		public void RtfKeywordsReachTheirParserCases()
+		{
+			TextDocument doc = Load(@"{\rtf1\ansi{\*\generator Writer 1.0;}{\fonttbl{\f0 Arial;}}\pard\f0 x{\up6 a}{\dn6 b}{\v hidden}c{\strike s}{\ul u}{\caps k}" +
+				@"\'e9\u8364?\{\}\\\tab end\" + "\n" + @"\pard\qr right\par\pard\qj just\par}");
+			Assert.Equal("xabhiddencsuk\u00e9\u20ac{}\\\tend\nright\njust\n", doc.Text);
+			Assert.Equal(3f, doc.GetCharOffset(1, 1));
+			Assert.Equal(-3f, doc.GetCharOffset(2, 1));
+			Assert.Equal(0f, doc.GetCharOffset(0, 1));
+			Assert.True(((Font)doc.GetSelectionFont(10, 1)).Strikeout);
+			Assert.True(((Font)doc.GetSelectionFont(11, 1)).Underline);
+			Page page = new Page();
+			doc.PrintText(null, page, PointF.Empty, 6f, 0f, 10f);
+			string printed = string.Join("|", Texts(page).Select(it => it.Text));
+			Assert.DoesNotContain("hidden", printed);
+			Assert.Contains("K", printed);
+			ArrayList lines = doc.Layout(6f);
+			Assert.Equal(new[] { 0, 2, 0 }, lines.Cast<TextLayout2.TextLine>().Select(l => l.fqw).ToArray());
+			// Written back, the hidden text stays hidden and the offsets keep their size.
+			TextDocument back = Load(doc.Rtf);
+			Assert.Equal(doc.Text, back.Text);
+			Assert.Equal(-3f, back.GetCharOffset(2, 1));
+			Assert.Equal(printed, PrintAll(back));
+
+			Assert.Equal("A1\tB1\nafter\n", Load(@"{\rtf1\ansi\trowd\cellx1000\cellx2000\intbl A1\cell B1\cell\row\pard after\par}").Text);
+			Assert.Throws<hd>(() => Load(@"{\rtf1\ansi\f3 text}"));
+		}
+
+		private static string PrintAll(TextDocument doc)
+		{
+			Page page = new Page();
+			doc.PrintText(null, page, PointF.Empty, 6f, 0f, 10f);
+			return string.Join("|", Texts(page).Select(it => it.Text));
+		}
+
+		[Fact]
+		public void EditsKeepParagraphsAndFormatsInStep()
+		{
+			TextDocument doc = new TextDocument();
+			doc.Text = "one\ntwo\nthree";
+			// HorizontalAlignment order: 1 is right, 2 is center.
+			doc.ApplyParaAlignment(0, 1, 1);
+			doc.ApplyParaAlignment(4, 5, 2);
+			Assert.Equal(new[] { 2, 1, 1 }, doc.Layout(5f).Cast<TextLayout2.TextLine>().Select(l => l.fqw).ToArray());
+			doc.SetParagraphIndent(TextDocument.IndentKind.StartIndent, 9, 2, 36f);
+			Assert.Equal(36f, doc.GetParaFormat(TextDocument.IndentKind.StartIndent, 10));
+			Assert.Equal(0f, doc.GetParaFormat(TextDocument.IndentKind.StartIndent, 5));
+
+			// Removing a paragraph mark joins two paragraphs in the format of the first.
+			doc.RemoveCharsAt(3, 1);
+			Assert.Equal("onetwo\nthree", doc.Text);
+			Assert.Equal(new[] { 2, 1 }, doc.Layout(5f).Cast<TextLayout2.TextLine>().Select(l => l.fqw).ToArray());
+			Assert.Equal(36f, doc.GetParaFormat(TextDocument.IndentKind.StartIndent, 8));
+
+			doc.SetSelectionFont(0, 3, new Font("Courier New", 14f, FontStyle.Bold));
+			doc.SetCharColor(3, 3, Color.Blue);
+			doc.SetBackColor(3, 1, Color.Yellow);
+			doc.SetSel(3);
+			doc.InsertText("X");
+			Assert.True(((Font)doc.GetSelectionFont(3, 1)).Bold);
+			Assert.Null(doc.GetCharFontName(0, 5));
+			Assert.Null(doc.GetCharColor(3, 2));
+			doc.InsertCharAt(0, '\n');
+			Assert.Equal("\noneXtwo\nthree", doc.Text);
+			Assert.Equal(new[] { 2, 2, 1 }, doc.Layout(5f).Cast<TextLayout2.TextLine>().Select(l => l.fqw).ToArray());
+
+			TextDocument back = Load(doc.Rtf);
+			Assert.Equal(Describe(doc), Describe(back));
+			Assert.Equal(Color.Yellow.ToArgb(), ((Color)back.GetBackColor(5, 1)).ToArgb());
+			Assert.Equal(Color.Empty, back.GetBackColor(6, 1));
+			Assert.Equal(36f, back.GetParaFormat(TextDocument.IndentKind.StartIndent, 12));
+		}
+
+		[Fact]
+		public void FindFollowsItsOptions()
+		{
+			TextDocument doc = new TextDocument();
+			doc.Text = "Hello hello HELLO helloworld";
+			Assert.Equal(0, doc.Find("hello", 0));
+			Assert.Equal(6, doc.Find("hello", 1, TextDocument.SearchFlags.MatchCase));
+			Assert.Equal(12, doc.Find("HELLO", 1, TextDocument.SearchFlags.MatchCase));
+			Assert.Equal(18, doc.Find("hello", 0, TextDocument.SearchFlags.Reverse));
+			Assert.Equal(-1, doc.Find("hello", 13, TextDocument.SearchFlags.WholeWord));
+			Assert.Equal(12, doc.Find("hello", 7, TextDocument.SearchFlags.WholeWord));
+			Assert.Equal(23, doc.Find(new[] { 'w' }));
+		}
+
+		[Fact]
+		public void FilesLoadByTheirContent()
+		{
+			TextDocument doc = new TextDocument();
+			byte[] rtf = Encoding.ASCII.GetBytes(@"{\rtf1\ansi caf? \'e9\par}");
+			rtf[Array.IndexOf(rtf, (byte)'?')] = 0xE9;
+			doc.LoadRtfFile(new MemoryStream(rtf));
+			Assert.Equal("caf\u00e9 \u00e9\n", doc.Text);
+			doc.LoadRtfFile(new MemoryStream(Encoding.UTF8.GetBytes("plain\r\ntext \u00e9")));
+			Assert.Equal("plain\ntext \u00e9", doc.Text);
+			doc.LoadHtmlFile(new MemoryStream(Encoding.UTF8.GetPreamble().Concat(Encoding.UTF8.GetBytes("<p>\u00e9t\u00e9</p>")).ToArray()), Encoding.GetEncoding(1252));
+			Assert.Equal("\u00e9t\u00e9\n", doc.Text);
+		}
+
+		[Fact]
+		public void PicturesLoadDrawAndWriteBack()
+		{
+			byte[] png;
+			using (Bitmap bmp = new Bitmap(4, 2))
+			using (MemoryStream ms = new MemoryStream())
+			{
+				bmp.Save(ms, System.Drawing.Imaging.ImageFormat.Png);
+				png = ms.ToArray();
+			}
+			string hex = string.Concat(png.Select(b => b.ToString("x2")));
+			TextDocument doc = Load(@"{\rtf1\ansi a{\pict\pngblip\picw4\pich2\picwgoal1440\pichgoal720 " + hex + @"}b\par}");
+			Assert.Equal("a\ufffcb\n", doc.Text);
+			Page page = new Page();
+			doc.PrintText(null, page, new PointF(1f, 1f), 5f, 0f, 5f);
+			PageItem image = page.Items.Single(it => it.Kind == PageItemKind.Image);
+			Assert.Equal(1f, image.Bounds.Width, 3);
+			Assert.Equal(0.5f, image.Bounds.Height, 3);
+			Assert.True(doc.MeasureHeight(5f) >= 0.5f);
+			TextDocument back = Load(doc.Rtf);
+			Assert.Equal(doc.Text, back.Text);
+			Assert.Equal(doc.MeasureHeight(5f), back.MeasureHeight(5f), 4);
+		}
+
+		[Fact]
+		public void HtmlReaderCollapsesSpaceAndReadsFontsAlignmentAndEntities()
+		{
+			TextDocument doc = new TextDocument();
+			doc.Html = "<html><head><title>T</title><style>p{}</style></head><body><!-- note -->\r\n<p align=center>  A&amp;B\r\n  <font face=\"Courier New\" size=5 color=\"#ff0000\">big <b>red</font> plain</b></p>line<br>next</body></html>";
+			Assert.Equal("A&B big red plain\nline\nnext\n", doc.Text);
+			Assert.Equal(new[] { 1, 0, 0 }, doc.Layout(5f).Cast<TextLayout2.TextLine>().Select(l => l.fqw).ToArray());
+			Assert.Equal("Courier New", doc.GetCharFontName(4, 7));
+			Assert.Equal(18f, ((Font)doc.GetSelectionFont(4, 3)).SizeInPoints);
+			Assert.Equal(Color.Red.ToArgb(), ((Color)doc.GetCharColor(4, 7)).ToArgb());
+			Assert.True(((Font)doc.GetSelectionFont(8, 3)).Bold);
+			// Closing the font closes the b inside it.
+			Assert.False(((Font)doc.GetSelectionFont(12, 5)).Bold);
+			Assert.Equal(Color.Black.ToArgb(), ((Color)doc.GetCharColor(12, 5)).ToArgb());
 		}
 	}
 }
