@@ -18,7 +18,7 @@ namespace TableRendering
 			StringBuilder sb = new StringBuilder("{\\rtf1\\ansi\\deff0\\deftab");
 			sb.Append(defaultTab).Append("{\\fonttbl");
 			if (fonts.Count == 0)
-				sb.Append("{\\f0\\fnil ").Append(DefaultFace).Append(";}");
+				sb.Append("{\\f0\\fnil\\fcharset0 ").Append(DefaultFace).Append(";}");
 			for (int i = 0; i < fonts.Count; i++)
 			{
 				FontEntry fe = (FontEntry)fonts[i];

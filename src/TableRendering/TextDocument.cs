@@ -49,6 +49,7 @@ namespace TableRendering
 		private ArrayList colors = new ArrayList();
 		private CharFormat current = new CharFormat();
 		private int caret;
+		private int pendingAt = -1;
 		private int defaultTab = 720;
 		private bool cellPending;
 		private float width;
@@ -166,6 +167,7 @@ namespace TableRendering
 			knq = new PictureList();
 			current = new CharFormat();
 			caret = 0;
+			pendingAt = -1;
 			cellPending = false;
 		}
 
@@ -359,6 +361,7 @@ namespace TableRendering
 			}
 			text.Remove(pos, count);
 			chars.RemoveRange(pos, count);
+			pendingAt = -1;
 			if (caret > pos)
 				caret = Math.Max(pos, caret - count);
 		}
@@ -439,10 +442,7 @@ namespace TableRendering
 
 		internal object GetSelectionFont(int pos, int len)
 		{
-			object key = Common(pos, len, delegate(CharFormat cf) { return FontKey(cf); });
-			if (key == null)
-				return null;
-			return FontOf((CharFormat)chars[Math.Min(Clamp(pos), chars.Count - 1)]);
+			return Common(pos, len, delegate(CharFormat cf) { return FontOf(cf); });
 		}
 
 		internal void SetSelectionFont(int pos, int len, Font font)
@@ -593,9 +593,14 @@ namespace TableRendering
 			return list;
 		}
 
-		/// <summary>The format of the character before pos, else after it, else the current one.</summary>
+		/// <summary>
+		/// The format set for pos by an edit of an empty range, else that of the character before
+		/// pos, else after it, else the current one.
+		/// </summary>
 		private CharFormat FormatNear(int pos)
 		{
+			if (pos == pendingAt)
+				return current;
 			if (pos > 0 && pos <= chars.Count)
 				return (CharFormat)chars[pos - 1];
 			return chars.Count > 0 ? (CharFormat)chars[0] : current;
@@ -617,6 +622,7 @@ namespace TableRendering
 				chars.Insert(pos + i, plain);
 			}
 			text.Insert(pos, s);
+			pendingAt = -1;
 		}
 
 		/// <summary>
@@ -633,6 +639,7 @@ namespace TableRendering
 				CharFormat next = new CharFormat();
 				FormatNear(pos).gxx(next);
 				current = next;
+				pendingAt = pos;
 				list.Add(next);
 			}
 			for (int i = pos; i < end; i++)

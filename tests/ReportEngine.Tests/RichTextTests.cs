@@ -285,5 +285,40 @@ namespace ReportEngine.Tests
 			Assert.False(((Font)doc.GetSelectionFont(12, 5)).Bold);
 			Assert.Equal(Color.Black.ToArgb(), ((Color)doc.GetCharColor(12, 5)).ToArgb());
 		}
+
+		[Fact]
+		public void DrawTextPaintsTextAndHighlightInPixels()
+		{
+			TextDocument doc = Load(@"{\rtf1\ansi{\colortbl;\red255\green255\blue0;}\pard plain {\highlight1 marked words}\par}");
+			using (Bitmap bmp = new Bitmap(400, 100))
+			{
+				float dpi;
+				using (Graphics g = Graphics.FromImage(bmp))
+				{
+					dpi = g.DpiX;
+					g.Clear(Color.White);
+					doc.DrawText(g, new PointF(0.1f, 0.1f), 4f, 0f, 0.9f);
+				}
+				int yellow = 0, dark = 0, firstYellow = bmp.Width;
+				for (int x = 0; x < bmp.Width; x++)
+				{
+					for (int y = 0; y < bmp.Height; y++)
+					{
+						Color c = bmp.GetPixel(x, y);
+						if (c.R > 200 && c.G > 200 && c.B < 60)
+						{
+							yellow++;
+							firstYellow = Math.Min(firstYellow, x);
+						}
+						else if (c.R < 100 && c.G < 100)
+							dark++;
+					}
+				}
+				float markedWidth = ((TextLayout2.TextLine)doc.Layout(4f)[0]).frg(1).fro * dpi;
+				Assert.True(yellow > markedWidth * 8, yellow + " yellow pixels for " + markedWidth);
+				Assert.True(firstYellow > 20, "highlight starts at " + firstYellow);
+				Assert.True(dark > 50);
+			}
+		}
 	}
 }
