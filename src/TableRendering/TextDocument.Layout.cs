@@ -27,7 +27,10 @@ namespace TableRendering
 
 			internal Entry this[int index]
 			{
-				get { return (Entry)items[index]; }
+				get
+				{
+					return (Entry)items[index];
+				}
 			}
 
 			internal int Add(Image img, byte[] data, PictureInfo.hy kind, float w, float h)

@@ -94,20 +94,38 @@ namespace TableRendering
 		/// <summary>Width in inches.</summary>
 		internal float Width
 		{
-			get { return width; }
-			set { width = value; }
+			get
+			{
+				return width;
+			}
+			set
+			{
+				width = value;
+			}
 		}
 
 		internal bool WordWrap
 		{
-			get { return wordWrap; }
-			set { wordWrap = value; }
+			get
+			{
+				return wordWrap;
+			}
+			set
+			{
+				wordWrap = value;
+			}
 		}
 
 		internal bool AllowOleInsert
 		{
-			get { return allowOleInsert; }
-			set { allowOleInsert = value; }
+			get
+			{
+				return allowOleInsert;
+			}
+			set
+			{
+				allowOleInsert = value;
+			}
 		}
 
 		#endregion
