@@ -186,6 +186,7 @@ namespace TableRendering
 			current = new CharFormat();
 			caret = 0;
 			pendingAt = -1;
+			defaultTab = 720;
 			cellPending = false;
 		}
 
