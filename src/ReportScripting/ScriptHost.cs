@@ -297,6 +297,12 @@ namespace ReportScripting
 			return TryInvokeMethod(methodName, parameters, out success);
 		}
 	
+		internal void isf(string methodName)
+		{
+			bool success;
+			TryInvokeMethod(methodName, null, out success);
+		}
+
 		public void SetContext(object obj)
 		{
 			context.ContextObject = obj;

@@ -729,7 +729,7 @@ namespace DataDynamics.ActiveReports{
 			get{return _Date;}
 			set{_Date=value;}
 		}
-		internal void ApplyPageNumber(object value)
+		internal void axw(object value)
 		{
 			if(value==null) return;
 			if(formatString==null) return;
@@ -740,7 +740,7 @@ namespace DataDynamics.ActiveReports{
 			// are both set.
 			text=text.Replace(pageNumberInfo,value.ToString());
 		}
-		internal void ApplyPageCount(object value)
+		internal void axv(object value)
 		{
 			if(value==null) return;
 			DoDateTime();
@@ -754,6 +754,14 @@ namespace DataDynamics.ActiveReports{
 			int index=formatString.IndexOf(pageNumberInfo);
 			if(index!=-1) return true;
 			return false;
+		}
+		internal bool NewPageGroupSummaryBugFixed()
+		{
+			return summaryType != SummaryType.None;
+		}
+		internal bool NewPageGroupSumTotalBugFixed()
+		{
+			return ContainsPageCountToken();
 		}
 		internal bool ContainsPageCountToken()
 		{

@@ -394,7 +394,7 @@ namespace DataDynamics.ActiveReports
 			for (i = 0; i < sectionList.Count; i++)
 			{
                 Section section = sectionList[i];
-                Report.Parameters.iwi( section );
+                Report.Parameters.ApplySectionParameters( section );
 			}
 
 			// renderState steps: 1 initialized, 2 report header pending, 3 body, 4 report footer
@@ -482,7 +482,7 @@ namespace DataDynamics.ActiveReports
             return Report.Parameters;
         }
 
-		private void InitElementsPosition()
+		internal void InitElementsPosition()
 		{
 			int iCount = sectionList.Count;
             
@@ -807,7 +807,8 @@ namespace DataDynamics.ActiveReports
                 {
                     // First set up to collect summary function information
                     Report.ige.cuw( PageHeaderSection );
-                    Report.ige.cuw( PageFooterSection );
+                    if (PageFooterSection != null)
+                        Report.ige.cuw( PageFooterSection );
                     pageHeaderFields = new DataFieldCache();
                     pageHeaderFields.CollectDataFields( PageHeaderSection );
                     pageHeaderFields.LoadFieldValues(Report);
@@ -1535,7 +1536,7 @@ namespace DataDynamics.ActiveReports
                     else if( summary.GroupIndex != -1 )
                     {
                         if( summary.GroupIndex > 0 )
-                            pending.PageCountMask = 1u << summary.GroupIndex;
+                            pending.PageCountMask |= 1u << summary.GroupIndex;
                         else
                             pending.PageCountMask |= 1u;
                     }
@@ -1945,9 +1946,8 @@ namespace DataDynamics.ActiveReports
                 {
                     if( summary.GroupIndex != -1 )
                         continue;
-                    // This path writes Report.iit() without the + 1 used in ApplyPageCountValues.
                     // Group page counts are skipped here and left to ApplyPageCountValues.
-                    value = Report.iit();
+                    value = Report.iit() + 1d;
                 }
                 else
                 {

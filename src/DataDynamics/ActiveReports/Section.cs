@@ -77,7 +77,7 @@ namespace DataDynamics.ActiveReports
 		private Hashtable m_ReportRestore;
 		private Hashtable m_RestoreCtrlArr;
 		private ArrayList bookmarkList;
-		private ad.ScriptHost m_scriptHost;
+		private ReportScripting.ScriptHost m_scriptHost;
 		private l.ExpressionEvaluator m_compiledField;
 		private ArrayList m_calculatedFieldsList;
 		private ArrayList m_controlFormulaRelations;

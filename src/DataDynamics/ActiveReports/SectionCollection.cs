@@ -966,6 +966,11 @@ namespace DataDynamics.ActiveReports
 			List.CopyTo(sections, index);
 		}
 
+		internal int GetGroupFooterLevel(string name)
+		{
+			return IndexOfName(name);
+		}
+
 		internal int IndexOfName(string name)
 		{
 			int i = 0, n = List.Count;

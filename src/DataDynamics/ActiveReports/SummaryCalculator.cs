@@ -154,8 +154,8 @@ namespace DataDynamics.ActiveReports
 						else if (level >= this._pro.FirstGroupFooterIndex)
 						{
 							// Footer levels count backwards. With GroupCount 3 and
-							// FirstGroupFooterIndex 5, a footer at level 6 gives 3 - (6 - 5) = 2.
-							sumInfo.GroupIndex = this._pro.GroupCount - (level - this._pro.FirstGroupFooterIndex);
+							// FirstGroupFooterIndex 5, a footer at level 6 gives 3 - (6 - 5) - 1 = 1.
+							sumInfo.GroupIndex = this._pro.GroupCount - (level - this._pro.FirstGroupFooterIndex) - 1;
 						}
 						else
 						{
