@@ -57,16 +57,4 @@ namespace DataDynamics.ActiveReports
 	/// Represents the method that handles the FetchData event.
 	/// </summary>
 	public delegate void FetchEventHandler(object sender, FetchEventArgs eArgs);
-
-	internal class RowEventArgs : EventArgs
-	{
-	}
-
-	internal class CellEventArgs : EventArgs
-	{
-	}
-
-	internal class ElementEventArgs : EventArgs
-	{
-	}
 }
