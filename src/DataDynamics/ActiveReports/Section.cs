@@ -1815,6 +1815,35 @@ namespace DataDynamics.ActiveReports
 			}
 		}
 
+		/// <summary>
+		/// Resizes ctrl by delta and moves the controls below its old bottom by the same amount;
+		/// newHeight becomes at least the lowest control bottom.
+		/// </summary>
+		internal void jbo(ARControl ctrl, float delta, ref float newHeight)
+		{
+			float oldBottom = ctrl.GetBounds().Bottom;
+			ctrl.Size = new SizeF(ctrl.Size.Width, ctrl.Size.Height + delta);
+			for (int j = 0; j < this.Controls.Count; j++)
+			{
+				ARControl other = this.Controls[j];
+				Line ln = other as Line;
+				if (ln != null)
+				{
+					if (Math.Min(ln.Y1, ln.Y2) >= oldBottom)
+					{
+						ln.Y1 += delta;
+						ln.Y2 += delta;
+					}
+					newHeight = Math.Max(newHeight, Math.Max(ln.Y1, ln.Y2));
+					continue;
+				}
+				if (other != ctrl && other.Location.Y >= oldBottom)
+					other.Location = new PointF(other.Location.X, other.Location.Y + delta);
+				if (other.Visible)
+					newHeight = Math.Max(newHeight, other.GetBounds().Bottom);
+			}
+		}
+
 		internal void AnchorLinesToHeight(float height)
 		{
 			for (int i = this.Controls.Count, j = 0; j < i; j++)

@@ -1,0 +1,589 @@
+using System;
+using System.Collections;
+using System.Drawing;
+using System.IO;
+using DataDynamics.ActiveReports.Document;
+
+namespace DataDynamics.ActiveReports
+{
+	/// <summary>
+	/// Places formatted sections on the current page: the page header at the top of the body, the
+	/// other sections one under the other, the page footer at the bottom. A section that does not
+	/// fit is cut where no control is sliced, or moved whole to the next page; the part left over
+	/// waits (carry) and is placed under the page header of the next page.
+	/// </summary>
+	internal class PageRenderer : IDisposable
+	{
+		#region Nested types
+
+		/// <summary>
+		/// Saved state of a section, so it can be drawn later as it was when formatted.
+		/// </summary>
+		internal class SectionState
+		{
+			public object jta;
+			public bool jtb;
+			public bool jtc;
+			public Color jtd;
+			public bool jte;
+			public byte jtf;
+			public bool jtg;
+			public bool jth;
+			public NewPage jti;
+			public float jtj;
+			public MemoryStream jtl;
+		}
+
+		/// <summary>
+		/// One piece of a section placed (or waiting to be placed) on a page.
+		/// </summary>
+		internal class RenderItem
+		{
+			public bool jtn;
+			public SectionState jto;
+			public bool jtp;
+			public bool jtr;
+			public PointF jts;
+			public Section jtt;
+			public uint jtu;
+			public SectionType jtx;
+			public RepeatStyle jue;
+			public bool jug;
+			public int jui;
+			public uint jul;
+			public float juo;
+			public float jup;
+			public uint juq = UInt32.MaxValue;
+			public bool jur;
+		}
+
+		/// <summary>
+		/// Where a piece of a section is drawn: the target rectangle on the page and the range of
+		/// the section (drawEndPos -1 = to the end).
+		/// </summary>
+		internal class RenderRegion
+		{
+			public RectangleF jvb;
+			public Page jvc;
+			public float jvd;
+			public float jve = -1f;
+		}
+
+		internal class SectionRenderArgs
+		{
+			public uint jvf;
+			public uint jvg;
+			public RectangleF jvh;
+			public float jvi;
+			public bool jvj;
+			public Page jvk;
+		}
+
+		internal class LayoutContext
+		{
+			public uint jvl;
+			public uint jvm;
+			public RectangleF jvn;
+			public float jvo;
+			public bool jvp;
+			public Page jvq;
+		}
+
+		#endregion
+
+		private ReportLayout layout;
+		private Page page;
+		private float areaLeft, areaTop, areaRight, areaBottom;
+		private float y;
+		private float bottomReserve;
+		private bool full;
+		private bool bodyEmpty;
+		private bool headerDone;
+		private int placedDetails;
+		private uint nextInstanceId;
+		private float printWidth;
+		private bool noData;
+		private ArrayList items = new ArrayList();
+		private ArrayList carry = new ArrayList();
+
+		/// <summary>Top of the parent page: repeated headers may print.</summary>
+		internal bool jqj;
+		/// <summary>Inside a page footer.</summary>
+		internal bool jqk;
+		/// <summary>The page is laid out and waits to be drawn (layout-only pass).</summary>
+		internal bool jql;
+
+		internal PageRenderer(ReportLayout layout)
+		{
+			this.layout = layout;
+		}
+
+		public void Dispose()
+		{
+			items.Clear();
+			carry.Clear();
+			page = null;
+		}
+
+		internal void jqm(float width)
+		{
+			printWidth = width;
+		}
+
+		internal void jqn(float reserve)
+		{
+			bottomReserve = reserve;
+		}
+
+		internal void jqo(bool pageLevel)
+		{
+			if (pageLevel)
+				return;
+			// The body starts: what waits from the last page goes first.
+			headerDone = true;
+			PlaceCarry();
+		}
+
+		internal void jqp(bool noData)
+		{
+			this.noData = noData;
+		}
+
+		internal void jqq()
+		{
+		}
+
+		internal void jqr()
+		{
+			items.Clear();
+			carry.Clear();
+			nextInstanceId = 0;
+			placedDetails = 0;
+			full = false;
+			noData = false;
+			jql = false;
+		}
+
+		internal void jqs()
+		{
+			items.Clear();
+		}
+
+		internal void jqt()
+		{
+			items.Clear();
+		}
+
+		/// <summary>
+		/// Finishes the page: running summaries (page numbers) and page totals of the items on it
+		/// are resolved and the items are stamped as committed.
+		/// </summary>
+		internal void jqu()
+		{
+			uint lastId = 0;
+			foreach (RenderItem item in items)
+			{
+				if (item.jtu > lastId)
+					lastId = item.jtu;
+			}
+			layout.ProcessRunningSummary(lastId, -1, true);
+			if (!layout.IsPrintingPass())
+			{
+				layout.ProcessPageTotals();
+				layout.SummaryHelper.ResetPageTotals();
+			}
+			uint stamp = (uint)layout.Report.iit();
+			foreach (RenderItem item in items)
+			{
+				item.jtr = true;
+				item.juq = stamp;
+			}
+			if (layout.NeedsNewPage)
+				jql = true;
+		}
+
+		internal bool jqv()
+		{
+			return carry.Count == 0 && !jql;
+		}
+
+		internal int jqw()
+		{
+			return items.Count;
+		}
+
+		internal RenderItem jqx(int index)
+		{
+			return (RenderItem)items[index];
+		}
+
+		internal void jqy(RenderItem item)
+		{
+			items.Add(item);
+		}
+
+		internal bool jqz()
+		{
+			return full;
+		}
+
+		internal RectangleF jra()
+		{
+			return RectangleF.FromLTRB(areaLeft, areaTop, areaRight, areaBottom);
+		}
+
+		internal int jrb()
+		{
+			return placedDetails;
+		}
+
+		internal void jrc(Page newPage, float left, float top, float right, float bottom)
+		{
+			jql = false;
+			jrd(newPage, left, top, right, bottom);
+		}
+
+		internal void jrd(Page newPage, float left, float top, float right, float bottom)
+		{
+			page = newPage;
+			areaLeft = left;
+			areaTop = top;
+			areaRight = right;
+			areaBottom = bottom;
+		}
+
+		internal void jre(uint execSubId)
+		{
+			jql = false;
+		}
+
+		internal bool jrf()
+		{
+			return false;
+		}
+
+		internal bool jrg()
+		{
+			return full;
+		}
+
+		internal bool jrh()
+		{
+			return true;
+		}
+
+		internal bool jro()
+		{
+			return carry.Count != 0;
+		}
+
+		/// <summary>
+		/// Starts the body of a new page.
+		/// </summary>
+		internal void jrp()
+		{
+			y = areaTop;
+			full = false;
+			bodyEmpty = true;
+			items.Clear();
+			placedDetails = 0;
+			Section footer = layout.PageFooterSection;
+			bottomReserve = footer != null && footer.IsVisible() && !layout.IsPrintingPass() ? footer.Height : 0f;
+			Section header = layout.PageHeaderSection;
+			headerDone = header == null || !header.IsVisible() || layout.IsPrintingPass();
+		}
+
+		internal void jrq()
+		{
+			if (headerDone && !full)
+				PlaceCarry();
+		}
+
+		/// <summary>
+		/// Places a formatted section on the page.
+		/// </summary>
+		internal void jrx(Section section)
+		{
+			if (!section.IsVisible())
+				return;
+			RenderItem item = new RenderItem();
+			item.jtt = section;
+			item.jtx = section.Type;
+			item.jul = layout.CurrentExecSubId;
+			item.jue = section.repeatStyle;
+			item.jui = (section.anchorFlags & 1) != 0 ? 1 : 0;
+			if (item.jtx == SectionType.PageFooter)
+			{
+				PlaceWhole(item, areaBottom - section.Height);
+				return;
+			}
+			if (item.jtx == SectionType.PageHeader)
+			{
+				PlaceWhole(item, y);
+				y += section.Height;
+				bodyEmpty = true;
+				headerDone = true;
+				PlaceCarry();
+				return;
+			}
+			if (headerDone)
+				PlaceCarry();
+			if (full || ((section.newPage == NewPage.Before || section.newPage == NewPage.BeforeAfter) && !bodyEmpty))
+			{
+				Carry(item, 0f);
+				full = true;
+				return;
+			}
+			Place(item, 0f);
+		}
+
+		internal bool jsa()
+		{
+			return true;
+		}
+
+		internal float jsb()
+		{
+			return areaBottom - bottomReserve - y;
+		}
+
+		internal float jsc()
+		{
+			return y - areaTop;
+		}
+
+		internal void jsd(bool all)
+		{
+			jqr();
+		}
+
+		/// <summary>
+		/// Saves or restores the placement state; the waiting pieces go into sections.
+		/// </summary>
+		internal void jse(Stream stream, ArrayList controls, ArrayList sections, bool save)
+		{
+			if (save)
+			{
+				BinaryWriter writer = new BinaryWriter(stream);
+				writer.Write(y);
+				writer.Write(bottomReserve);
+				writer.Write(full);
+				writer.Write(bodyEmpty);
+				writer.Write(headerDone);
+				writer.Write(placedDetails);
+				writer.Write(nextInstanceId);
+				writer.Flush();
+				sections.AddRange(carry);
+			}
+			else
+			{
+				BinaryReader reader = new BinaryReader(stream);
+				y = reader.ReadSingle();
+				bottomReserve = reader.ReadSingle();
+				full = reader.ReadBoolean();
+				bodyEmpty = reader.ReadBoolean();
+				headerDone = reader.ReadBoolean();
+				placedDetails = reader.ReadInt32();
+				nextInstanceId = reader.ReadUInt32();
+				carry.Clear();
+				carry.AddRange(sections);
+			}
+		}
+
+		#region Placement
+
+		private float Width
+		{
+			get { return printWidth > 0f ? printWidth : areaRight - areaLeft; }
+		}
+
+		/// <summary>
+		/// Places the pieces that wait from the last page, as long as the page is not full.
+		/// </summary>
+		private void PlaceCarry()
+		{
+			if (carry.Count == 0)
+				return;
+			ArrayList waiting = carry;
+			carry = new ArrayList();
+			foreach (RenderItem item in waiting)
+			{
+				if (full)
+					carry.Add(item);
+				else
+					Place(item, item.juo);
+			}
+		}
+
+		/// <summary>
+		/// Keeps the section (from start on) for the next page, as it is now.
+		/// </summary>
+		private void Carry(RenderItem item, float start)
+		{
+			if (!item.jtn)
+			{
+				item.jto = item.jtt.CreateSnapshot();
+				item.jtn = true;
+			}
+			item.juo = start;
+			carry.Add(item);
+		}
+
+		private void PlaceWhole(RenderItem item, float top)
+		{
+			item.jtu = ++nextInstanceId;
+			RenderRegion region = NewRegion(item, top, 0f, item.jtt.Height, true);
+			Output(item, region);
+			items.Add(item);
+		}
+
+		/// <summary>
+		/// Places the section from start on at the current position: whole when it fits, else
+		/// cut between controls (or moved whole to the next page when something is above it on
+		/// this page), the rest waiting for the next page.
+		/// </summary>
+		private void Place(RenderItem item, float start)
+		{
+			Section section = item.jtt;
+			SectionState live = null;
+			if (item.jtn)
+			{
+				live = section.CreateSnapshot();
+				section.RestoreSnapshot(item.jto);
+			}
+			try
+			{
+				float height = section.Height;
+				float avail = areaBottom - bottomReserve - y;
+				float end = height;
+				bool pageBreak = false;
+				if (section.breakList != null && section.breakList.Count != 0)
+				{
+					float pos = section.ComputeBreakPosition(start, avail, ref pageBreak);
+					if (pageBreak && (pos > start || !bodyEmpty))
+						end = pos;
+					else
+						pageBreak = false;
+				}
+				if (!pageBreak && height - start > avail)
+				{
+					bool unused = false;
+					float cut = section.keepTogether && start == 0f && !bodyEmpty ? -2f : section.ComputeBreakPosition(start, avail, ref unused);
+					if (cut > start)
+					{
+						float adjusted = section.FindCutPosition(cut);
+						if (adjusted > start)
+							cut = adjusted;
+					}
+					if (cut <= start)
+					{
+						if (!bodyEmpty)
+						{
+							Carry(item, start);
+							full = true;
+							return;
+						}
+						// Nothing above on this page: cut anyway so the report goes on.
+						cut = start + avail;
+						float adjusted = section.FindCutPosition(cut);
+						if (adjusted > start)
+							cut = adjusted;
+					}
+					end = Math.Min(cut, height);
+				}
+				// Only empty space below the cut: nothing is left for the next page.
+				bool last = end >= height || end >= ContentBottom(section);
+				if (item.jtx == SectionType.GroupHeader && start == 0f)
+				{
+					if (layout.GroupStartPages == null)
+						layout.GroupStartPages = new int[layout.GroupCount];
+					layout.GroupStartPages[section.pageIndex] = layout.Report.iit();
+				}
+				item.jtu = ++nextInstanceId;
+				RenderRegion region = NewRegion(item, y, start, end, last);
+				Output(item, region);
+				items.Add(item);
+				if ((section.anchorFlags & 2) != 0 && !section.underlayNext)
+					y += end - start;
+				if (end < height)
+					full = true;
+				bodyEmpty = false;
+				if (last)
+				{
+					if (item.jtx == SectionType.Detail)
+						placedDetails++;
+					if (section.newPage == NewPage.After || section.newPage == NewPage.BeforeAfter)
+						full = true;
+				}
+				else
+				{
+					RenderItem rest = new RenderItem();
+					rest.jtt = section;
+					rest.jtx = item.jtx;
+					rest.jul = item.jul;
+					rest.jue = item.jue;
+					rest.jui = item.jui;
+					rest.jto = item.jto;
+					rest.jtn = item.jtn;
+					Carry(rest, end);
+					full = true;
+				}
+			}
+			finally
+			{
+				if (live != null)
+					section.RestoreSnapshot(live);
+			}
+		}
+
+		private RenderRegion NewRegion(RenderItem item, float top, float start, float end, bool last)
+		{
+			RenderRegion region = new RenderRegion();
+			region.jvb = new RectangleF(areaLeft, top, Width, end - start);
+			region.jvc = page;
+			region.jvd = start;
+			region.jve = end >= item.jtt.Height ? -1f : end;
+			item.jts = new PointF(areaLeft, top);
+			item.juo = start;
+			item.jup = end - start;
+			item.jtp = true;
+			item.jur = last;
+			return region;
+		}
+
+		/// <summary>
+		/// Draws the piece now, or registers it to be drawn once its deferred summaries are known.
+		/// </summary>
+		private void Output(RenderItem item, RenderRegion region)
+		{
+			Section section = item.jtt;
+			if (section.isMarkedForPrint)
+			{
+				layout.RegisterSummary(false, item, region);
+				return;
+			}
+			if (item.juo == 0f)
+				layout.RenderSectionRegion(section, region);
+			if ((item.jui & 1) != 0)
+				section.DrawSection(layout.MeasureGraphics, region);
+			if (item.jur)
+				layout.RenderSectionCallback(section, region);
+		}
+
+		/// <summary>
+		/// Bottom of the lowest visible control of the section.
+		/// </summary>
+		private static float ContentBottom(Section section)
+		{
+			float bottom = 0f;
+			foreach (ARControl control in section.Controls)
+			{
+				if (control.Visible)
+					bottom = Math.Max(bottom, control.GetBounds().Bottom);
+			}
+			return bottom;
+		}
+
+		#endregion
+	}
+}
