@@ -176,6 +176,13 @@ namespace DataDynamics.ActiveReports
 			}
 		}
 
+		[Browsable(false), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
+		public ISite Site
+		{
+			get { return mvarSite; }
+			set { ((IComponent)this).Site = value; }
+		}
+
 		/// <summary>
 		/// The site for the designer to supply
 		/// this control with services.

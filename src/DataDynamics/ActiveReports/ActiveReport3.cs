@@ -226,7 +226,7 @@ namespace DataDynamics.ActiveReports
 			get { return m_referencedObjects; }
 		}
 
-		StyleSheet IStyleSheetProvider.StyleSheet
+		MivoVia.StyleSheet IStyleSheetProvider.StyleSheet
 		{
 			get { return styleSheet; }
 		}

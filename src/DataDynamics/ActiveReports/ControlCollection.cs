@@ -816,7 +816,7 @@ namespace DataDynamics.ActiveReports
 										else
 											ctrl = host.CreateComponent(typeof(CustomControl)) as ARControl;
 									}
-									else ctrl = new CustomControl(null);
+									else ctrl = new CustomControl();
 									break;
 								case 11: // ar.datacontrol
 								case 12: // ar.dao
