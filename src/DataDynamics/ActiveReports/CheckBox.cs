@@ -22,6 +22,15 @@ namespace DataDynamics.ActiveReports
 		IDesignableControl, ISupportInitialize
 	{
 		/// <summary>
+		/// Initializes a new check box, one inch wide and 0.2 inch high.
+		/// </summary>
+		public CheckBox()
+		{
+			m_elem = new CssRuleStyle();
+			Size = new SizeF(1f, 0.2f);
+		}
+
+		/// <summary>
 		/// Side length of the check mark box, in the same units as location and size (inches for
 		/// the 1.0 x 0.2 default size). 0.125 gives a 1/8-inch box.
 		/// </summary>

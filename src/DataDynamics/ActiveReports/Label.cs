@@ -22,6 +22,17 @@ namespace DataDynamics.ActiveReports
 	[ToolboxItem(true)]
 	public sealed class Label : ARControl, IPersistControl, IDesignableControl, ISupportInitialize
 	{
+		/// <summary>
+		/// Initializes a new label, one inch wide and 0.2 inch high.
+		/// </summary>
+		public Label()
+		{
+			_sheetRule = new CssRuleStyle();
+			_multiLine = true;
+			_initialized = true;
+			Size = new SizeF(1f, 0.2f);
+		}
+
 		#region Fields
 		private bool _initialized;
 		private string _className;

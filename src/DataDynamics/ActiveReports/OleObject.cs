@@ -17,6 +17,14 @@ namespace DataDynamics.ActiveReports
 	[ToolboxItem(true), DefaultProperty("Name"), DefaultSize(1f,.5f)]
 	public sealed class OleObject :ARControl, IPersistControl, IDesignableControl
 	{
+		/// <summary>
+		/// Initializes a new OLE object, one inch wide and half an inch high.
+		/// </summary>
+		public OleObject()
+		{
+			Size = new SizeF(1f, 0.5f);
+		}
+
 		private bool						_canEdit;
 		private bool						_ctrlError;
 		private SizeModes					_sizemode;

@@ -15,6 +15,14 @@ namespace DataDynamics.ActiveReports{
 	DefaultProperty("Text"),
 	DefaultSize(1.0F, 0.2F)]
 	public sealed class ReportInfo : ARControl, IPersistControl, IDesignableControl,ISupportInitialize{
+		/// <summary>
+		/// Initializes a new report info box, one inch wide and 0.2 inch high.
+		/// </summary>
+		public ReportInfo()
+		{
+			_StyleElement = new CssRuleStyle();
+			Size = new SizeF(1f, 0.2f);
+		}
 		#region InfoData
 		private const string dateInfo="{Date";
 		private const string pageNumberInfo="{PageNumber}";

@@ -24,6 +24,18 @@ namespace DataDynamics.ActiveReports
     public sealed class Shape
         : ARControl, IPersistControl, IDesignableControl
     {
+        /// <summary>
+        /// Initializes a new rectangle shape, one inch wide and half an inch high.
+        /// </summary>
+        public Shape()
+        {
+            _backColor = Color.Transparent;
+            _lineStyle = LineStyle.Solid;
+            _lineColor = Color.Black;
+            _lineWeight = 1f;
+            Size = new SizeF(1f, 0.5f);
+        }
+
         #region Enums
 
         /// <summary>

@@ -23,6 +23,15 @@ namespace DataDynamics.ActiveReports
 	public sealed class TextBox : ARControl, IPersistControl, ISupportInitialize, IDesignableControl
 	{
 		/// <summary>
+		/// Initializes a new text box, one inch wide and 0.2 inch high.
+		/// </summary>
+		public TextBox()
+		{
+			_dynText = new CssRuleStyle();
+			Size = new SizeF(1f, 0.2f);
+		}
+
+		/// <summary>
 		/// Bit flags that open the QuickSave record; each set bit means one optional field follows,
 		/// written and read in a fixed order. The value 0x00000008 is not used.
 		/// </summary>
