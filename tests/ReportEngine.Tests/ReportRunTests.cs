@@ -93,5 +93,217 @@ namespace ReportEngine.Tests
 				"GroupHeader1:C", "GroupHeader1:GroupHeader1", "Detail:P5", "Detail:Detail", "GroupFooter1:GroupFooter1",
 				"ReportFooter:ReportFooter", "PageFooter:PageFooter" }, pages[0]);
 		}
+
+		// 60 rows, 20 a category: page 1 takes RH, PH, group A and ten rows of B; page 2 the rest.
+		static DataTable ThreeGroups()
+		{
+			DataTable t = Products(0);
+			for (int i = 0; i < 60; i++)
+				t.Rows.Add("ABC".Substring(i / 20, 1), "P" + i, 1.5 * (i + 1), i + 1);
+			return t;
+		}
+
+		static List<string> Section(List<string> page, string name)
+		{
+			return page.Where(t => t.StartsWith(name + ":") && !t.EndsWith(":" + name)).Select(t => t.Substring(name.Length + 1)).ToList();
+		}
+
+		[Fact]
+		public void BandedRunOverPagesKeepsBandsAndOrder()
+		{
+			ActiveReport3 rpt = Banded(ThreeGroups());
+			rpt.Run();
+			List<List<string>> pages = Texts(rpt);
+			Assert.Equal(2, pages.Count);
+			Assert.Equal("ReportHeader:ReportHeader", pages[0][0]);
+			foreach (List<string> page in pages)
+			{
+				Assert.Equal("PageFooter:PageFooter", page.Last());
+				Assert.Single(page, "PageHeader:PageHeader");
+			}
+			Assert.Equal("PageHeader:PageHeader", pages[1][0]);
+			Assert.Equal("ReportFooter:ReportFooter", pages[1][pages[1].Count - 2]);
+			List<string> all = pages.SelectMany(p => p).Where(t => !t.StartsWith("Page")).ToList();
+			Assert.Single(all, "ReportHeader:ReportHeader");
+			Assert.Single(all, "ReportFooter:ReportFooter");
+			Assert.Equal(Enumerable.Range(0, 60).Select(i => "P" + i), Section(all, "Detail"));
+			Assert.Equal(new[] { "A", "B", "C" }, Section(all, "GroupHeader1"));
+			Assert.Equal(Enumerable.Range(20, 10).Select(i => "P" + i), Section(pages[0], "Detail").Skip(20));
+			// Each group: header, its 20 rows, footer.
+			for (int g = 0; g < 3; g++)
+			{
+				int h = all.IndexOf("GroupHeader1:" + "ABC"[g]);
+				Assert.Equal("Detail:P" + (g * 20), all[h + 2]);
+				Assert.Equal("GroupFooter1:GroupFooter1", all[h + 2 + 40]);
+			}
+		}
+
+		[Fact]
+		public void SubtotalsPerGroupAndGrandTotal()
+		{
+			ActiveReport3 rpt = Banded(Products());
+			TextBox sub = Box(rpt.Sections["GroupFooter1"], "txtSub", "Price");
+			sub.SummaryType = SummaryType.SubTotal;
+			sub.SummaryGroup = "GroupHeader1";
+			TextBox count = Box(rpt.Sections["GroupFooter1"], "txtCount", "Price", 0.25f);
+			count.SummaryType = SummaryType.SubTotal;
+			count.SummaryFunc = SummaryFunc.Count;
+			count.SummaryGroup = "GroupHeader1";
+			rpt.Sections["GroupFooter1"].Height = 0.5f;
+			Box(rpt.Sections["ReportFooter"], "txtTotal", "Price").SummaryType = SummaryType.GrandTotal;
+			rpt.Run();
+			List<string> all = Texts(rpt).SelectMany(p => p).ToList();
+			Assert.Equal(new[] { 9d, 3d, 13.5d, 2d, 9d, 1d }.Select(v => v.ToString()), Section(all, "GroupFooter1"));
+			Assert.Equal(new[] { 31.5d.ToString() }, Section(all, "ReportFooter"));
+		}
+
+		[Fact]
+		public void PageNumberOfPageCountInPageFooter()
+		{
+			ActiveReport3 rpt = Banded(ThreeGroups());
+			ReportInfo info = new ReportInfo();
+			info.Name = "riPage";
+			info.FormatString = "Page {PageNumber} of {PageCount}";
+			info.Size = new SizeF(3f, 0.2f);
+			rpt.Sections["PageFooter"].Controls.Add(info);
+			rpt.Run();
+			List<List<string>> pages = Texts(rpt);
+			Assert.Equal(new[] { "Page 1 of 2" }, Section(pages[0], "PageFooter"));
+			Assert.Equal(new[] { "Page 2 of 2" }, Section(pages[1], "PageFooter"));
+		}
+
+		[Fact]
+		public void DetailRowIsNeverSplitAndNewPageStartsAPage()
+		{
+			// 0.6" rows of two boxes with a gap between them: 13 rows fit on a page of 8.5" body.
+			ActiveReport3 rpt = Banded(ThreeGroups(), 0.6f);
+			Box(rpt.Sections["Detail"], "txtQty", "Quantity", 0.35f);
+			rpt.Run();
+			foreach (Page page in rpt.Document.Pages)
+			{
+				List<PageItem> names = page.Items.Where(i => i.Kind == PageItemKind.Text && i.SectionName == "Detail").ToList();
+				Assert.Equal(0, names.Count % 3);
+				Assert.True(names.All(i => i.Bounds.Bottom <= 9.75f + 1e-4f));
+			}
+			List<string> all = Texts(rpt).SelectMany(p => p).ToList();
+			Assert.Equal(Enumerable.Range(0, 60).Select(i => "P" + i), Section(all, "Detail").Where(t => t.StartsWith("P")));
+
+			rpt = Banded(Products());
+			((GroupHeader)rpt.Sections["GroupHeader1"]).NewPage = NewPage.Before;
+			rpt.Run();
+			List<List<string>> pages = Texts(rpt);
+			Assert.Equal(3, pages.Count);
+			Assert.Equal(new[] { "A", "B", "C" }, pages.Select(p => Section(p, "GroupHeader1").Single()));
+			Assert.Equal(new[] { "P3", "P4" }, Section(pages[1], "Detail"));
+		}
+
+		[Fact]
+		public void EventsInOrderUnboundFetchDataAndNoData()
+		{
+			ActiveReport3 rpt = Banded(null);
+			List<string> events = new List<string>();
+			int fetched = 0;
+			rpt.ReportStart += (s, e) => events.Add("ReportStart");
+			rpt.DataInitialize += (s, e) => { events.Add("DataInitialize"); rpt.Fields.Add("Name"); rpt.Fields.Add("Cat"); };
+			rpt.FetchData += (s, e) =>
+			{
+				events.Add("FetchData");
+				if (fetched < 10)
+				{
+					rpt.Fields["Name"].Value = "U" + fetched;
+					rpt.Fields["Cat"].Value = "A";
+					fetched++;
+					e.EOF = false;
+				}
+				else
+					e.EOF = true;
+			};
+			rpt.PageStart += (s, e) => events.Add("PageStart");
+			rpt.PageEnd += (s, e) => events.Add("PageEnd");
+			rpt.ReportEnd += (s, e) => events.Add("ReportEnd");
+			rpt.NoData += (s, e) => events.Add("NoData");
+			rpt.Sections["Detail"].Format += (s, e) => events.Add("Format");
+			rpt.Run();
+			List<string> all = Texts(rpt).SelectMany(p => p).ToList();
+			Assert.Equal(Enumerable.Range(0, 10).Select(i => "U" + i), Section(all, "Detail"));
+			List<string> steps = events.Where((e, i) => i == 0 || events[i - 1] != e).ToList();
+			Assert.Equal(new[] { "ReportStart", "DataInitialize", "FetchData", "PageStart", "Format", "FetchData", "Format", "FetchData", "PageEnd", "ReportEnd" }, steps.Take(5).Concat(steps.Skip(steps.Count - 5)));
+
+			rpt = Banded(Products(0));
+			int noData = 0;
+			rpt.NoData += (s, e) => noData++;
+			rpt.Run();
+			all = Texts(rpt).SelectMany(p => p).ToList();
+			Assert.Equal(1, noData);
+			Assert.Empty(Section(all, "Detail"));
+			Assert.Contains("ReportFooter:ReportFooter", all);
+		}
+
+		public class Product
+		{
+			public string Cat { get; set; }
+			public string Name { get; set; }
+			public double Price { get; set; }
+			public int Quantity { get; set; }
+		}
+
+		[Fact]
+		public void DataSourcesGiveTheSameRowsAndExpressionsCompute()
+		{
+			DataTable table = Products();
+			DataSet ds = new DataSet();
+			ds.Tables.Add(Products(2));
+			DataTable second = table.Copy();
+			second.TableName = "Second";
+			ds.Tables.Add(second);
+			List<Product> list = table.Rows.Cast<DataRow>().Select(r => new Product { Cat = (string)r["Cat"], Name = (string)r["Name"], Price = (double)r["Price"], Quantity = (int)r["Quantity"] }).ToList();
+			object[] sources = { table, ds, new DataView(table), table.CreateDataReader(), list };
+			List<string> expected = null;
+			foreach (object source in sources)
+			{
+				ActiveReport3 rpt = Banded(source);
+				if (source is DataSet)
+					rpt.DataMember = "Second";
+				rpt.Sections["Detail"].Height = 0.5f;
+				Box(rpt.Sections["Detail"], "txtAmount", "=Price * Quantity", 0.25f);
+				Box(rpt.Sections["ReportHeader"], "txtTitle", "param:Title");
+				Parameter title = new Parameter();
+				title.Key = "Title";
+				title.DefaultValue = "Stock";
+				rpt.Parameters.Add(title);
+				rpt.Run();
+				List<string> all = Texts(rpt).SelectMany(p => p).ToList();
+				Assert.Equal(source.GetType().Name + ":Stock", source.GetType().Name + ":" + string.Join(",", Section(all, "ReportHeader")));
+				List<string> rows = Section(all, "Detail");
+				if (expected == null)
+				{
+					expected = rows;
+					Assert.Equal(new[] { "P0", "1.5", "P1", "6" }, rows.Take(4).Select(t => t.Replace(',', '.')));
+				}
+				else
+					Assert.Equal(expected, rows);
+			}
+		}
+
+		[Fact]
+		public void CancelInPageEndAndRunTwice()
+		{
+			ActiveReport3 rpt = Banded(ThreeGroups());
+			rpt.PageEnd += (s, e) => rpt.Cancel();
+			int ends = 0;
+			rpt.ReportEnd += (s, e) => ends++;
+			rpt.Run();
+			Assert.Single(rpt.Document.Pages);
+			Assert.Equal(1, ends);
+
+			rpt = Banded(ThreeGroups());
+			TextBox total = Box(rpt.Sections["ReportFooter"], "txtTotal", "Price");
+			total.SummaryType = SummaryType.GrandTotal;
+			rpt.Sections["Detail"].CanGrow = true;
+			rpt.Run();
+			List<List<string>> first = Texts(rpt);
+			rpt.Run();
+			Assert.Equal(first, Texts(rpt));
+		}
 	}
 }

@@ -468,7 +468,7 @@ namespace DataDynamics.ActiveReports
 				if (!pageBreak && height - start > avail)
 				{
 					bool unused = false;
-					float cut = section.keepTogether && start == 0f && !bodyEmpty ? -2f : section.ComputeBreakPosition(start, avail, ref unused);
+					float cut = (section.keepTogether || item.jtx == SectionType.Detail) && start == 0f && !bodyEmpty ? -2f : section.ComputeBreakPosition(start, avail, ref unused);
 					if (cut > start)
 					{
 						float adjusted = section.FindCutPosition(cut);

@@ -87,7 +87,7 @@ namespace DataDynamics.ActiveReports
 							defaultIndexes.Add(fieldIndex);
 							distinctIndexes.Add(GetDistinctFieldIndex(fields, control));
 						}
-						else if (report.dataProvider.DataSource is IList && !report.dataProvider.IsListDataSourceNull)
+						else if (report.dataProvider.DataSource is IList && !report.dataProvider.IsListDataSourceNull && !control.DataField.StartsWith("param:"))
 						{
 							controls.Add(control);
 							Field newField = new Field(report.dataProvider, control.DataField);
