@@ -35,11 +35,9 @@ namespace OrdersPreview
 			XMLDataSource data = report.DataSource as XMLDataSource;
 			if (data != null && data.FileURL != null)
 				data.FileURL = Path.Combine(Path.GetDirectoryName(Path.GetFullPath(layoutFile)), data.FileURL);
-			report.Run();
-			PreviewForm form = new PreviewForm();
-			form.Text = "Preview - " + Path.GetFileName(layoutFile);
-			form.ReportDocument = report.Document;
-			return form;
+			// Show runs the report and opens the preview window on its document.
+			report.Show();
+			return Application.OpenForms[Application.OpenForms.Count - 1];
 		}
 	}
 }

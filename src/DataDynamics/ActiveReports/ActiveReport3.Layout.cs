@@ -3,6 +3,7 @@ using System.Globalization;
 using System.IO;
 using System.Xml;
 using DataDynamics.ActiveReports.DataSources;
+using DataDynamics.ActiveReports.Document;
 using MivoVia;
 
 namespace DataDynamics.ActiveReports
@@ -53,16 +54,10 @@ namespace DataDynamics.ActiveReports
 			doc.AppendChild(root);
 			XmlAttributeWriter.ila(root, "Version", ARControl.ActualLayoutVersion.ToString(CultureInfo.InvariantCulture));
 			XmlAttributeWriter.WriteFloat(root, "PrintWidth", PrintWidth * 1440f);
-			if (DocumentName != null && DocumentName.Length != 0)
-				XmlAttributeWriter.ila(root, "DocumentName", DocumentName);
-			if (Script != null && Script.Length != 0)
+			if (ScriptLanguage != null)
 				XmlAttributeWriter.ila(root, "ScriptLang", ScriptLanguage);
 			if (MasterReport)
 				XmlAttributeWriter.ikz(root, "MasterReport", true);
-			if (!ShowParameterUI)
-				XmlAttributeWriter.ikz(root, "ShowParamUI", false);
-			if (UserData != null && UserData.Length != 0)
-				XmlAttributeWriter.ila(root, "UserData", UserData);
 
 			XmlElement node = doc.CreateElement("StyleSheet");
 			root.AppendChild(node);
@@ -78,7 +73,14 @@ namespace DataDynamics.ActiveReports
 
 			node = doc.CreateElement("PageSettings");
 			root.AppendChild(node);
-			WritePageSettings(node);
+			XmlAttributeWriter.WriteFloat(node, "LeftMargin", PageSettings.Margins.Left * 1440f);
+			XmlAttributeWriter.WriteFloat(node, "RightMargin", PageSettings.Margins.Right * 1440f);
+			XmlAttributeWriter.WriteFloat(node, "TopMargin", PageSettings.Margins.Top * 1440f);
+			XmlAttributeWriter.WriteFloat(node, "BottomMargin", PageSettings.Margins.Bottom * 1440f);
+			XmlAttributeWriter.WriteFloat(node, "PaperWidth", PageSettings.PaperWidth * 1440f);
+			XmlAttributeWriter.WriteFloat(node, "PaperHeight", PageSettings.PaperHeight * 1440f);
+			if (PageSettings.Orientation != PageOrientation.Portrait)
+				XmlAttributeWriter.ilb(node, "Orientation", (int)PageSettings.Orientation);
 
 			Parameters.WriteLayoutXml(doc);
 
@@ -123,20 +125,11 @@ namespace DataDynamics.ActiveReports
 			if (XmlAttributeReader.ReadFloat(root, "PrintWidth", ref printWidth))
 				PrintWidth = printWidth / 1440f;
 			text = null;
-			XmlAttributeReader.jnl(root, "DocumentName", ref text);
-			DocumentName = text;
-			text = "C#";
 			XmlAttributeReader.jnl(root, "ScriptLang", ref text);
 			ScriptLanguage = text;
 			bool flag = false;
 			XmlAttributeReader.jnm(root, "MasterReport", ref flag);
 			MasterReport = flag;
-			flag = true;
-			XmlAttributeReader.jnm(root, "ShowParamUI", ref flag);
-			ShowParameterUI = flag;
-			text = null;
-			XmlAttributeReader.jnl(root, "UserData", ref text);
-			UserData = text;
 
 			XmlNode node = root["StyleSheet"];
 			if (node != null)
@@ -155,7 +148,25 @@ namespace DataDynamics.ActiveReports
 
 			node = root["PageSettings"];
 			if (node != null)
-				ReadPageSettings(node);
+			{
+				// Absent values keep the report's own (Letter paper, one-inch margins).
+				float value = 0;
+				if (XmlAttributeReader.ReadFloat(node, "LeftMargin", ref value))
+					PageSettings.Margins.Left = value / 1440f;
+				if (XmlAttributeReader.ReadFloat(node, "RightMargin", ref value))
+					PageSettings.Margins.Right = value / 1440f;
+				if (XmlAttributeReader.ReadFloat(node, "TopMargin", ref value))
+					PageSettings.Margins.Top = value / 1440f;
+				if (XmlAttributeReader.ReadFloat(node, "BottomMargin", ref value))
+					PageSettings.Margins.Bottom = value / 1440f;
+				if (XmlAttributeReader.ReadFloat(node, "PaperWidth", ref value))
+					PageSettings.PaperWidth = value / 1440f;
+				if (XmlAttributeReader.ReadFloat(node, "PaperHeight", ref value))
+					PageSettings.PaperHeight = value / 1440f;
+				int orientation = (int)PageOrientation.Portrait;
+				XmlAttributeReader.jnn(node, "Orientation", ref orientation);
+				PageSettings.Orientation = (PageOrientation)orientation;
+			}
 
 			node = root["Parameters"];
 			if (node != null)
@@ -217,27 +228,6 @@ namespace DataDynamics.ActiveReports
 						if (control.Name != ARControl.SanitizeName(control.Name))
 							control.Name = ARControl.SanitizeName(control.Name);
 			}
-		}
-
-		/// <summary>
-		/// Called before each parameter is written to a layout; nothing to prepare outside a designer.
-		/// </summary>
-		internal void ihz(Parameter parameter)
-		{
-		}
-
-		/// <summary>
-		/// Called before each control is written to a layout; nothing to prepare outside a designer.
-		/// </summary>
-		internal void onControlSerialized(ARControl control)
-		{
-		}
-
-		/// <summary>
-		/// Called before each section is written to a layout; nothing to prepare outside a designer.
-		/// </summary>
-		internal void PrepareSectionForSave(Section section)
-		{
 		}
 	}
 }

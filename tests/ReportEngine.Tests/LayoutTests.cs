@@ -1,0 +1,197 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Windows.Forms;
+using System.Xml;
+using DataDynamics.ActiveReports;
+using DataDynamics.ActiveReports.DataSources;
+using DataDynamics.ActiveReports.Document;
+using Xunit;
+
+namespace ReportEngine.Tests
+{
+	public class LayoutTests
+	{
+		static readonly string ExampleDir = Path.Combine(Path.GetDirectoryName(new Uri(typeof(LayoutTests).Assembly.CodeBase).LocalPath), "..", "..", "..", "..", "..", "examples", "OrdersPreview");
+		static readonly string ExampleLayout = Path.GetFullPath(Path.Combine(ExampleDir, "Orders.rpx"));
+
+		static DataTable Orders()
+		{
+			DataTable t = new DataTable("Orders");
+			t.Columns.Add("Country", typeof(string));
+			t.Columns.Add("Product", typeof(string));
+			t.Columns.Add("Qty", typeof(int));
+			t.Columns.Add("Price", typeof(double));
+			t.Rows.Add("France", "Brie", 3, 12.5);
+			t.Rows.Add("France", "Camembert", 2, 9.75);
+			t.Rows.Add("Italy", "Pasta", 6, 2.25);
+			return t;
+		}
+
+		static TextBox Field(string name, string dataField, float left)
+		{
+			TextBox t = new TextBox();
+			t.Name = name;
+			t.DataField = dataField;
+			t.Location = new System.Drawing.PointF(left, 0f);
+			t.Size = new System.Drawing.SizeF(1.5f, 0.2f);
+			return t;
+		}
+
+		static ActiveReport3 BuildInCode()
+		{
+			ActiveReport3 rpt = new ActiveReport3();
+			rpt.Sections.Add(SectionType.PageHeader, "PageHeader");
+			Section gh = rpt.Sections.Add(SectionType.GroupHeader, "ghCountry");
+			Section detail = rpt.Sections.Add(SectionType.Detail, "Detail");
+			Section gf = rpt.Sections.Add(SectionType.GroupFooter, "gfCountry");
+			rpt.Sections.Add(SectionType.PageFooter, "PageFooter");
+			Label title = new Label();
+			title.Name = "lblTitle";
+			title.Text = "Orders";
+			title.Size = new System.Drawing.SizeF(3f, 0.3f);
+			rpt.Sections["PageHeader"].Controls.Add(title);
+			Line line = new Line();
+			line.Name = "lineTop";
+			line.X1 = 0f; line.Y1 = 0.3f; line.X2 = 6f; line.Y2 = 0.3f;
+			rpt.Sections["PageHeader"].Controls.Add(line);
+			((GroupHeader)gh).DataField = "Country";
+			gh.Controls.Add(Field("txtCountry", "Country", 0f));
+			detail.Controls.Add(Field("txtProduct", "Product", 0f));
+			detail.Controls.Add(Field("txtTotal", "Total", 2f));
+			TextBox sum = Field("txtSum", "Total", 2f);
+			sum.SummaryType = SummaryType.SubTotal;
+			sum.SummaryGroup = "ghCountry";
+			sum.OutputFormat = "0.00";
+			gf.Controls.Add(sum);
+			rpt.Sections["PageFooter"].Controls.Add(Field("txtTitle", "param:Title", 0f));
+			Parameter p = new Parameter();
+			p.Key = "Title";
+			p.DefaultValue = "Orders";
+			p.PromptUser = false;
+			rpt.Parameters.Add(p);
+			Field total = new Field();
+			total.Name = "Total";
+			total.Formula = "=Qty * Price";
+			total.FieldType = FieldTypeEnum.Double;
+			rpt.CalculatedFields.Add(total);
+			rpt.DataSource = new OleDBDataSource("Provider=x;Data Source=y", "select * from Orders", 30);
+			return rpt;
+		}
+
+		static string Save(ActiveReport3 rpt)
+		{
+			MemoryStream ms = new MemoryStream();
+			rpt.SaveLayout(ms);
+			return Encoding.UTF8.GetString(ms.ToArray());
+		}
+
+		static ActiveReport3 Load(string xml)
+		{
+			ActiveReport3 rpt = new ActiveReport3();
+			rpt.LoadLayout(new MemoryStream(Encoding.UTF8.GetBytes(xml)));
+			return rpt;
+		}
+
+		static string Text(PageItem item)
+		{
+			return item.Text ?? (item.Lines != null ? string.Join(" ", item.Lines) : null);
+		}
+
+		/// <summary>Each page as "control=text" entries in drawing order.</summary>
+		static List<string> Pages(ActiveReport3 rpt)
+		{
+			return rpt.Document.Pages.Select(pg => string.Join("|", pg.Items.Where(i => Text(i) != null).Select(i => i.ControlName + "=" + Text(i)))).ToList();
+		}
+
+		[Fact]
+		public void RoundTripKeepsSectionsControlsSettingsAndPages()
+		{
+			ActiveReport3 first = BuildInCode();
+			string xml = Save(first);
+			Assert.Contains("ConnectE=", xml);
+			Assert.DoesNotContain("Data Source=y", xml);
+
+			ActiveReport3 second = Load(xml);
+			Assert.Equal(xml, Save(second));
+			Assert.Equal(new[] { "PageHeader", "ghCountry", "Detail", "gfCountry", "PageFooter" }, Enumerable.Range(0, second.Sections.Count).Select(i => second.Sections[i].Name));
+			Assert.Equal("Country", ((GroupHeader)second.Sections["ghCountry"]).DataField);
+			TextBox sum = (TextBox)second.Sections["gfCountry"].Controls["txtSum"];
+			Assert.Equal(SummaryType.SubTotal, sum.SummaryType);
+			Assert.Equal("ghCountry", sum.SummaryGroup);
+			Assert.IsType<Line>(second.Sections["PageHeader"].Controls["lineTop"]);
+			Assert.Equal("Orders", second.Parameters["Title"].DefaultValue);
+			Assert.Equal("=Qty * Price", second.CalculatedFields["Total"].Formula);
+			OleDBDataSource ds = (OleDBDataSource)second.DataSource;
+			Assert.Equal("Provider=x;Data Source=y", ds.ConnectionString);
+			Assert.Equal("select * from Orders", ds.SQL);
+
+			first.DataSource = Orders();
+			second.DataSource = Orders();
+			first.Run();
+			second.Run();
+			List<string> pages = Pages(first);
+			Assert.Equal(pages, Pages(second));
+			Assert.Contains("txtTotal=37.5", pages[0]);
+			Assert.Contains("txtSum=57.00", pages[0]);
+		}
+
+		[Fact]
+		public void ExampleLayoutRunsIntoGroupPagesWithTotals()
+		{
+			ActiveReport3 rpt = new ActiveReport3();
+			rpt.LoadLayout(ExampleLayout);
+			((XMLDataSource)rpt.DataSource).FileURL = Path.Combine(ExampleDir, "Orders.xml");
+			rpt.Run();
+			List<string> pages = Pages(rpt);
+			Assert.Equal(3, pages.Count);
+			Assert.Equal("lblTitle=Orders by Country|lblProduct=Product|lblQty=Qty|lblAmount=Amount|txtCountry=France|"
+				+ "txtProduct=Brie|txtQty=3|txtAmount=37.50|txtProduct=Camembert|txtQty=2|txtAmount=19.50|txtProduct=Roquefort|txtQty=1|txtAmount=15.00|"
+				+ "lblSubtotal=Subtotal|txtSubtotal=72.00|riPage=Page 1 of 3", pages[0]);
+			Assert.Contains("txtCountry=Germany|txtProduct=Bratwurst", pages[1]);
+			Assert.EndsWith("lblSubtotal=Subtotal|txtSubtotal=32.00|riPage=Page 2 of 3", pages[1]);
+			Assert.Contains("txtCountry=Italy", pages[2]);
+			Assert.Contains("lblSubtotal=Subtotal|txtSubtotal=72.00", pages[2]);
+			Assert.Contains("lblGrandTotal=Grand total|txtGrandTotal=176.00", pages[2]);
+			Assert.Contains("riPage=Page 3 of 3", pages[2]);
+		}
+
+		[Fact]
+		public void XmlDataSourceWithoutFileGivesItsOwnError()
+		{
+			string xml = "<Report><Sections><Section Type=\"Detail\" Name=\"Detail\" Height=\"300\">"
+				+ "<Control Type=\"AR.XML\" RecordsetPattern=\"//Order\" />"
+				+ "<Control Type=\"AR.Field\" Name=\"txtProduct\" DataField=\"Product\" Left=\"0\" Top=\"0\" Width=\"1440\" Height=\"280\" />"
+				+ "</Section></Sections></Report>";
+			ActiveReport3 rpt = Load(xml);
+			Assert.Equal(1, rpt.Sections["Detail"].Controls.Count);
+			Assert.Equal("//Order", ((XMLDataSource)rpt.DataSource).RecordsetPattern);
+			ReportDataException e = Assert.Throws<ReportDataException>(() => rpt.Run());
+			Assert.Equal("FileURL not set or empty", e.Message);
+		}
+
+		[Fact]
+		public void ExampleProgramPreviewsPageOneThenTwo()
+		{
+			Form form = OrdersPreview.Program.Open(ExampleLayout);
+			try
+			{
+				Application.DoEvents();
+				Assert.True(form.Visible);
+				DataDynamics.ActiveReports.Viewer.Viewer viewer = form.Controls.OfType<DataDynamics.ActiveReports.Viewer.Viewer>().Single();
+				Assert.Equal(3, viewer.Document.Pages.Count);
+				Assert.Equal(0, viewer.ReportViewer.CurrentPage);
+				viewer.ReportViewer.CurrentPage = 1;
+				Application.DoEvents();
+				Assert.Equal(1, viewer.ReportViewer.CurrentPage);
+			}
+			finally
+			{
+				form.Close();
+			}
+		}
+	}
+}
