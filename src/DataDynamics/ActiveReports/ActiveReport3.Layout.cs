@@ -189,7 +189,6 @@ namespace DataDynamics.ActiveReports
 				}
 			}
 
-			DataSource = null;
 			node = root["DataSources"];
 			if (node != null && node.FirstChild != null)
 			{
