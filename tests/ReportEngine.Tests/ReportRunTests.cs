@@ -305,5 +305,34 @@ namespace ReportEngine.Tests
 			rpt.Run();
 			Assert.Equal(first, Texts(rpt));
 		}
+
+		[Fact]
+		public void SubReportPrintsItsRowsInsideEachParentRow()
+		{
+			DataTable lines = new DataTable();
+			lines.Columns.Add("Item", typeof(string));
+			lines.Rows.Add("x");
+			lines.Rows.Add("y");
+			ActiveReport3 child = new ActiveReport3();
+			child.Sections.Insert(0, SectionType.Detail, "ChildDetail");
+			child.Sections["ChildDetail"].Height = 0.25f;
+			Box(child.Sections["ChildDetail"], "txtItem", "Item");
+			child.DataSource = lines;
+
+			ActiveReport3 rpt = Banded(Products(3));
+			SubReport sub = new SubReport();
+			sub.Name = "sub";
+			sub.Location = new PointF(0f, 0.25f);
+			sub.Size = new SizeF(4f, 0.1f);
+			sub.Report = child;
+			rpt.Sections["Detail"].Controls.Add(sub);
+			rpt.Sections["Detail"].Height = 0.35f;
+			rpt.Run();
+			List<PageItem> texts = rpt.Document.Pages[0].Items.Where(t => t.Kind == PageItemKind.Text && (t.SectionName == "Detail" || t.SectionName == "ChildDetail") && t.Text != "Detail").OrderBy(t => t.Bounds.Top).ToList();
+			Assert.Equal(new[] { "P0", "x", "y", "P1", "x", "y", "P2", "x", "y" }, texts.Select(t => t.Text));
+			// Each parent row grows by the subreport's two 0.25" rows less its 0.1" design height.
+			Assert.Equal(0.25f, texts[1].Bounds.Top - texts[0].Bounds.Top, 3);
+			Assert.Equal(0.35f + 0.4f, texts[3].Bounds.Top - texts[0].Bounds.Top, 3);
+		}
 	}
 }

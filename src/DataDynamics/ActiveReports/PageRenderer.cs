@@ -55,6 +55,8 @@ namespace DataDynamics.ActiveReports
 			public float jup;
 			public uint juq = UInt32.MaxValue;
 			public bool jur;
+			/// <summary>Where the piece goes when it was laid out but not drawn yet.</summary>
+			public RenderRegion kept;
 		}
 
 		/// <summary>
@@ -237,8 +239,32 @@ namespace DataDynamics.ActiveReports
 			return placedDetails;
 		}
 
+		/// <summary>
+		/// Begins drawing on a page. Pieces laid out without drawing (a subreport's layout pass)
+		/// are drawn first, moved to the new area.
+		/// </summary>
 		internal void jrc(Page newPage, float left, float top, float right, float bottom)
 		{
+			if (jql)
+			{
+				float dx = left - areaLeft;
+				float dy = top - areaTop;
+				foreach (RenderItem item in items)
+				{
+					RenderRegion region = item.kept;
+					if (region == null)
+						continue;
+					item.kept = null;
+					region.jvb.Offset(dx, dy);
+					region.jvc = newPage;
+					Section section = item.jtt;
+					SectionState live = section.CreateSnapshot();
+					section.RestoreSnapshot(item.jto);
+					Draw(item, region);
+					section.RestoreSnapshot(live);
+				}
+				y += dy;
+			}
 			jql = false;
 			jrd(newPage, left, top, right, bottom);
 		}
@@ -453,8 +479,23 @@ namespace DataDynamics.ActiveReports
 			}
 			try
 			{
-				float height = section.Height;
+				item.jtu = ++nextInstanceId;
 				float avail = areaBottom - bottomReserve - y;
+				if (start == 0f && section.HasSubReports())
+				{
+					// The subreports are laid out in the space left; the section grows to hold them.
+					if (live != null)
+						section.ResetSubReports();
+					LayoutContext context = new LayoutContext();
+					context.jvl = item.jtu;
+					context.jvm = layout.CurrentExecSubId;
+					context.jvn = new RectangleF(areaLeft, y, Width, avail);
+					context.jvo = start;
+					context.jvp = bodyEmpty;
+					context.jvq = page;
+					section.LayoutSubReports(layout.Report, context);
+				}
+				float height = section.Height;
 				float end = height;
 				bool pageBreak = false;
 				if (section.breakList != null && section.breakList.Count != 0)
@@ -499,7 +540,6 @@ namespace DataDynamics.ActiveReports
 						layout.GroupStartPages = new int[layout.GroupCount];
 					layout.GroupStartPages[section.pageIndex] = layout.Report.iit();
 				}
-				item.jtu = ++nextInstanceId;
 				RenderRegion region = NewRegion(item, y, start, end, last);
 				Output(item, region);
 				items.Add(item);
@@ -543,7 +583,7 @@ namespace DataDynamics.ActiveReports
 			region.jvc = page;
 			region.jvd = start;
 			region.jve = end >= item.jtt.Height ? -1f : end;
-			item.jts = new PointF(areaLeft, top);
+			item.jts = new PointF(0f, top - areaTop);
 			item.juo = start;
 			item.jup = end - start;
 			item.jtp = true;
@@ -562,12 +602,43 @@ namespace DataDynamics.ActiveReports
 				layout.RegisterSummary(false, item, region);
 				return;
 			}
+			if (layout.NeedsNewPage)
+			{
+				if (!item.jtn)
+				{
+					item.jto = section.CreateSnapshot();
+					item.jtn = true;
+				}
+				item.kept = region;
+				return;
+			}
+			Draw(item, region);
+		}
+
+		private void Draw(RenderItem item, RenderRegion region)
+		{
+			Section section = item.jtt;
 			if (item.juo == 0f)
 				layout.RenderSectionRegion(section, region);
 			if ((item.jui & 1) != 0)
 				section.DrawSection(layout.MeasureGraphics, region);
+			if (section.HasSubReports())
+			{
+				SectionRenderArgs args = new SectionRenderArgs();
+				args.jvf = item.jtu;
+				args.jvg = item.jul;
+				args.jvk = region.jvc;
+				args.jvi = item.juo;
+				args.jvh = new RectangleF(region.jvb.X, region.jvb.Y, region.jvb.Width, item.jup);
+				args.jvj = true;
+				section.RenderSubReportsClipped(args);
+			}
 			if (item.jur)
+			{
+				if (section.HasSubReports())
+					section.CleanupSubReports(item.jtu);
 				layout.RenderSectionCallback(section, region);
+			}
 		}
 
 		/// <summary>
