@@ -1,3 +1,4 @@
+using System.Xml;
 using DataDynamics.ActiveReports;
 using Xunit;
 
@@ -43,6 +44,21 @@ namespace ReportEngine.Tests
 			Assert.False(fields[bound].isValueLoaded);
 			Assert.Null(fields[byName].Value);
 			Assert.Equal(12, fields[unbound].Value);
+		}
+
+		[Fact]
+		public void FieldTypesReadBackFromLayoutXml()
+		{
+			foreach (FieldTypeEnum type in new[] { FieldTypeEnum.Int32, FieldTypeEnum.Boolean, FieldTypeEnum.Date, FieldTypeEnum.Double })
+			{
+				XmlElement node = new XmlDocument().CreateElement("Field");
+				new Field { Name = "Total", Formula = "=Qty * Price", FieldType = type, DefaultValue = "0" }.WriteXml(node);
+				var back = new Field();
+				Assert.True(back.ReadXml(node));
+				Assert.Equal(type, back.FieldType);
+				Assert.Equal("=Qty * Price", back.Formula);
+				Assert.Equal("0", back.DefaultValue);
+			}
 		}
 	}
 }

@@ -248,6 +248,7 @@ namespace DataDynamics.ActiveReports
 				{
 					Close();
 				}
+				m_dr = null; m_dv = null; m_dt = null; m_dra = null; m_listReader = null; m_DbDataSource = null;
 				if (value is IDataReader)
 				{
 					m_dr = (IDataReader) value;
@@ -435,7 +436,7 @@ namespace DataDynamics.ActiveReports
 					System.Data.SqlClient.SqlConnection myDbConnection = new System.Data.SqlClient.SqlConnection(dbds.ConnectionString);
 					myDbConnection.Open();
 					System.Data.SqlClient.SqlCommand myCmd;
-                    if (this.m_Report.Parameters.AtLeastOneNeedsPrompt())
+                    if (this.m_Report.Parameters.AtLeastOneQueryCreated())
                     {
                         string s = ParamQuery.Build(this.m_Report, dbds.SQL, false);
                         myCmd = new System.Data.SqlClient.SqlCommand(s, myDbConnection);

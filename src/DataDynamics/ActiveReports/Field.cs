@@ -280,8 +280,8 @@ namespace DataDynamics.ActiveReports
 		}
 
 		/// <summary>
-		/// Names are matched without regard to case. "int" maps to Int32, and anything unrecognised
-		/// becomes None. Boolean has no mapping here, so it cannot be read back from XML.
+		/// Names are matched without regard to case. "int" and "int32" map to Int32, and anything
+		/// unrecognised becomes None.
 		/// </summary>
 		internal FieldTypeEnum ParseFieldType(string val)
 		{
@@ -295,11 +295,14 @@ namespace DataDynamics.ActiveReports
 				case "date":
 					return FieldTypeEnum.Date;
 				case "int":
+				case "int32":
 					return FieldTypeEnum.Int32;
 				case "float":
 					return FieldTypeEnum.Float;
 				case "double":
 					return FieldTypeEnum.Double;
+				case "boolean":
+					return FieldTypeEnum.Boolean;
 			}
 			return FieldTypeEnum.None;
 		}
