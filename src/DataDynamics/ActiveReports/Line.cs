@@ -380,7 +380,7 @@ namespace DataDynamics.ActiveReports
 				XmlAttributeWriter.AddIntAttr(controlNode, "LineStyle", (int)_lineStyle);
 
 			if (_lineWeight != 1)
-				XmlAttributeWriter.AddAttr(controlNode, "LineWeight", _lineWeight.ToString());
+				XmlAttributeWriter.AddAttr(controlNode, "LineWeight", _lineWeight.ToString(CultureInfo.InvariantCulture));
 
 			if (_anchorB)
 				XmlAttributeWriter.AddBoolAttr(controlNode, "ANCHORB", _anchorB);

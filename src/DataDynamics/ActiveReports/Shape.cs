@@ -408,7 +408,7 @@ namespace DataDynamics.ActiveReports
                 XmlAttributeWriter.WriteInt(controlNode, "LineStyle", (int)_lineStyle);
 
             if (_lineWeight != 1F)
-                XmlAttributeWriter.WriteString(controlNode, "LineWeight", _lineWeight.ToString());
+                XmlAttributeWriter.WriteString(controlNode, "LineWeight", _lineWeight.ToString(System.Globalization.CultureInfo.InvariantCulture));
 
             if (_shape != ShapeType.Rectangle)
                 XmlAttributeWriter.WriteInt(controlNode, "Shape", (int)_shape);
