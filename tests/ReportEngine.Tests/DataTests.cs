@@ -32,10 +32,11 @@ namespace ReportEngine.Tests
 			public Dictionary<string, int> Totals = new Dictionary<string, int> { { "UK", 7 } };
 		}
 
-		// An evaluator whose named items are the given fields, as the report answers them.
+		// An evaluator whose named items are the given fields, as the report answers them; like
+		// the sections, it is given the text after the leading "=".
 		private static ExpressionEvaluator Compile(string expression, Dictionary<string, object> fields)
 		{
-			var evaluator = new ExpressionEvaluator(expression);
+			var evaluator = new ExpressionEvaluator(expression.TrimStart('='));
 			evaluator.CheckNamedItem += fields.ContainsKey;
 			evaluator.GetNamedValue += name => fields[name];
 			evaluator.dtk();
@@ -51,9 +52,9 @@ namespace ReportEngine.Tests
 		public void ExpressionsComputeConcatenateBranchAndReportSyntaxErrors()
 		{
 			var fields = new Dictionary<string, object> { { "Price", 2.5 }, { "Quantity", 4 }, { "OrderID", 10248 } };
-			Assert.Equal(10.0, Eval("Price * Quantity", fields));
-			Assert.Equal("Order 10248", Eval("\"Order \" + OrderID", fields));
-			var branch = Compile("Quantity > 3 ? \"big\" : \"small\"", fields);
+			Assert.Equal(10.0, Eval("=Price * Quantity", fields));
+			Assert.Equal("Order 10248", Eval("=\"Order \" + OrderID", fields));
+			var branch = Compile("=Quantity > 3 ? \"big\" : \"small\"", fields);
 			Assert.Equal("big", branch.dun());
 			fields["Quantity"] = 2;
 			Assert.Equal("small", branch.dun());
