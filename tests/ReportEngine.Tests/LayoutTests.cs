@@ -10,6 +10,8 @@ using DataDynamics.ActiveReports;
 using DataDynamics.ActiveReports.DataSources;
 using DataDynamics.ActiveReports.Document;
 using Xunit;
+using Label = DataDynamics.ActiveReports.Label;
+using TextBox = DataDynamics.ActiveReports.TextBox;
 
 namespace ReportEngine.Tests
 {
@@ -167,7 +169,7 @@ namespace ReportEngine.Tests
 				+ "<Control Type=\"AR.Field\" Name=\"txtProduct\" DataField=\"Product\" Left=\"0\" Top=\"0\" Width=\"1440\" Height=\"280\" />"
 				+ "</Section></Sections></Report>";
 			ActiveReport3 rpt = Load(xml);
-			Assert.Equal(1, rpt.Sections["Detail"].Controls.Count);
+			Assert.Single(rpt.Sections["Detail"].Controls);
 			Assert.Equal("//Order", ((XMLDataSource)rpt.DataSource).RecordsetPattern);
 			ReportDataException e = Assert.Throws<ReportDataException>(() => rpt.Run());
 			Assert.Equal("FileURL not set or empty", e.Message);
@@ -183,10 +185,13 @@ namespace ReportEngine.Tests
 				Assert.True(form.Visible);
 				DataDynamics.ActiveReports.Viewer.Viewer viewer = form.Controls.OfType<DataDynamics.ActiveReports.Viewer.Viewer>().Single();
 				Assert.Equal(3, viewer.Document.Pages.Count);
+				ToolStripLabel pageLabel = viewer.Toolbar.Items.OfType<ToolStripLabel>().Single();
 				Assert.Equal(0, viewer.ReportViewer.CurrentPage);
-				viewer.ReportViewer.CurrentPage = 1;
+				Assert.Equal("1 / 3", pageLabel.Text);
+				viewer.Toolbar.Items.Cast<ToolStripItem>().Single(i => i.Text == ">").PerformClick();
 				Application.DoEvents();
 				Assert.Equal(1, viewer.ReportViewer.CurrentPage);
+				Assert.Equal("2 / 3", pageLabel.Text);
 			}
 			finally
 			{
