@@ -334,5 +334,50 @@ namespace ReportEngine.Tests
 			Assert.Equal(0.25f, texts[1].Bounds.Top - texts[0].Bounds.Top, 3);
 			Assert.Equal(0.35f + 0.4f, texts[3].Bounds.Top - texts[0].Bounds.Top, 3);
 		}
+
+		[Fact]
+		public void LayoutRulesGrowthSplitsAndBandsWithoutFooter()
+		{
+			// A page header without a page footer; a growing text box pushes the box below it down.
+			ActiveReport3 rpt = new ActiveReport3();
+			rpt.Sections.Insert(0, SectionType.Detail, "Detail");
+			rpt.Sections.InsertPageHF();
+			rpt.Sections.RemoveAt(2);
+			rpt.Sections["Detail"].Height = 0.5f;
+			TextBox text = Box(rpt.Sections["Detail"], "txtName", "Name");
+			text.Size = new SizeF(0.5f, 0.2f);
+			Box(rpt.Sections["Detail"], "txtQty", "Quantity", 0.3f);
+			DataTable t = Products(1);
+			t.Rows[0]["Name"] = "one two three four five six seven eight nine ten";
+			rpt.DataSource = t;
+			rpt.Run();
+			List<PageItem> items = rpt.Document.Pages[0].Items.Where(i => i.Kind == PageItemKind.Control && i.SectionName == "Detail").ToList();
+			Assert.True(items[0].Bounds.Height > 0.5f);
+			Assert.Equal(items[0].Bounds.Bottom + 0.1f, items[1].Bounds.Top, 3);
+
+			// A report header taller than a page is cut between its controls and goes on over the next pages.
+			rpt = Banded(Products(1));
+			Section header = rpt.Sections["ReportHeader"];
+			header.Height = 20f;
+			for (int i = 0; i < 20; i++)
+				Box(header, "txtLine" + i, "Name", i);
+			rpt.Run();
+			List<List<string>> pages = Texts(rpt);
+			Assert.Equal(3, pages.Count);
+			Assert.Equal(20, pages.Sum(p => Section(p, "ReportHeader").Count));
+			Assert.True(rpt.Document.Pages.All(p => p.Items.Where(i => i.Kind == PageItemKind.Text && i.SectionName == "ReportHeader").All(i => i.Bounds.Bottom <= 9.75f + 1e-4f)));
+			Assert.Equal(new[] { "P0" }, Section(pages[2], "Detail"));
+		}
+
+		[Fact]
+		public void SubtotalNamingTheGroupFooterResetsPerGroup()
+		{
+			ActiveReport3 rpt = Banded(Products());
+			TextBox sub = Box(rpt.Sections["GroupFooter1"], "txtSub", "Quantity");
+			sub.SummaryType = SummaryType.SubTotal;
+			sub.SummaryGroup = "GroupFooter1";
+			rpt.Run();
+			Assert.Equal(new[] { "6", "9", "6" }, Section(Texts(rpt).SelectMany(p => p).ToList(), "GroupFooter1"));
+		}
 	}
 }
