@@ -684,14 +684,14 @@ namespace ReportScripting
 			}
 
 			CompilerResults results = compiler.CompileAssemblyFromSource(parameters, sourceText);
-			if (results != null && results.Errors != null && results.Errors.Count != 0)
+			if (results != null && results.Errors != null && results.Errors.HasErrors)
 			{
 				StringBuilder errors = new StringBuilder();
 				int errorCount = results.Errors.Count;
 				for (int errorIndex = 0; errorIndex < errorCount; errorIndex++)
 				{
 					CompilerError error = results.Errors[errorIndex];
-					if (error != null)
+					if (error != null && !error.IsWarning)
 					{
 						// Errors are mapped by generated line: from itemStartLine up to
 						// scriptStartLine is a named-item declaration, and scriptStartLine onward

@@ -379,5 +379,15 @@ namespace ReportEngine.Tests
 			rpt.Run();
 			Assert.Equal(new[] { "6", "9", "6" }, Section(Texts(rpt).SelectMany(p => p).ToList(), "GroupFooter1"));
 		}
+
+		[Fact]
+		public void ScriptMethodsRunOnSectionAndReportEvents()
+		{
+			ActiveReport3 rpt = Banded(Products(2));
+			rpt.Script = "int rows;\npublic void ActiveReport_ReportStart() { rows = 100; }\n"
+				+ "public void Detail_Format() { rows++; ((DataDynamics.ActiveReports.TextBox)Detail.Controls[\"txtName\"]).Text = \"S\" + rows + \"/\" + rpt.PageNumber; }";
+			rpt.Run();
+			Assert.Equal(new[] { "S101/1", "S102/1" }, Section(Texts(rpt)[0], "Detail"));
+		}
 	}
 }
