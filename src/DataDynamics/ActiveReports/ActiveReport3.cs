@@ -383,6 +383,7 @@ namespace DataDynamics.ActiveReports
 		{
 			igu = page;
 			m_pageIndex++;
+			m_pageNumber = m_pageIndex + 1;
 		}
 
 		internal int iit()
