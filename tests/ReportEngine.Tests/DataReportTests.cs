@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Xml;
 using DataDynamics.ActiveReports;
 using Xunit;
@@ -59,6 +60,44 @@ namespace ReportEngine.Tests
 				Assert.Equal("=Qty * Price", back.Formula);
 				Assert.Equal("0", back.DefaultValue);
 			}
+		}
+
+		public class Customer
+		{
+			public string Name { get; set; }
+		}
+
+		public class Order
+		{
+			public string Product { get; set; }
+			public int Qty { get; set; }
+			public double Price { get; set; }
+			public Customer Customer { get; set; }
+		}
+
+		[Fact]
+		public void ReportOverAListShowsPropertiesPathsExpressionsAndCalculatedFields()
+		{
+			var rpt = new ActiveReport3();
+			Section detail = rpt.Sections.Add(SectionType.Detail, "Detail");
+			// Q is a calculated field whose name is also the start of Qty.
+			rpt.CalculatedFields.Add(new Field { Name = "Q", Formula = "=Qty + 1" });
+			var boxes = new List<TextBox>();
+			foreach (string dataField in new[] { "Product", "Customer.Name", "=Qty * Price", "=Q * 2 + Qty" })
+			{
+				var box = new TextBox { Name = "t" + boxes.Count, DataField = dataField };
+				detail.Controls.Add(box);
+				boxes.Add(box);
+			}
+			var rows = new List<string>();
+			detail.Format += (s, e) => rows.Add(string.Join("|", boxes.ConvertAll(b => b.Text)));
+			rpt.DataSource = new List<Order>
+			{
+				new Order { Product = "Tea", Qty = 2, Price = 1.5, Customer = new Customer { Name = "Ann" } },
+				new Order { Product = "Jam", Qty = 3, Price = 2 }
+			};
+			rpt.Run();
+			Assert.Equal(new[] { "Tea|Ann|3|8", "Jam||6|11" }, rows.ToArray());
 		}
 	}
 }

@@ -2401,9 +2401,9 @@ namespace DataDynamics.ActiveReports
                                     string newDataField = itemField.Formula.TrimStart();
                                     if(newDataField.StartsWith("="))
                                         newDataField = newDataField.Substring(1);
-                                    // This is a plain text replace, so a field name that appears
-                                    // inside another name is replaced as well.
-                                    currentExpression = currentExpression.Replace(itemName, newDataField);
+                                    // Whole names only, and in parentheses so the formula keeps its
+                                    // own precedence.
+                                    currentExpression = System.Text.RegularExpressions.Regex.Replace(currentExpression, @"\b" + System.Text.RegularExpressions.Regex.Escape(itemName) + @"\b", m => "(" + newDataField + ")");
                                 }
                                 if (prevDataField != currentExpression)
                                 {
