@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Data;
 using System.Xml;
 using DataDynamics.ActiveReports;
 using Xunit;
@@ -75,15 +76,12 @@ namespace ReportEngine.Tests
 			public Customer Customer { get; set; }
 		}
 
-		[Fact]
-		public void ReportOverAListShowsPropertiesPathsExpressionsAndCalculatedFields()
+		// Runs the report with one detail text box a data field and gives the texts of each record.
+		private static string[] Rows(ActiveReport3 rpt, params string[] dataFields)
 		{
-			var rpt = new ActiveReport3();
 			Section detail = rpt.Sections.Add(SectionType.Detail, "Detail");
-			// Q is a calculated field whose name is also the start of Qty.
-			rpt.CalculatedFields.Add(new Field { Name = "Q", Formula = "=Qty + 1" });
 			var boxes = new List<TextBox>();
-			foreach (string dataField in new[] { "Product", "Customer.Name", "=Qty * Price", "=Q * 2 + Qty" })
+			foreach (string dataField in dataFields)
 			{
 				var box = new TextBox { Name = "t" + boxes.Count, DataField = dataField };
 				detail.Controls.Add(box);
@@ -91,13 +89,36 @@ namespace ReportEngine.Tests
 			}
 			var rows = new List<string>();
 			detail.Format += (s, e) => rows.Add(string.Join("|", boxes.ConvertAll(b => b.Text)));
+			rpt.Run();
+			return rows.ToArray();
+		}
+
+		[Fact]
+		public void ReportOverAListShowsPropertiesPathsExpressionsAndCalculatedFields()
+		{
+			var rpt = new ActiveReport3();
+			// Q is a calculated field whose name is also the start of Qty.
+			rpt.CalculatedFields.Add(new Field { Name = "Q", Formula = "=Qty + 1" });
 			rpt.DataSource = new List<Order>
 			{
 				new Order { Product = "Tea", Qty = 2, Price = 1.5, Customer = new Customer { Name = "Ann" } },
 				new Order { Product = "Jam", Qty = 3, Price = 2 }
 			};
-			rpt.Run();
-			Assert.Equal(new[] { "Tea|Ann|3|8", "Jam||6|11" }, rows.ToArray());
+			Assert.Equal(new[] { "Tea|Ann|3|8", "Jam||6|11" }, Rows(rpt, "Product", "Customer.Name", "=Qty * Price", "=Q * 2 + Qty"));
+		}
+
+		[Fact]
+		public void ANewDataSourceReplacesTheOldOne()
+		{
+			var table = new DataTable();
+			table.Columns.Add("P", typeof(string));
+			table.Rows.Add("a");
+			table.Rows.Add("c");
+			table.Rows.Add("b");
+			var rpt = new ActiveReport3();
+			rpt.DataSource = new DataView(table, "", "P DESC", DataViewRowState.CurrentRows);
+			rpt.DataSource = table;
+			Assert.Equal(new[] { "a", "c", "b" }, Rows(rpt, "P"));
 		}
 	}
 }
