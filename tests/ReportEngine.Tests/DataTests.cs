@@ -9,6 +9,10 @@ using l;
 using ValueFormatting;
 using Xunit;
 
+// libgdiplus under Mono is not safe for GDI+ and Windows Forms calls from several test classes at once:
+// run in parallel the test host now and then dies with "free(): invalid pointer".
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace ReportEngine.Tests
 {
 	public class DataTests
