@@ -22,6 +22,12 @@ namespace ReportEngine.Tests
 			// Every marker is replaced; a key alone has no default; an open marker stays.
 			parameters["Country"].Value = null;
 			Assert.Equal("a='' b= c=<%d|x|y", ParamQuery.Build(null, parameters, "a='<%Country%>' b=<%Other%> c=<%d|x|y", false));
+
+			// A new query drops the query-created parameters it no longer names.
+			parameters.ParseQuery("SELECT * FROM Orders WHERE City='<%City%>' AND Country='<%Country%>'");
+			parameters.ParseQuery("SELECT * FROM Orders WHERE City='<%City%>'");
+			Assert.Equal(1, parameters.Count);
+			Assert.Equal("City", parameters[0].Key);
 		}
 
 		[Fact]

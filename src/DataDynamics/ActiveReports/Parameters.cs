@@ -770,23 +770,21 @@ namespace DataDynamics.ActiveReports
 						found.Remove(key);
 					}
 				}
-				// This runs inside the loop after every marker, so a query-created parameter whose
-				// marker comes later in the query can be removed before it is reached. It is then
-				// added again as new, because this[key] no longer finds it.
-				if ( found.Count > 0 )
+			}
+			// Once every marker is read, query-created parameters that no marker named are removed.
+			if ( found.Count > 0 )
+			{
+				IDictionaryEnumerator enumerator = found.GetEnumerator();
+				while ( enumerator.MoveNext() )
 				{
-					IDictionaryEnumerator enumerator = found.GetEnumerator();
-					while ( enumerator.MoveNext() )
+					if ( List.Contains(enumerator.Value) )
 					{
-						if ( List.Contains(enumerator.Current) )
-						{
-							List.Remove(enumerator.Current);
-						}		
-					}
-					if ( this.modified != null )
-					{
-						modified(this, EventArgs.Empty);
-					}
+						List.Remove(enumerator.Value);
+					}		
+				}
+				if ( this.modified != null )
+				{
+					modified(this, EventArgs.Empty);
 				}
 			}
 			this.mParseResult = ParseResultCode.Success;	
