@@ -15,6 +15,14 @@ namespace DataDynamics.ActiveReports{
 	DefaultProperty("Text"),
 	DefaultSize(1.0F, 0.2F)]
 	public sealed class ReportInfo : ARControl, IPersistControl, IDesignableControl,ISupportInitialize{
+		/// <summary>
+		/// Initializes a new report info box, one inch wide and 0.2 inch high.
+		/// </summary>
+		public ReportInfo()
+		{
+			_StyleElement = new CssRuleStyle();
+			Size = new SizeF(1f, 0.2f);
+		}
 		#region InfoData
 		private const string dateInfo="{Date";
 		private const string pageNumberInfo="{PageNumber}";
@@ -729,7 +737,7 @@ namespace DataDynamics.ActiveReports{
 			get{return _Date;}
 			set{_Date=value;}
 		}
-		internal void ApplyPageNumber(object value)
+		internal void axw(object value)
 		{
 			if(value==null) return;
 			if(formatString==null) return;
@@ -740,7 +748,7 @@ namespace DataDynamics.ActiveReports{
 			// are both set.
 			text=text.Replace(pageNumberInfo,value.ToString());
 		}
-		internal void ApplyPageCount(object value)
+		internal void axv(object value)
 		{
 			if(value==null) return;
 			DoDateTime();
@@ -754,6 +762,14 @@ namespace DataDynamics.ActiveReports{
 			int index=formatString.IndexOf(pageNumberInfo);
 			if(index!=-1) return true;
 			return false;
+		}
+		internal bool NewPageGroupSummaryBugFixed()
+		{
+			return summaryType != SummaryType.None;
+		}
+		internal bool NewPageGroupSumTotalBugFixed()
+		{
+			return ContainsPageCountToken();
 		}
 		internal bool ContainsPageCountToken()
 		{
