@@ -200,7 +200,7 @@ namespace ReportEngine.Tests
 		}
 
 		[Fact]
-		public void XmlDataSourceWithoutFileGivesItsOwnError()
+		public void LayoutMistakesGiveTheirOwnErrors()
 		{
 			string xml = "<Report><Sections><Section Type=\"Detail\" Name=\"Detail\" Height=\"300\">"
 				+ "<Control Type=\"AR.XML\" RecordsetPattern=\"//Order\" />"
@@ -211,6 +211,10 @@ namespace ReportEngine.Tests
 			Assert.Equal("//Order", ((XMLDataSource)rpt.DataSource).RecordsetPattern);
 			ReportDataException e = Assert.Throws<ReportDataException>(() => rpt.Run());
 			Assert.Equal("FileURL not set or empty", e.Message);
+
+			// A group header without its footer is refused with the sections' own error.
+			ReportException bad = Assert.Throws<ReportException>(() => Load("<Report><Sections><Section Type=\"GroupHeader\" Name=\"gh\" /><Section Type=\"Detail\" Name=\"Detail\" /></Sections></Report>"));
+			Assert.Contains("Invalid Report Layout Structure", bad.Message);
 		}
 
 		[Fact]
