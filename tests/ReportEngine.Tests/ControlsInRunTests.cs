@@ -1,0 +1,421 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Linq;
+using System.Xml;
+using DataDynamics.ActiveReports;
+using DataDynamics.ActiveReports.Chart;
+using DataDynamics.ActiveReports.Document;
+using Xunit;
+
+namespace ReportEngine.Tests
+{
+	/// <summary>
+	/// Each control drawn inside a report run, read back from the pages' recorded items.
+	/// </summary>
+	public class ControlsInRunTests
+	{
+		static ActiveReport3 Report(object data, float detailHeight, out Section detail)
+		{
+			ActiveReport3 rpt = new ActiveReport3();
+			rpt.Sections.Insert(0, SectionType.Detail, "Detail");
+			detail = rpt.Sections["Detail"];
+			detail.Height = detailHeight;
+			rpt.DataSource = data;
+			return rpt;
+		}
+
+		static T Add<T>(Section s, T c, string name, float x, float y, float w, float h) where T : ARControl
+		{
+			c.Name = name;
+			c.Location = new PointF(x, y);
+			c.Size = new SizeF(w, h);
+			s.Controls.Add(c);
+			return c;
+		}
+
+		static DataTable Table(string columns, params object[][] rows)
+		{
+			DataTable t = new DataTable("T");
+			foreach (string c in columns.Split(','))
+			{
+				string[] nt = c.Split(':');
+				t.Columns.Add(nt[0], nt.Length > 1 ? Type.GetType(nt[1]) : typeof(string));
+			}
+			foreach (object[] r in rows)
+				t.Rows.Add(r);
+			return t;
+		}
+
+		// Every recorded item of a control, over all pages, with its page index.
+		static List<KeyValuePair<int, PageItem>> Items(ActiveReport3 rpt, string control, PageItemKind kind)
+		{
+			List<KeyValuePair<int, PageItem>> list = new List<KeyValuePair<int, PageItem>>();
+			for (int p = 0; p < rpt.Document.Pages.Count; p++)
+				foreach (PageItem i in rpt.Document.Pages[p].Items)
+					if (i.ControlName == control && i.Kind == kind)
+						list.Add(new KeyValuePair<int, PageItem>(p, i));
+			return list;
+		}
+
+		static List<PageItem> Texts(ActiveReport3 rpt, string control)
+		{
+			return Items(rpt, control, PageItemKind.Text).Select(i => i.Value).ToList();
+		}
+
+		// Replays one page at 96 pixels an inch.
+		static Bitmap Render(Page page)
+		{
+			Bitmap bmp = new Bitmap((int)(page.Width * 96), (int)(page.Height * 96));
+			using (Graphics g = Graphics.FromImage(bmp))
+			{
+				g.Clear(Color.White);
+				page.Draw(g, new RectangleF(0, 0, bmp.Width, bmp.Height));
+			}
+			return bmp;
+		}
+
+		static Bitmap Solid(int w, int h, Color c)
+		{
+			Bitmap b = new Bitmap(w, h);
+			using (Graphics g = Graphics.FromImage(b))
+				g.Clear(c);
+			return b;
+		}
+
+		static byte[] Png(Bitmap b)
+		{
+			MemoryStream ms = new MemoryStream();
+			b.Save(ms, ImageFormat.Png);
+			return ms.ToArray();
+		}
+
+		[Fact]
+		public void TextControlsDrawWithTheirFormatsColoursAndGrowth()
+		{
+			DataTable t = Table("Amount:System.Double,Paid:System.Boolean",
+				new object[] { 1234.5, true }, new object[] { 7.0, false });
+			Section d;
+			ActiveReport3 rpt = Report(t, 0.5f, out d);
+			Label lbl = Add(d, new Label(), "lbl", 0f, 0f, 1f, 0.2f);
+			lbl.Text = "Total";
+			lbl.ForeColor = Color.Red;
+			TextBox amt = Add(d, new TextBox(), "txtAmt", 1f, 0f, 1.5f, 0.2f);
+			amt.DataField = "Amount";
+			amt.OutputFormat = "#,##0.00";
+			amt.Alignment = TextAlignment.Right;
+			TextBox lng = Add(d, new TextBox(), "txtLong", 3f, 0f, 1f, 0.2f);
+			lng.Text = string.Join(" ", Enumerable.Repeat("word", 30));
+			lng.CanGrow = true;
+			lng.WordWrap = true;
+			CheckBox chk = Add(d, new CheckBox(), "chk", 4.5f, 0f, 1f, 0.2f);
+			chk.DataField = "Paid";
+			ReportInfo ri = Add(d, new ReportInfo(), "ri", 5.5f, 0f, 1f, 0.2f);
+			ri.FormatString = "{RunDateTime:yyyy}";
+			Line ln = Add(d, new Line(), "ln", 0f, 0.3f, 2f, 0f);
+			ln.LineColor = Color.Green;
+			Shape sh = Add(d, new Shape(), "sh", 2f, 0.25f, 0.5f, 0.2f);
+			sh.BackColor = Color.Blue;
+			rpt.Run();
+
+			Assert.Equal(new[] { "Total", "Total" }, Texts(rpt, "lbl").Select(i => i.Text));
+			Assert.All(Texts(rpt, "lbl"), i => Assert.Equal(Color.Red.ToArgb(), i.ForeColor.ToArgb()));
+			List<PageItem> amounts = Texts(rpt, "txtAmt");
+			Assert.Equal(new[] { 1234.5.ToString("#,##0.00"), 7.0.ToString("#,##0.00") }, amounts.Select(i => i.Text));
+			Assert.All(amounts, i => Assert.Equal(TextAlignment.Right, i.TextAlignment));
+			// The long text wraps into lines no wider than the box and grows the section.
+			List<PageItem> longs = Texts(rpt, "txtLong");
+			Assert.True(longs[0].Lines.Length > 3);
+			Assert.Equal(lng.Text, string.Join(" ", longs[0].Lines.Select(s => s.Trim())));
+			Assert.True(longs[1].Bounds.Top - longs[0].Bounds.Top > 0.5f + 0.1f);
+			// Only the checked record draws the two strokes of the tick.
+			List<KeyValuePair<int, PageItem>> ticks = Items(rpt, "chk", PageItemKind.Line);
+			Assert.Equal(2, ticks.Count);
+			Assert.True(ticks.All(i => i.Value.Bounds.Top < longs[1].Bounds.Top));
+			Assert.Equal(rpt.RunDateTime.ToString("yyyy"), Texts(rpt, "ri")[0].Text);
+			PageItem line = Items(rpt, "ln", PageItemKind.Line)[0].Value;
+			Assert.Equal(Color.Green.ToArgb(), line.ForeColor.ToArgb());
+			Assert.Equal(2f, line.P2.X - line.Bounds.X, 3);
+			Assert.Contains(rpt.Document.Pages[0].Items, i => i.ControlName == "sh" && i.BackColor.ToArgb() == Color.Blue.ToArgb());
+		}
+
+		[Fact]
+		public void StylesOnControlsComeFromTheSheetRuleAndTheirOwnStyle()
+		{
+			Section d;
+			ActiveReport3 rpt = Report(null, 0.5f, out d);
+			((IStyleSheetProvider)rpt).StyleSheet.Add("Big", "font-family: Arial; font-size: 20pt; font-weight: bold");
+			Label lbl = Add(d, new Label(), "lbl", 0f, 0f, 3f, 0.4f);
+			lbl.Text = "Styled";
+			lbl.ClassName = "Big";
+			lbl.Style = "color: #00ff00";
+			rpt.Run();
+
+			PageItem t = Texts(rpt, "lbl")[0];
+			Assert.Equal(20f, t.Font.SizeInPoints);
+			Assert.True(t.Font.Bold);
+			Assert.Equal(Color.FromArgb(0, 255, 0).ToArgb(), t.ForeColor.ToArgb());
+			// Controls with a style object have one from their constructor.
+			Assert.NotNull(new TextBox().Font);
+			Assert.NotNull(new CheckBox().Font);
+			Assert.NotNull(new ReportInfo().Font);
+		}
+
+		[Fact]
+		public void PicturesDrawFromAFileABoundColumnAndALayout()
+		{
+			string file = Path.Combine(Path.GetTempPath(), "controls-red.png");
+			Solid(40, 20, Color.Red).Save(file, ImageFormat.Png);
+			DataTable t = Table("Photo:System.Byte[]", new object[] { Png(Solid(8, 8, Color.Blue)) }, new object[] { Png(Solid(8, 8, Color.Lime)) });
+			Section d;
+			ActiveReport3 rpt = Report(t, 1f, out d);
+			Picture fromFile = Add(d, new Picture(), "picFile", 0f, 0f, 2f, 0.5f);
+			fromFile.Image = Image.FromFile(file);
+			fromFile.SizeMode = SizeModes.Zoom;
+			fromFile.PictureAlignment = PictureAlignment.TopRight;
+			Picture bound = Add(d, new Picture(), "picRow", 3f, 0f, 0.5f, 0.5f);
+			bound.DataField = "Photo";
+			bound.SizeMode = SizeModes.Stretch;
+			rpt.Run();
+
+			// Zoomed to the height, the 2:1 image takes the right half of the box.
+			PageItem img = Items(rpt, "picFile", PageItemKind.Image)[0].Value;
+			Bitmap page = Render(rpt.Document.Pages[0]);
+			float x = rpt.Document.Pages[0].Margins.Left, y = img.Bounds.Top;
+			Assert.Equal(Color.Red.ToArgb(), page.GetPixel((int)((x + 1.5f) * 96), (int)((y + 0.25f) * 96)).ToArgb());
+			Assert.Equal(Color.White.ToArgb(), page.GetPixel((int)((x + 0.5f) * 96), (int)((y + 0.25f) * 96)).ToArgb());
+			List<KeyValuePair<int, PageItem>> rows = Items(rpt, "picRow", PageItemKind.Image);
+			Assert.Equal(2, rows.Count);
+			Assert.Equal(Color.Blue.ToArgb(), ((Bitmap)rows[0].Value.Image).GetPixel(4, 4).ToArgb());
+			Assert.Equal(Color.Lime.ToArgb(), ((Bitmap)rows[1].Value.Image).GetPixel(4, 4).ToArgb());
+
+			// Embedded in a saved layout, the picture loads and draws the same pixels.
+			MemoryStream layout = new MemoryStream();
+			rpt.SaveLayout(layout);
+			layout.Position = 0;
+			ActiveReport3 again = new ActiveReport3();
+			again.LoadLayout(layout);
+			again.DataSource = t;
+			again.Run();
+			Bitmap reloaded = (Bitmap)Items(again, "picFile", PageItemKind.Image)[0].Value.Image;
+			Assert.Equal(Color.Red.ToArgb(), reloaded.GetPixel(20, 10).ToArgb());
+		}
+
+		[Fact]
+		public void BarcodesDrawEachRecordsSymbolAndReportBadData()
+		{
+			DataTable t = Table("Sku", new object[] { "ABC-1" }, new object[] { "XYZ-22" });
+			Section d;
+			ActiveReport3 rpt = Report(t, 1.2f, out d);
+			Barcode c39 = Add(d, new Barcode(), "c39", 0f, 0f, 3f, 0.6f);
+			c39.Style = BarCodeStyle.Ansi39;
+			c39.DataField = "Sku";
+			Barcode qr = Add(d, new Barcode(), "qr", 3.5f, 0f, 1f, 1f);
+			qr.Style = BarCodeStyle.QRCode;
+			qr.DataField = "Sku";
+			rpt.Run();
+
+			ZXing.BarcodeReader reader = new ZXing.BarcodeReader();
+			reader.Options.TryHarder = true;
+			Bitmap[] pages = rpt.Document.Pages.Cast<Page>().Select(Render).ToArray();
+			foreach (string name in new[] { "c39", "qr" })
+			{
+				List<KeyValuePair<int, PageItem>> boxes = Items(rpt, name, PageItemKind.Control);
+				Assert.Equal(2, boxes.Count);
+				for (int r = 0; r < 2; r++)
+				{
+					RectangleF b = boxes[r].Value.Bounds;
+					Bitmap crop = pages[boxes[r].Key].Clone(new Rectangle((int)(b.X * 96) - 8, (int)(b.Y * 96) - 8, (int)(b.Width * 96) + 16, (int)(b.Height * 96) + 16), PixelFormat.Format24bppRgb);
+					ZXing.Result res = reader.Decode(crop);
+					Assert.NotNull(res);
+					Assert.Equal(t.Rows[r][0], res.Text);
+				}
+			}
+
+			// Lower case letters are not Code 39: the run reports the barcode's own error.
+			t.Rows[1][0] = "bad";
+			Assert.Throws<Barcode.BarCodeDataException>(() => rpt.Run());
+		}
+
+		const string Letter = @"{\rtf1\ansi{\fonttbl{\f0 Arial;}}{\colortbl;\red255\green0\blue0;}\pard\f0\fs20 Dear \b [CustomerName]\b0 , \cf1 thanks\cf0\par}";
+
+		[Fact]
+		public void RichTextFillsFieldsPerRecordAndSplitsLongTextAcrossPages()
+		{
+			DataTable t = Table("CustomerName", new object[] { "Ann" }, new object[] { "Bob" });
+			Section d;
+			ActiveReport3 rpt = Report(t, 0.4f, out d);
+			RichTextBox rtb = Add(d, new RichTextBox(), "rtb", 0f, 0f, 4f, 0.3f);
+			rtb.RTF = Letter;
+			rtb.AutoReplaceFields = true;
+			rpt.Run();
+
+			List<PageItem> runs = Texts(rpt, "rtb");
+			Assert.Contains(runs, i => i.Text.Contains("Ann") && i.Font.Bold);
+			Assert.Contains(runs, i => i.Text.Contains("Bob") && i.Font.Bold);
+			Assert.DoesNotContain(runs, i => i.Text.Contains("[CustomerName]"));
+			Assert.Contains(runs, i => i.Text.Contains("thanks") && i.ForeColor.ToArgb() == Color.Red.ToArgb());
+
+			// 150 numbered paragraphs in a box that can grow: every line is drawn once, over several pages.
+			string rtf = @"{\rtf1\ansi{\fonttbl{\f0 Arial;}}\f0\fs20 " + string.Concat(Enumerable.Range(1, 150).Select(n => "line" + n + @"\par ")) + "}";
+			ActiveReport3 big = Report(null, 0.4f, out d);
+			RichTextBox longBox = Add(d, new RichTextBox(), "rtbLong", 0f, 0f, 4f, 0.3f);
+			longBox.RTF = rtf;
+			longBox.CanGrow = true;
+			big.Run();
+			List<KeyValuePair<int, PageItem>> lines = Items(big, "rtbLong", PageItemKind.Text);
+			Assert.True(big.Document.Pages.Count > 1);
+			Assert.Equal(Enumerable.Range(1, 150).Select(n => "line" + n), lines.SelectMany(i => i.Value.Text.Split('\n')).Select(s => s.Trim()).Where(s => s.Length > 0));
+		}
+
+		[Fact]
+		public void ChartBoundToRowsDrawsATallerBarForALargerValue()
+		{
+			DataTable t = Table("Month,Sales:System.Double", new object[] { "Jan", 120.0 }, new object[] { "Feb", 30.0 }, new object[] { "Mar", 150.0 });
+			ActiveReport3 rpt = new ActiveReport3();
+			rpt.Sections.InsertReportHF();
+			Section rh = rpt.Sections[0];
+			rh.Height = 2f;
+			ChartControl chart = Add(rh, new ChartControl(), "chart", 0f, 0f, 3f, 1.75f);
+			chart.ImageType = ImageTypes.PNG;
+			chart.DataSource = t;
+			Series s = new Series();
+			chart.Series.Add(s);
+			s.ValueMemberX = "Month";
+			s.ValueMembersY = "Sales";
+			rpt.Run();
+
+			Assert.Equal(3, s.Points.Count);
+			PageItem img = Items(rpt, "chart", PageItemKind.Image).Single().Value;
+			Assert.Equal(3f, img.Bounds.Width, 3);
+			PageItem box = Items(rpt, "chart", PageItemKind.Control).Single().Value;
+			Assert.Equal(img.Bounds, box.Bounds);
+			// The number of ink columns of each bar's colour run, scanning the middle row of each third.
+			Bitmap bmp = (Bitmap)img.Image;
+			Color bg = bmp.GetPixel(2, 2);
+			int[] heights = new int[3];
+			for (int b = 0; b < 3; b++)
+			{
+				int x = bmp.Width * (2 * b + 1) / 6;
+				for (int y = 0; y < bmp.Height; y++)
+					if (bmp.GetPixel(x, y) != bg && bmp.GetPixel(x, y).ToArgb() != Color.Black.ToArgb())
+						heights[b]++;
+			}
+			Assert.True(heights[2] > heights[0] && heights[0] > heights[1] && heights[1] > 0, string.Join(",", heights));
+		}
+
+		[Fact]
+		public void SubReportRunsAChildReportInEachParentDetail()
+		{
+			DataTable parents = Table("Name", new object[] { "A" }, new object[] { "B" });
+			DataTable kids = Table("Parent,Kid", new object[] { "A", "a1" }, new object[] { "A", "a2" }, new object[] { "A", "a3" }, new object[] { "B", "b1" });
+			Section d;
+			ActiveReport3 rpt = Report(parents, 0.5f, out d);
+			TextBox name = Add(d, new TextBox(), "txtName", 0f, 0f, 1f, 0.2f);
+			name.DataField = "Name";
+			SubReport sub = Add(d, new SubReport(), "sub", 0f, 0.25f, 3f, 0.2f);
+			Section cd;
+			ActiveReport3 child = Report(null, 0.2f, out cd);
+			Add(cd, new TextBox(), "txtKid", 0f, 0f, 1f, 0.2f).DataField = "Kid";
+			sub.Report = child;
+			d.Format += (o, e) => child.DataSource = new DataView(kids, "Parent = '" + name.Text + "'", null, DataViewRowState.CurrentRows);
+			rpt.Run();
+
+			List<PageItem> all = rpt.Document.Pages[0].Items.Where(i => i.Kind == PageItemKind.Text).OrderBy(i => i.Bounds.Top).ToList();
+			Assert.Equal(new[] { "A", "a1", "a2", "a3", "B", "b1" }, all.Select(i => i.Text));
+			// Three child rows of 0.2" need more than the 0.5" detail: the parent grows.
+			Assert.True(all[4].Bounds.Top - all[0].Bounds.Top >= 0.25f + 3 * 0.2f - 0.001f);
+		}
+
+		[Fact]
+		public void PageBreakStartsANewPageAndColumnsFollowTheirDirection()
+		{
+			Section d;
+			ActiveReport3 rpt = Report(null, 2f, out d);
+			Add(d, new Label(), "before", 0f, 0f, 1f, 0.2f).Text = "before";
+			Add(d, new PageBreak(), "brk", 0f, 1f, 1f, 0f);
+			Add(d, new Label(), "after", 0f, 1.2f, 1f, 0.2f).Text = "after";
+			rpt.Run();
+			Assert.Equal(0, Items(rpt, "before", PageItemKind.Text).Single().Key);
+			Assert.Equal(1, Items(rpt, "after", PageItemKind.Text).Single().Key);
+
+			foreach (ColumnDirection dir in new[] { ColumnDirection.AcrossDown, ColumnDirection.DownAcross })
+			{
+				DataTable t = Table("N", Enumerable.Range(1, 4).Select(n => new object[] { n.ToString() }).ToArray());
+				ActiveReport3 cols = Report(t, 0.3f, out d);
+				Detail det = (Detail)d;
+				det.ColumnCount = 2;
+				det.ColumnDirection = dir;
+				cols.PrintWidth = 6f;
+				Add(d, new TextBox(), "txt", 0f, 0f, 1f, 0.2f).DataField = "N";
+				cols.Run();
+				PageItem[] n = Texts(cols, "txt").OrderBy(i => i.Text).ToArray();
+				float left = n[0].Bounds.Left;
+				if (dir == ColumnDirection.AcrossDown)
+				{
+					Assert.True(n[1].Bounds.Left >= left + 3f - 0.01f && n[1].Bounds.Top == n[0].Bounds.Top);
+					Assert.True(n[2].Bounds.Left == left && n[2].Bounds.Top > n[0].Bounds.Top);
+				}
+				else
+				{
+					Assert.True(n[1].Bounds.Left == left && n[1].Bounds.Top > n[0].Bounds.Top);
+					Assert.True(n[2].Bounds.Left >= left + 3f - 0.01f);
+				}
+			}
+		}
+
+		[Fact]
+		public void CSharpScriptChangesDrawnTextAndAnErrorNamesItsLine()
+		{
+			DataTable t = Table("Name", new object[] { "ann" }, new object[] { "bob" });
+			Section d;
+			ActiveReport3 rpt = Report(t, 0.3f, out d);
+			Add(d, new TextBox(), "txtName", 0f, 0f, 1f, 0.2f).DataField = "Name";
+			rpt.ScriptLanguage = "C#";
+			rpt.Script = "public void Detail_Format()\n{\n\ttxtName.Text = txtName.Text.ToUpper();\n}";
+			rpt.Run();
+			Assert.Equal(new[] { "ANN", "BOB" }, Texts(rpt, "txtName").Select(i => i.Text));
+
+			rpt.Script = "public void Detail_Format()\n{\n\ttxtName.Text = 5;\n}";
+			ReportScriptException ex = Assert.Throws<ReportScriptException>(() => rpt.Run());
+			Assert.Contains("line 3", ex.Message);
+		}
+
+		public class Hello : System.Windows.Forms.Label
+		{
+			public Hello()
+			{
+				Text = "Hi";
+				BackColor = Color.Yellow;
+			}
+		}
+
+		[Fact]
+		public void OleObjectKeepsItsDataAndCustomControlDrawsItsControl()
+		{
+			string layout = "<Report Version=\"3.1\"><Sections><Section Type=\"Detail\" Name=\"Detail\" Height=\"1440\">"
+				+ "<Control Type=\"AR.OleObject\" Name=\"ole\" Left=\"0\" Top=\"0\" Width=\"1440\" Height=\"720\" Class=\"Sample.Object\" BackStyle=\"1\" BackColor=\"255\">QUJD</Control>"
+				+ "</Section></Sections></Report>";
+			ActiveReport3 rpt = new ActiveReport3();
+			rpt.LoadLayout(new MemoryStream(System.Text.Encoding.UTF8.GetBytes(layout)));
+			Section d = rpt.Sections["Detail"];
+			CustomControl cc = Add(d, new CustomControl(), "cc", 2f, 0f, 1f, 0.5f);
+			cc.ImageType = ImageTypes.PNG;
+			cc.Type = typeof(Hello);
+			rpt.Run();
+
+			OleObject ole = (OleObject)d.Controls["ole"];
+			Assert.Equal(new byte[] { (byte)'A', (byte)'B', (byte)'C' }, (byte[])ole.Value);
+			Assert.Contains(Items(rpt, "ole", PageItemKind.Fill), i => i.Value.BackColor.ToArgb() == Color.Red.ToArgb());
+			MemoryStream saved = new MemoryStream();
+			rpt.SaveLayout(saved);
+			Assert.Contains(">QUJD</Control>", System.Text.Encoding.UTF8.GetString(saved.ToArray()));
+
+			Bitmap img = (Bitmap)Items(rpt, "cc", PageItemKind.Image).Single().Value.Image;
+			Assert.Equal(Color.Yellow.ToArgb(), img.GetPixel(img.Width - 3, img.Height - 3).ToArgb());
+		}
+	}
+}
