@@ -1,7 +1,7 @@
 // Stand-in for the OLE interop assembly: there is no COM here, so the object only keeps the
-// embedded data it is given and draws an empty frame. Only the members OleObject calls.
+// embedded data it is given; it has no Draw, so the control shows only its own box. Only the
+// members OleObject calls.
 using System;
-using System.Drawing;
 
 namespace DataDynamics.ActiveReports.Interop
 {
@@ -26,18 +26,6 @@ namespace DataDynamics.ActiveReports.Interop
 		public void SetData(IntPtr hwnd, object value)
 		{
 			data = value as byte[];
-		}
-
-		/// <summary>
-		/// Draws a grey frame around the object's rectangle, clipped to the clip rectangle.
-		/// </summary>
-		public void Draw(IntPtr hdc, int x, int y, int width, int height, int clipX, int clipY, int clipWidth, int clipHeight)
-		{
-			using(Graphics g = Graphics.FromHdc(hdc))
-			{
-				g.SetClip(new Rectangle(clipX, clipY, clipWidth, clipHeight));
-				g.DrawRectangle(Pens.Gray, x, y, width - 1, height - 1);
-			}
 		}
 
 		/// <summary>

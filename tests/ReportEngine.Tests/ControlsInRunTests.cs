@@ -7,12 +7,23 @@ using System.IO;
 using System.Linq;
 using System.Xml;
 using DataDynamics.ActiveReports;
-using DataDynamics.ActiveReports.Chart;
 using DataDynamics.ActiveReports.Document;
 using Xunit;
 
 namespace ReportEngine.Tests
 {
+	/// <summary>
+	/// A small Windows Forms control for a CustomControl to host (the wrapper derives from it, so it is not nested).
+	/// </summary>
+	public class Hello : System.Windows.Forms.Label
+	{
+		public Hello()
+		{
+			Text = "Hi";
+			BackColor = Color.Yellow;
+		}
+	}
+
 	/// <summary>
 	/// Each control drawn inside a report run, read back from the pages' recorded items.
 	/// </summary>
@@ -213,6 +224,7 @@ namespace ReportEngine.Tests
 			Barcode c39 = Add(d, new Barcode(), "c39", 0f, 0f, 3f, 0.6f);
 			c39.Style = BarCodeStyle.Ansi39;
 			c39.DataField = "Sku";
+			c39.CheckSumEnabled = false;
 			Barcode qr = Add(d, new Barcode(), "qr", 3.5f, 0f, 1f, 1f);
 			qr.Style = BarCodeStyle.QRCode;
 			qr.DataField = "Sku";
@@ -282,7 +294,7 @@ namespace ReportEngine.Tests
 			ChartControl chart = Add(rh, new ChartControl(), "chart", 0f, 0f, 3f, 1.75f);
 			chart.ImageType = ImageTypes.PNG;
 			chart.DataSource = t;
-			Series s = new Series();
+			DataDynamics.ActiveReports.Chart.Series s = new DataDynamics.ActiveReports.Chart.Series();
 			chart.Series.Add(s);
 			s.ValueMemberX = "Month";
 			s.ValueMembersY = "Sales";
@@ -311,7 +323,7 @@ namespace ReportEngine.Tests
 		public void SubReportRunsAChildReportInEachParentDetail()
 		{
 			DataTable parents = Table("Name", new object[] { "A" }, new object[] { "B" });
-			DataTable kids = Table("Parent,Kid", new object[] { "A", "a1" }, new object[] { "A", "a2" }, new object[] { "A", "a3" }, new object[] { "B", "b1" });
+			DataTable kids = Table("Owner,Kid", new object[] { "A", "a1" }, new object[] { "A", "a2" }, new object[] { "A", "a3" }, new object[] { "B", "b1" });
 			Section d;
 			ActiveReport3 rpt = Report(parents, 0.5f, out d);
 			TextBox name = Add(d, new TextBox(), "txtName", 0f, 0f, 1f, 0.2f);
@@ -321,7 +333,7 @@ namespace ReportEngine.Tests
 			ActiveReport3 child = Report(null, 0.2f, out cd);
 			Add(cd, new TextBox(), "txtKid", 0f, 0f, 1f, 0.2f).DataField = "Kid";
 			sub.Report = child;
-			d.Format += (o, e) => child.DataSource = new DataView(kids, "Parent = '" + name.Text + "'", null, DataViewRowState.CurrentRows);
+			d.Format += (o, e) => child.DataSource = new DataView(kids, "Owner = '" + name.Text + "'", null, DataViewRowState.CurrentRows);
 			rpt.Run();
 
 			List<PageItem> all = rpt.Document.Pages[0].Items.Where(i => i.Kind == PageItemKind.Text).OrderBy(i => i.Bounds.Top).ToList();
@@ -344,7 +356,7 @@ namespace ReportEngine.Tests
 
 			foreach (ColumnDirection dir in new[] { ColumnDirection.AcrossDown, ColumnDirection.DownAcross })
 			{
-				DataTable t = Table("N", Enumerable.Range(1, 4).Select(n => new object[] { n.ToString() }).ToArray());
+				DataTable t = Table("N", Enumerable.Range(1, 4).Select(k => new object[] { k.ToString() }).ToArray());
 				ActiveReport3 cols = Report(t, 0.3f, out d);
 				Detail det = (Detail)d;
 				det.ColumnCount = 2;
@@ -382,15 +394,6 @@ namespace ReportEngine.Tests
 			rpt.Script = "public void Detail_Format()\n{\n\ttxtName.Text = 5;\n}";
 			ReportScriptException ex = Assert.Throws<ReportScriptException>(() => rpt.Run());
 			Assert.Contains("line 3", ex.Message);
-		}
-
-		public class Hello : System.Windows.Forms.Label
-		{
-			public Hello()
-			{
-				Text = "Hi";
-				BackColor = Color.Yellow;
-			}
 		}
 
 		[Fact]
