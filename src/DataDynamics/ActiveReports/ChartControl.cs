@@ -1311,7 +1311,7 @@ namespace DataDynamics.ActiveReports
 			RectangleF r = RectangleF.Empty;
 			r.Width = w;
 			r.Height = h;
-			page.ControlInfoBegin( DataDynamics.ActiveReports.Document.ControlType.ChartControl, this.Name, r );
+			page.ControlInfoBegin( DataDynamics.ActiveReports.Document.ControlType.ChartControl, this.Name, new RectangleF( Location.X + pageOffset.X, Location.Y + pageOffset.Y, size.Width, size.Height ) );
 
 			switch ( _imageType )
 			{

@@ -431,7 +431,7 @@ namespace DataDynamics.ActiveReports
 		{
 			Size imageSize = new Size((int)(this.Size.Width * ActiveReport3.ScaleFactors.ikh), (int)(this.Size.Height * ActiveReport3.ScaleFactors.iki));
 			Rectangle bounds = new Rectangle(0, 0, imageSize.Width, imageSize.Height);
-			page.ControlInfoBegin(ControlType.CustomControl, Name, bounds);
+			page.ControlInfoBegin(ControlType.CustomControl, Name, new RectangleF(location.X + pageOffset.X, location.Y + pageOffset.Y, Size.Width, Size.Height));
 			if (m_isARControl)
 			{
 				((IDesignableControl)m_wrappedControl).Render(cache, page, pageOffset, startPos, endPos);
@@ -691,6 +691,7 @@ namespace DataDynamics.ActiveReports
                 code.Append("{\r\n");
                 code.Append("Rectangle rcControl = new Rectangle(0,0,num1,num2);\r\n");
                 code.Append("PaintEventArgs pe = new PaintEventArgs(graphics1,rcControl);\r\n");
+                code.Append("OnPaintBackground(pe);\r\n");
                 code.Append("OnPaint(pe);\r\n");
                 code.Append("IntPtr ptr1 = graphics1.GetHdc();\r\n");
                 code.Append("SendMessage(new HandleRef(this, this.Handle), 0x317, ptr1,(IntPtr)(DrawingOptions.PRF_CLIENT|DrawingOptions.PRF_CHILDREN|DrawingOptions.PRF_OWNED|DrawingOptions.PRF_NONCLIENT));\r\n");
