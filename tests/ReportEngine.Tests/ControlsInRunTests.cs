@@ -287,9 +287,8 @@ namespace ReportEngine.Tests
 		public void ChartBoundToRowsDrawsATallerBarForALargerValue()
 		{
 			DataTable t = Table("Month,Sales:System.Double", new object[] { "Jan", 120.0 }, new object[] { "Feb", 30.0 }, new object[] { "Mar", 150.0 });
-			ActiveReport3 rpt = new ActiveReport3();
-			rpt.Sections.InsertReportHF();
-			Section rh = rpt.Sections[0];
+			Section rh;
+			ActiveReport3 rpt = Report(null, 0f, out rh);
 			rh.Height = 2f;
 			ChartControl chart = Add(rh, new ChartControl(), "chart", 0f, 0f, 3f, 1.75f);
 			chart.ImageType = ImageTypes.PNG;

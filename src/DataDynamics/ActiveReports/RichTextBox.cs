@@ -918,6 +918,10 @@ namespace DataDynamics.ActiveReports
 			// Fields are replaced only when AutoReplaceFields is on.
 			if(AutoReplaceFields)
 			{				
+				// The first record can be bound before the section's first NewIdentity: take the
+				// identity here so the text with its fields is kept for the later records.
+				if(_clientID == 0)
+					((IDesignableControl)this).NewIdentity(0);
                 _editControl.ReplaceFields(fCol);
 			}
 		}
@@ -1325,7 +1329,9 @@ namespace DataDynamics.ActiveReports
 
             _editControl.WordWrap = Multiline;
 			page.WordWrap = true;
-            _editControl.PrintText(cache.Graphics, page, loc, size.Width - (PointsToInches * horizontalBorderOffset) * 2, startPos, endPos);
+            // loc is already below the top border, so the end of this part is taken in the text's
+            // own measure (as CalcCut cuts it), else the first line of the next part shows here too.
+            _editControl.PrintText(cache.Graphics, page, loc, size.Width - (PointsToInches * horizontalBorderOffset) * 2, startPos, endPos - (PointsToInches * verticalBorderOffset));
             
 		}
 
