@@ -498,9 +498,9 @@ namespace ReportScripting
 					source.AppendFormat("\treturn {0};\r\n", (string)context.Expressions[idx]);
 					source.Append("}\r\n");
 				}
-                // Each expression method is emitted as four lines, e.g. 3 expressions give
-                // itemStartLine 16.
-                itemStartLine = count * 4 + 4;
+                // Each expression method is emitted as four lines after the eight header lines,
+                // e.g. 3 expressions give itemStartLine 21.
+                itemStartLine = count * 4 + 9;
 				count = (context.Items == null) ? 0 : context.Items.Count;
 				for (int idx = 0; idx < count; idx++)
 				{
@@ -508,7 +508,7 @@ namespace ReportScripting
 					source.AppendFormat("public {0} {1};\r\n", namedItem.ItemType.ToString(), namedItem.Name);
 				}
                 // One declaration line per item follows the expressions, e.g. 3 expressions and 2
-                // items give 16 + 2 = 18.
+                // items give 21 + 2 = 23.
                 scriptStartLine = itemStartLine + ((context.Items == null) ? 0 : context.Items.Count);
 				source.Append(context.Code);
 				source.Append("\r\n}\r\n");
@@ -538,7 +538,7 @@ namespace ReportScripting
 					source.AppendFormat("\treturn {0}\r\n", (string)context.Expressions[idx]);
 					source.Append("End Sub\r\n");
 				}
-                itemStartLine = count * 4 + 4;
+                itemStartLine = count * 4 + 15;
 				count = (context.Items == null) ? 0 : context.Items.Count;
 				for (int idx = 0; idx < count; idx++)
 				{
@@ -678,14 +678,14 @@ namespace ReportScripting
 			}
 
 			CompilerResults results = compiler.CompileAssemblyFromSource(parameters, sourceText);
-			if (results != null && results.Errors != null && results.Errors.Count != 0)
+			if (results != null && results.Errors != null && results.Errors.HasErrors)
 			{
 				StringBuilder errors = new StringBuilder();
 				int errorCount = results.Errors.Count;
 				for (int errorIndex = 0; errorIndex < errorCount; errorIndex++)
 				{
 					CompilerError error = results.Errors[errorIndex];
-					if (error != null)
+					if (error != null && !error.IsWarning)
 					{
 						// Errors are mapped by generated line: from itemStartLine up to
 						// scriptStartLine is a named-item declaration, and scriptStartLine onward
@@ -699,9 +699,10 @@ namespace ReportScripting
 						}
 						else
 						{
-							if (error.Line >= 4 && error.Line < itemStartLine)
+							int expressionStartLine = itemStartLine - 4 * ((context.Expressions == null) ? 0 : context.Expressions.Count);
+							if (error.Line >= expressionStartLine && error.Line < itemStartLine)
 							{
-								int expressionIndex = ((error.Line - 4) / 4) + 1;
+								int expressionIndex = (error.Line - expressionStartLine) / 4;
 								errors.AppendFormat("Script Compile Error in control expression {0} [={1}]\r\n", (string)context.ExpressionNames[expressionIndex], (string)context.Expressions[expressionIndex]);
 								errors.AppendFormat("\t {0}\r\n\r\n", error.ErrorText);
 							}
