@@ -22,6 +22,17 @@ namespace DataDynamics.ActiveReports
 	[ToolboxItem(true)]
 	public sealed class Label : ARControl, IPersistControl, IDesignableControl, ISupportInitialize
 	{
+		/// <summary>
+		/// Initializes a new label, one inch wide and 0.2 inch high.
+		/// </summary>
+		public Label()
+		{
+			_sheetRule = new CssRuleStyle();
+			_multiLine = true;
+			_initialized = true;
+			Size = new SizeF(1f, 0.2f);
+		}
+
 		#region Fields
 		private bool _initialized;
 		private string _className;
@@ -82,7 +93,7 @@ namespace DataDynamics.ActiveReports
                 }
                 // This matches Render: a single justified line is drawn left aligned in the
                 // designer as well.
-                if (lines.Length == 1 && Alignment == TextAlignment.Justified)
+                if (lines.Length == 1 && Alignment == TextAlignment.Justify)
                 {
                     textProcess.alignment = TextAlignment.Left;
                 }
@@ -172,7 +183,7 @@ namespace DataDynamics.ActiveReports
 
             // A single line of justified text would be stretched across the full width, so it is
             // drawn left aligned.
-            if (lines.Length == 1 && Alignment == TextAlignment.Justified)
+            if (lines.Length == 1 && Alignment == TextAlignment.Justify)
             {
                 // last line always needs come with left alignment.
                 page.TextAlignment = TextAlignment.Left;
@@ -181,7 +192,7 @@ namespace DataDynamics.ActiveReports
             {
                 page.TextAlignment = Alignment;
             }
-            if (page.TextAlignment == TextAlignment.Justified)
+            if (page.TextAlignment == TextAlignment.Justify)
             {
                 lines = textProcess.GetLinesForJustify(0);
             }

@@ -24,6 +24,18 @@ namespace DataDynamics.ActiveReports
     public sealed class Shape
         : ARControl, IPersistControl, IDesignableControl
     {
+        /// <summary>
+        /// Initializes a new rectangle shape, one inch wide and half an inch high.
+        /// </summary>
+        public Shape()
+        {
+            _backColor = Color.Transparent;
+            _lineStyle = LineStyle.Solid;
+            _lineColor = Color.Black;
+            _lineWeight = 1f;
+            Size = new SizeF(1f, 0.5f);
+        }
+
         #region Enums
 
         /// <summary>
@@ -408,7 +420,7 @@ namespace DataDynamics.ActiveReports
                 XmlAttributeWriter.WriteInt(controlNode, "LineStyle", (int)_lineStyle);
 
             if (_lineWeight != 1F)
-                XmlAttributeWriter.WriteString(controlNode, "LineWeight", _lineWeight.ToString());
+                XmlAttributeWriter.WriteString(controlNode, "LineWeight", _lineWeight.ToString(System.Globalization.CultureInfo.InvariantCulture));
 
             if (_shape != ShapeType.Rectangle)
                 XmlAttributeWriter.WriteInt(controlNode, "Shape", (int)_shape);

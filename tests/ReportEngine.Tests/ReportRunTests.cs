@@ -1,0 +1,383 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Drawing;
+using System.Linq;
+using DataDynamics.ActiveReports;
+using DataDynamics.ActiveReports.Document;
+using Xunit;
+
+namespace ReportEngine.Tests
+{
+	public class ReportRunTests
+	{
+		// Cat A: 3 rows, B: 2 rows, C: 1 row.
+		static DataTable Products(int rows = 6)
+		{
+			DataTable t = new DataTable("Products");
+			t.Columns.Add("Cat", typeof(string));
+			t.Columns.Add("Name", typeof(string));
+			t.Columns.Add("Price", typeof(double));
+			t.Columns.Add("Quantity", typeof(int));
+			string[] cats = { "A", "A", "A", "B", "B", "C" };
+			for (int i = 0; i < rows; i++)
+				t.Rows.Add(i < cats.Length ? cats[i] : "Z", "P" + i, 1.5 * (i + 1), i + 1);
+			return t;
+		}
+
+		static TextBox Box(Section s, string name, string dataField, float top = 0f)
+		{
+			TextBox tb = new TextBox();
+			tb.Name = name;
+			tb.DataField = dataField;
+			tb.Location = new PointF(0f, top);
+			tb.Size = new SizeF(3f, 0.2f);
+			s.Controls.Add(tb);
+			return tb;
+		}
+
+		static Label Caption(Section s, string name, string text)
+		{
+			Label l = new Label();
+			l.Name = name;
+			l.Text = text;
+			l.Location = new PointF(3f, 0f);
+			l.Size = new SizeF(2f, 0.2f);
+			s.Controls.Add(l);
+			return l;
+		}
+
+		// [RH, PH, GroupHeader1, Detail, GroupFooter1, PF, RF], every section 0.25" high with a caption.
+		static ActiveReport3 Banded(object data, float detailHeight = 0.25f)
+		{
+			ActiveReport3 rpt = new ActiveReport3();
+			rpt.Sections.InsertReportHF();
+			rpt.Sections.Insert(1, SectionType.Detail, "Detail");
+			rpt.Sections.InsertPageHF();
+			rpt.Sections.InsertGroupHF();
+			foreach (Section s in rpt.Sections)
+			{
+				s.Height = 0.25f;
+				Caption(s, "lbl" + s.Name, s.Name);
+			}
+			rpt.Sections["Detail"].Height = detailHeight;
+			((GroupHeader)rpt.Sections["GroupHeader1"]).DataField = "Cat";
+			Box(rpt.Sections["GroupHeader1"], "txtCat", "Cat");
+			Box(rpt.Sections["Detail"], "txtName", "Name");
+			rpt.DataSource = data;
+			return rpt;
+		}
+
+		// The texts drawn on each page, top to bottom, as "Section:text".
+		static List<List<string>> Texts(ActiveReport3 rpt)
+		{
+			List<List<string>> pages = new List<List<string>>();
+			foreach (Page p in rpt.Document.Pages)
+				pages.Add(p.Items.Where(i => i.Kind == PageItemKind.Text)
+					.OrderBy(i => i.Bounds.Top).ThenBy(i => i.Bounds.Left)
+					.Select(i => i.SectionName + ":" + string.Join(" ", i.Lines ?? new[] { i.Text })).ToList());
+			return pages;
+		}
+
+		[Fact]
+		public void BandedRunPrintsEachBandInOrder()
+		{
+			ActiveReport3 rpt = Banded(Products());
+			rpt.Run();
+			List<List<string>> pages = Texts(rpt);
+			Assert.Single(pages);
+			Assert.Equal(new[] {
+				"ReportHeader:ReportHeader", "PageHeader:PageHeader",
+				"GroupHeader1:A", "GroupHeader1:GroupHeader1", "Detail:P0", "Detail:Detail", "Detail:P1", "Detail:Detail", "Detail:P2", "Detail:Detail", "GroupFooter1:GroupFooter1",
+				"GroupHeader1:B", "GroupHeader1:GroupHeader1", "Detail:P3", "Detail:Detail", "Detail:P4", "Detail:Detail", "GroupFooter1:GroupFooter1",
+				"GroupHeader1:C", "GroupHeader1:GroupHeader1", "Detail:P5", "Detail:Detail", "GroupFooter1:GroupFooter1",
+				"ReportFooter:ReportFooter", "PageFooter:PageFooter" }, pages[0]);
+		}
+
+		// 60 rows, 20 a category: page 1 takes RH, PH, group A and ten rows of B; page 2 the rest.
+		static DataTable ThreeGroups()
+		{
+			DataTable t = Products(0);
+			for (int i = 0; i < 60; i++)
+				t.Rows.Add("ABC".Substring(i / 20, 1), "P" + i, 1.5 * (i + 1), i + 1);
+			return t;
+		}
+
+		static List<string> Section(List<string> page, string name)
+		{
+			return page.Where(t => t.StartsWith(name + ":") && !t.EndsWith(":" + name)).Select(t => t.Substring(name.Length + 1)).ToList();
+		}
+
+		[Fact]
+		public void BandedRunOverPagesKeepsBandsAndOrder()
+		{
+			ActiveReport3 rpt = Banded(ThreeGroups());
+			rpt.Run();
+			List<List<string>> pages = Texts(rpt);
+			Assert.Equal(2, pages.Count);
+			Assert.Equal("ReportHeader:ReportHeader", pages[0][0]);
+			foreach (List<string> page in pages)
+			{
+				Assert.Equal("PageFooter:PageFooter", page.Last());
+				Assert.Single(page, "PageHeader:PageHeader");
+			}
+			Assert.Equal("PageHeader:PageHeader", pages[1][0]);
+			Assert.Equal("ReportFooter:ReportFooter", pages[1][pages[1].Count - 2]);
+			List<string> all = pages.SelectMany(p => p).Where(t => !t.StartsWith("Page")).ToList();
+			Assert.Single(all, "ReportHeader:ReportHeader");
+			Assert.Single(all, "ReportFooter:ReportFooter");
+			Assert.Equal(Enumerable.Range(0, 60).Select(i => "P" + i), Section(all, "Detail"));
+			Assert.Equal(new[] { "A", "B", "C" }, Section(all, "GroupHeader1"));
+			Assert.Equal(Enumerable.Range(20, 10).Select(i => "P" + i), Section(pages[0], "Detail").Skip(20));
+			// Each group: header, its 20 rows, footer.
+			for (int g = 0; g < 3; g++)
+			{
+				int h = all.IndexOf("GroupHeader1:" + "ABC"[g]);
+				Assert.Equal("Detail:P" + (g * 20), all[h + 2]);
+				Assert.Equal("GroupFooter1:GroupFooter1", all[h + 2 + 40]);
+			}
+		}
+
+		[Fact]
+		public void SubtotalsPerGroupAndGrandTotal()
+		{
+			ActiveReport3 rpt = Banded(Products());
+			TextBox sub = Box(rpt.Sections["GroupFooter1"], "txtSub", "Price");
+			sub.SummaryType = SummaryType.SubTotal;
+			sub.SummaryGroup = "GroupHeader1";
+			TextBox count = Box(rpt.Sections["GroupFooter1"], "txtCount", "Price", 0.25f);
+			count.SummaryType = SummaryType.SubTotal;
+			count.SummaryFunc = SummaryFunc.Count;
+			count.SummaryGroup = "GroupHeader1";
+			rpt.Sections["GroupFooter1"].Height = 0.5f;
+			Box(rpt.Sections["ReportFooter"], "txtTotal", "Price").SummaryType = SummaryType.GrandTotal;
+			rpt.Run();
+			List<string> all = Texts(rpt).SelectMany(p => p).ToList();
+			Assert.Equal(new[] { 9d, 3d, 13.5d, 2d, 9d, 1d }.Select(v => v.ToString()), Section(all, "GroupFooter1"));
+			Assert.Equal(new[] { 31.5d.ToString() }, Section(all, "ReportFooter"));
+		}
+
+		[Fact]
+		public void PageNumberOfPageCountInPageFooter()
+		{
+			ActiveReport3 rpt = Banded(ThreeGroups());
+			ReportInfo info = new ReportInfo();
+			info.Name = "riPage";
+			info.FormatString = "Page {PageNumber} of {PageCount}";
+			info.Size = new SizeF(3f, 0.2f);
+			rpt.Sections["PageFooter"].Controls.Add(info);
+			rpt.Run();
+			List<List<string>> pages = Texts(rpt);
+			Assert.Equal(new[] { "Page 1 of 2" }, Section(pages[0], "PageFooter"));
+			Assert.Equal(new[] { "Page 2 of 2" }, Section(pages[1], "PageFooter"));
+		}
+
+		[Fact]
+		public void DetailRowIsNeverSplitAndNewPageStartsAPage()
+		{
+			// 0.6" rows of two boxes with a gap between them: 13 rows fit on a page of 8.5" body.
+			ActiveReport3 rpt = Banded(ThreeGroups(), 0.6f);
+			Box(rpt.Sections["Detail"], "txtQty", "Quantity", 0.35f);
+			rpt.Run();
+			foreach (Page page in rpt.Document.Pages)
+			{
+				List<PageItem> names = page.Items.Where(i => i.Kind == PageItemKind.Text && i.SectionName == "Detail").ToList();
+				Assert.Equal(0, names.Count % 3);
+				Assert.True(names.All(i => i.Bounds.Bottom <= 9.75f + 1e-4f));
+			}
+			List<string> all = Texts(rpt).SelectMany(p => p).ToList();
+			Assert.Equal(Enumerable.Range(0, 60).Select(i => "P" + i), Section(all, "Detail").Where(t => t.StartsWith("P")));
+
+			rpt = Banded(Products());
+			((GroupHeader)rpt.Sections["GroupHeader1"]).NewPage = NewPage.Before;
+			rpt.Run();
+			List<List<string>> pages = Texts(rpt);
+			Assert.Equal(3, pages.Count);
+			Assert.Equal(new[] { "A", "B", "C" }, pages.Select(p => Section(p, "GroupHeader1").Single()));
+			Assert.Equal(new[] { "P3", "P4" }, Section(pages[1], "Detail"));
+		}
+
+		[Fact]
+		public void EventsInOrderUnboundFetchDataAndNoData()
+		{
+			ActiveReport3 rpt = Banded(null);
+			List<string> events = new List<string>();
+			int fetched = 0;
+			rpt.ReportStart += (s, e) => events.Add("ReportStart");
+			rpt.DataInitialize += (s, e) => { events.Add("DataInitialize"); rpt.Fields.Add("Name"); rpt.Fields.Add("Cat"); };
+			rpt.FetchData += (s, e) =>
+			{
+				events.Add("FetchData");
+				if (fetched < 10)
+				{
+					rpt.Fields["Name"].Value = "U" + fetched;
+					rpt.Fields["Cat"].Value = "A";
+					fetched++;
+					e.EOF = false;
+				}
+				else
+					e.EOF = true;
+			};
+			rpt.PageStart += (s, e) => events.Add("PageStart");
+			rpt.PageEnd += (s, e) => events.Add("PageEnd");
+			rpt.ReportEnd += (s, e) => events.Add("ReportEnd");
+			rpt.NoData += (s, e) => events.Add("NoData");
+			rpt.Sections["Detail"].Format += (s, e) => events.Add("Format");
+			rpt.Run();
+			List<string> all = Texts(rpt).SelectMany(p => p).ToList();
+			Assert.Equal(Enumerable.Range(0, 10).Select(i => "U" + i), Section(all, "Detail"));
+			List<string> steps = events.Where((e, i) => i == 0 || events[i - 1] != e).ToList();
+			Assert.Equal(new[] { "ReportStart", "DataInitialize", "FetchData", "PageStart", "Format", "FetchData", "Format", "FetchData", "PageEnd", "ReportEnd" }, steps.Take(5).Concat(steps.Skip(steps.Count - 5)));
+
+			rpt = Banded(Products(0));
+			int noData = 0;
+			rpt.NoData += (s, e) => noData++;
+			rpt.Run();
+			all = Texts(rpt).SelectMany(p => p).ToList();
+			Assert.Equal(1, noData);
+			Assert.Empty(Section(all, "Detail"));
+			Assert.Contains("ReportFooter:ReportFooter", all);
+		}
+
+		public class Product
+		{
+			public string Cat { get; set; }
+			public string Name { get; set; }
+			public double Price { get; set; }
+			public int Quantity { get; set; }
+		}
+
+		[Fact]
+		public void DataSourcesGiveTheSameRowsAndExpressionsCompute()
+		{
+			DataTable table = Products();
+			DataSet ds = new DataSet();
+			ds.Tables.Add(Products(2));
+			DataTable second = table.Copy();
+			second.TableName = "Second";
+			ds.Tables.Add(second);
+			List<Product> list = table.Rows.Cast<DataRow>().Select(r => new Product { Cat = (string)r["Cat"], Name = (string)r["Name"], Price = (double)r["Price"], Quantity = (int)r["Quantity"] }).ToList();
+			object[] sources = { table, ds, new DataView(table), table.CreateDataReader(), list };
+			List<string> expected = null;
+			foreach (object source in sources)
+			{
+				ActiveReport3 rpt = Banded(source);
+				if (source is DataSet)
+					rpt.DataMember = "Second";
+				rpt.Sections["Detail"].Height = 0.5f;
+				Box(rpt.Sections["Detail"], "txtAmount", "=Price * Quantity", 0.25f);
+				Box(rpt.Sections["ReportHeader"], "txtTitle", "param:Title");
+				Parameter title = new Parameter();
+				title.Key = "Title";
+				title.DefaultValue = "Stock";
+				rpt.Parameters.Add(title);
+				rpt.Run();
+				List<string> all = Texts(rpt).SelectMany(p => p).ToList();
+				Assert.Equal(source.GetType().Name + ":Stock", source.GetType().Name + ":" + string.Join(",", Section(all, "ReportHeader")));
+				List<string> rows = Section(all, "Detail");
+				if (expected == null)
+				{
+					expected = rows;
+					Assert.Equal(new[] { "P0", "1.5", "P1", "6" }, rows.Take(4).Select(t => t.Replace(',', '.')));
+				}
+				else
+					Assert.Equal(expected, rows);
+			}
+		}
+
+		[Fact]
+		public void CancelInPageEndAndRunTwice()
+		{
+			ActiveReport3 rpt = Banded(ThreeGroups());
+			rpt.PageEnd += (s, e) => rpt.Cancel();
+			int ends = 0;
+			rpt.ReportEnd += (s, e) => ends++;
+			rpt.Run();
+			Assert.Single(rpt.Document.Pages);
+			Assert.Equal(1, ends);
+
+			rpt = Banded(ThreeGroups());
+			TextBox total = Box(rpt.Sections["ReportFooter"], "txtTotal", "Price");
+			total.SummaryType = SummaryType.GrandTotal;
+			rpt.Sections["Detail"].CanGrow = true;
+			rpt.Run();
+			List<List<string>> first = Texts(rpt);
+			rpt.Run();
+			Assert.Equal(first, Texts(rpt));
+		}
+
+		[Fact]
+		public void SubReportPrintsItsRowsInsideEachParentRow()
+		{
+			DataTable lines = new DataTable();
+			lines.Columns.Add("Item", typeof(string));
+			lines.Rows.Add("x");
+			lines.Rows.Add("y");
+			ActiveReport3 child = new ActiveReport3();
+			child.Sections.Insert(0, SectionType.Detail, "ChildDetail");
+			child.Sections["ChildDetail"].Height = 0.25f;
+			Box(child.Sections["ChildDetail"], "txtItem", "Item");
+			child.DataSource = lines;
+
+			ActiveReport3 rpt = Banded(Products(3));
+			SubReport sub = new SubReport();
+			sub.Name = "sub";
+			sub.Location = new PointF(0f, 0.25f);
+			sub.Size = new SizeF(4f, 0.1f);
+			sub.Report = child;
+			rpt.Sections["Detail"].Controls.Add(sub);
+			rpt.Sections["Detail"].Height = 0.35f;
+			rpt.Run();
+			List<PageItem> texts = rpt.Document.Pages[0].Items.Where(t => t.Kind == PageItemKind.Text && (t.SectionName == "Detail" || t.SectionName == "ChildDetail") && t.Text != "Detail").OrderBy(t => t.Bounds.Top).ToList();
+			Assert.Equal(new[] { "P0", "x", "y", "P1", "x", "y", "P2", "x", "y" }, texts.Select(t => t.Text));
+			// Each parent row grows by the subreport's two 0.25" rows less its 0.1" design height.
+			Assert.Equal(0.25f, texts[1].Bounds.Top - texts[0].Bounds.Top, 3);
+			Assert.Equal(0.35f + 0.4f, texts[3].Bounds.Top - texts[0].Bounds.Top, 3);
+		}
+
+		[Fact]
+		public void LayoutRulesGrowthSplitsAndBandsWithoutFooter()
+		{
+			// A page header without a page footer; a growing text box pushes the box below it down.
+			ActiveReport3 rpt = new ActiveReport3();
+			rpt.Sections.Insert(0, SectionType.Detail, "Detail");
+			rpt.Sections.InsertPageHF();
+			rpt.Sections.RemoveAt(2);
+			rpt.Sections["Detail"].Height = 0.5f;
+			TextBox text = Box(rpt.Sections["Detail"], "txtName", "Name");
+			text.Size = new SizeF(0.5f, 0.2f);
+			Box(rpt.Sections["Detail"], "txtQty", "Quantity", 0.3f);
+			DataTable t = Products(1);
+			t.Rows[0]["Name"] = "one two three four five six seven eight nine ten";
+			rpt.DataSource = t;
+			rpt.Run();
+			List<PageItem> items = rpt.Document.Pages[0].Items.Where(i => i.Kind == PageItemKind.Control && i.SectionName == "Detail").ToList();
+			Assert.True(items[0].Bounds.Height > 0.5f);
+			Assert.Equal(items[0].Bounds.Bottom + 0.1f, items[1].Bounds.Top, 3);
+
+			// A report header taller than a page is cut between its controls and goes on over the next pages.
+			rpt = Banded(Products(1));
+			Section header = rpt.Sections["ReportHeader"];
+			header.Height = 20f;
+			for (int i = 0; i < 20; i++)
+				Box(header, "txtLine" + i, "Name", i);
+			rpt.Run();
+			List<List<string>> pages = Texts(rpt);
+			Assert.Equal(3, pages.Count);
+			Assert.Equal(20, pages.Sum(p => Section(p, "ReportHeader").Count));
+			Assert.True(rpt.Document.Pages.All(p => p.Items.Where(i => i.Kind == PageItemKind.Text && i.SectionName == "ReportHeader").All(i => i.Bounds.Bottom <= 9.75f + 1e-4f)));
+			Assert.Equal(new[] { "P0" }, Section(pages[2], "Detail"));
+		}
+
+		[Fact]
+		public void SubtotalNamingTheGroupFooterResetsPerGroup()
+		{
+			ActiveReport3 rpt = Banded(Products());
+			TextBox sub = Box(rpt.Sections["GroupFooter1"], "txtSub", "Quantity");
+			sub.SummaryType = SummaryType.SubTotal;
+			sub.SummaryGroup = "GroupFooter1";
+			rpt.Run();
+			Assert.Equal(new[] { "6", "9", "6" }, Section(Texts(rpt).SelectMany(p => p).ToList(), "GroupFooter1"));
+		}
+	}
+}
