@@ -432,7 +432,11 @@ namespace DataDynamics.ActiveReports
 			igy.SetContext(this);
 			igy.AddNamedTypedItem("rpt", GetType(), this);
 			for (int i = 0; i < m_sections.Count; i++)
+			{
 				igy.AddNamedTypedItem(m_sections[i].Name, m_sections[i].GetType(), m_sections[i]);
+				foreach (ARControl control in m_sections[i].Controls)
+					igy.AddNamedTypedItem(control.Name, control.GetType(), control);
+			}
 			igy.SetExternalReferences(m_referencedObjects);
 			igy.AddCode(Script);
 		}
