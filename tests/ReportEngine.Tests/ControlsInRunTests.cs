@@ -353,27 +353,27 @@ namespace ReportEngine.Tests
 			Assert.Equal(0, Items(rpt, "before", PageItemKind.Text).Single().Key);
 			Assert.Equal(1, Items(rpt, "after", PageItemKind.Text).Single().Key);
 
+			// Four details 2.5" high: three fit down a 9" page body, two across a row.
 			foreach (ColumnDirection dir in new[] { ColumnDirection.AcrossDown, ColumnDirection.DownAcross })
 			{
 				DataTable t = Table("N", Enumerable.Range(1, 4).Select(k => new object[] { k.ToString() }).ToArray());
-				ActiveReport3 cols = Report(t, 0.3f, out d);
+				ActiveReport3 cols = Report(t, 2.5f, out d);
 				Detail det = (Detail)d;
 				det.ColumnCount = 2;
 				det.ColumnDirection = dir;
 				cols.PrintWidth = 6f;
 				Add(d, new TextBox(), "txt", 0f, 0f, 1f, 0.2f).DataField = "N";
 				cols.Run();
-				PageItem[] n = Texts(cols, "txt").OrderBy(i => i.Text).ToArray();
-				float left = n[0].Bounds.Left;
-				if (dir == ColumnDirection.AcrossDown)
+				Assert.Equal(1, cols.Document.Pages.Count);
+				PointF[] at = Texts(cols, "txt").OrderBy(i => i.Text).Select(i => i.Bounds.Location).ToArray();
+				float x = at[0].X, y = at[0].Y;
+				PointF[] expected = dir == ColumnDirection.AcrossDown
+					? new[] { new PointF(x, y), new PointF(x + 3f, y), new PointF(x, y + 2.5f), new PointF(x + 3f, y + 2.5f) }
+					: new[] { new PointF(x, y), new PointF(x, y + 2.5f), new PointF(x, y + 5f), new PointF(x + 3f, y) };
+				for (int k = 0; k < 4; k++)
 				{
-					Assert.True(n[1].Bounds.Left >= left + 3f - 0.01f && n[1].Bounds.Top == n[0].Bounds.Top);
-					Assert.True(n[2].Bounds.Left == left && n[2].Bounds.Top > n[0].Bounds.Top);
-				}
-				else
-				{
-					Assert.True(n[1].Bounds.Left == left && n[1].Bounds.Top > n[0].Bounds.Top);
-					Assert.True(n[2].Bounds.Left >= left + 3f - 0.01f);
+					Assert.Equal(expected[k].X, at[k].X, 3);
+					Assert.Equal(expected[k].Y, at[k].Y, 3);
 				}
 			}
 		}

@@ -12,7 +12,7 @@ namespace DataDynamics.ActiveReports
 	/// fit is cut where no control is sliced, or moved whole to the next page; the part left over
 	/// waits (carry) and is placed under the page header of the next page.
 	/// </summary>
-	internal class PageRenderer : IDisposable
+	internal partial class PageRenderer : IDisposable
 	{
 		#region Nested types
 
@@ -309,6 +309,7 @@ namespace DataDynamics.ActiveReports
 		internal void jrp()
 		{
 			y = areaTop;
+			inColumns = false;
 			full = false;
 			bodyEmpty = true;
 			items.Clear();
@@ -480,6 +481,7 @@ namespace DataDynamics.ActiveReports
 			try
 			{
 				item.jtu = ++nextInstanceId;
+				BeginColumn(item, section.Height - start);
 				float avail = areaBottom - bottomReserve - y;
 				if (start == 0f && section.HasSubReports())
 				{
@@ -545,6 +547,7 @@ namespace DataDynamics.ActiveReports
 				items.Add(item);
 				if ((section.anchorFlags & 2) != 0 && !section.underlayNext)
 					y += end - start;
+				EndColumn(item, end - start);
 				if (end < height)
 					full = true;
 				bodyEmpty = false;
@@ -579,7 +582,7 @@ namespace DataDynamics.ActiveReports
 		private RenderRegion NewRegion(RenderItem item, float top, float start, float end, bool last)
 		{
 			RenderRegion region = new RenderRegion();
-			region.jvb = new RectangleF(areaLeft, top, Width, end - start);
+			region.jvb = ColumnBounds(item, top, end - start);
 			region.jvc = page;
 			region.jvd = start;
 			region.jve = end >= item.jtt.Height ? -1f : end;
