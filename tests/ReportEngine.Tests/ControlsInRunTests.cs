@@ -126,10 +126,14 @@ namespace ReportEngine.Tests
 			chk.DataField = "Paid";
 			ReportInfo ri = Add(d, new ReportInfo(), "ri", 5.5f, 0f, 1f, 0.2f);
 			ri.FormatString = "{RunDateTime:yyyy}";
-			Line ln = Add(d, new Line(), "ln", 0f, 0.3f, 2f, 0f);
+			Line ln = Add(d, new Line(), "ln", 0f, 0.1f, 2f, 0f);
 			ln.LineColor = Color.Green;
-			Shape sh = Add(d, new Shape(), "sh", 2f, 0.25f, 0.5f, 0.2f);
+			ln.LineStyle = LineStyle.Dash;
+			ln.LineWeight = 3f;
+			Shape sh = Add(d, new Shape(), "sh", 2f, 0.05f, 0.5f, 0.1f);
+			sh.Style = ShapeType.Ellipse;
 			sh.BackColor = Color.Blue;
+			sh.LineStyle = LineStyle.Dot;
 			rpt.Run();
 
 			Assert.Equal(new[] { "Total", "Total" }, Texts(rpt, "lbl").Select(i => i.Text));
@@ -147,10 +151,18 @@ namespace ReportEngine.Tests
 			Assert.Equal(2, ticks.Count);
 			Assert.True(ticks.All(i => i.Value.Bounds.Top < longs[1].Bounds.Top));
 			Assert.Equal(rpt.RunDateTime.ToString("yyyy"), Texts(rpt, "ri")[0].Text);
+			// Line and shape stand where they were put (beside the growing box, so not moved by it).
+			PageItem top = Items(rpt, "lbl", PageItemKind.Control)[0].Value;
 			PageItem line = Items(rpt, "ln", PageItemKind.Line)[0].Value;
 			Assert.Equal(Color.Green.ToArgb(), line.ForeColor.ToArgb());
-			Assert.Equal(2f, line.P2.X - line.Bounds.X, 3);
-			Assert.Contains(rpt.Document.Pages[0].Items, i => i.ControlName == "sh" && i.BackColor.ToArgb() == Color.Blue.ToArgb());
+			Assert.Equal(LineStyle.Dash, line.PenStyle);
+			Assert.Equal(3, line.PenWidth);
+			Assert.Equal(new PointF(top.Bounds.X, top.Bounds.Y + 0.1f), line.Bounds.Location);
+			Assert.Equal(new PointF(top.Bounds.X + 2f, top.Bounds.Y + 0.1f), line.P2);
+			PageItem shape = Items(rpt, "sh", PageItemKind.Ellipse)[0].Value;
+			Assert.Equal(Color.Blue.ToArgb(), shape.BackColor.ToArgb());
+			Assert.Equal(LineStyle.Dot, shape.PenStyle);
+			Assert.Equal(new RectangleF(top.Bounds.X + 2f, top.Bounds.Y + 0.05f, 0.5f, 0.1f), shape.Bounds);
 		}
 
 		[Fact]
@@ -159,10 +171,12 @@ namespace ReportEngine.Tests
 			Section d;
 			ActiveReport3 rpt = Report(null, 0.5f, out d);
 			((IStyleSheetProvider)rpt).StyleSheet.Add("Big", "font-family: Arial; font-size: 20pt; font-weight: bold");
-			Label lbl = Add(d, new Label(), "lbl", 0f, 0f, 3f, 0.4f);
+			// Class and style are set before the label joins a section with the sheet.
+			Label lbl = new Label();
 			lbl.Text = "Styled";
 			lbl.ClassName = "Big";
 			lbl.Style = "color: #00ff00";
+			Add(d, lbl, "lbl", 0f, 0f, 3f, 0.4f);
 			rpt.Run();
 
 			PageItem t = Texts(rpt, "lbl")[0];
@@ -361,15 +375,22 @@ namespace ReportEngine.Tests
 				Detail det = (Detail)d;
 				det.ColumnCount = 2;
 				det.ColumnDirection = dir;
-				cols.PrintWidth = 6f;
+				det.ColumnSpacing = 0.5f;
+				cols.PrintWidth = 6.5f;
 				Add(d, new TextBox(), "txt", 0f, 0f, 1f, 0.2f).DataField = "N";
+				cols.Sections.InsertReportHF();
+				Section footer = cols.Sections[cols.Sections.Count - 1];
+				footer.Height = 0.3f;
+				Add(footer, new Label(), "end", 0f, 0f, 1f, 0.2f).Text = "end";
 				cols.Run();
 				Assert.Equal(1, cols.Document.Pages.Count);
 				PointF[] at = Texts(cols, "txt").OrderBy(i => i.Text).Select(i => i.Bounds.Location).ToArray();
 				float x = at[0].X, y = at[0].Y;
+				// Columns 3" wide with 0.5" between them; the report footer goes under the lowest detail.
 				PointF[] expected = dir == ColumnDirection.AcrossDown
-					? new[] { new PointF(x, y), new PointF(x + 3f, y), new PointF(x, y + 2.5f), new PointF(x + 3f, y + 2.5f) }
-					: new[] { new PointF(x, y), new PointF(x, y + 2.5f), new PointF(x, y + 5f), new PointF(x + 3f, y) };
+					? new[] { new PointF(x, y), new PointF(x + 3.5f, y), new PointF(x, y + 2.5f), new PointF(x + 3.5f, y + 2.5f) }
+					: new[] { new PointF(x, y), new PointF(x, y + 2.5f), new PointF(x, y + 5f), new PointF(x + 3.5f, y) };
+				Assert.Equal(y + (dir == ColumnDirection.AcrossDown ? 5f : 7.5f), Texts(cols, "end")[0].Bounds.Top, 3);
 				for (int k = 0; k < 4; k++)
 				{
 					Assert.Equal(expected[k].X, at[k].X, 3);
