@@ -195,6 +195,14 @@ namespace ReportEngine.Tests
 			Assert.Equal(3, pages.Count);
 			Assert.Equal(new[] { "A", "B", "C" }, pages.Select(p => Section(p, "GroupHeader1").Single()));
 			Assert.Equal(new[] { "P3", "P4" }, Section(pages[1], "Detail"));
+
+			// A repeating group header prints again at the top of the next page while its group goes on.
+			rpt = Banded(ThreeGroups());
+			((GroupHeader)rpt.Sections["GroupHeader1"]).RepeatStyle = RepeatStyle.OnPage;
+			rpt.Run();
+			pages = Texts(rpt);
+			Assert.Equal(new[] { "B", "C" }, Section(pages[1], "GroupHeader1"));
+			Assert.Equal("GroupHeader1:B", pages[1][1]);
 		}
 
 		[Fact]

@@ -107,6 +107,9 @@ namespace DataDynamics.ActiveReports
 		private bool noData;
 		private ArrayList items = new ArrayList();
 		private ArrayList carry = new ArrayList();
+		/// <summary>Group headers to repeat at the top of the next page, by group index.</summary>
+		private SectionState[] repeats;
+		private bool repeatsPlaced;
 
 		/// <summary>Top of the parent page: repeated headers may print.</summary>
 		internal bool jqj;
@@ -143,7 +146,7 @@ namespace DataDynamics.ActiveReports
 				return;
 			// The body starts: what waits from the last page goes first.
 			headerDone = true;
-			PlaceCarry();
+			BodyStart();
 		}
 
 		internal void jqp(bool noData)
@@ -159,6 +162,7 @@ namespace DataDynamics.ActiveReports
 		{
 			items.Clear();
 			carry.Clear();
+			repeats = null;
 			nextInstanceId = 0;
 			placedDetails = 0;
 			full = false;
@@ -311,6 +315,7 @@ namespace DataDynamics.ActiveReports
 			y = areaTop;
 			full = false;
 			bodyEmpty = true;
+			repeatsPlaced = false;
 			items.Clear();
 			placedDetails = 0;
 			Section footer = layout.PageFooterSection;
@@ -322,7 +327,7 @@ namespace DataDynamics.ActiveReports
 		internal void jrq()
 		{
 			if (headerDone && !full)
-				PlaceCarry();
+				BodyStart();
 		}
 
 		/// <summary>
@@ -349,11 +354,11 @@ namespace DataDynamics.ActiveReports
 				y += section.Height;
 				bodyEmpty = true;
 				headerDone = true;
-				PlaceCarry();
+				BodyStart();
 				return;
 			}
 			if (headerDone)
-				PlaceCarry();
+				BodyStart();
 			if (full || ((section.newPage == NewPage.Before || section.newPage == NewPage.BeforeAfter) && !bodyEmpty))
 			{
 				Carry(item, 0f);
@@ -421,6 +426,34 @@ namespace DataDynamics.ActiveReports
 		private float Width
 		{
 			get { return printWidth > 0f ? printWidth : areaRight - areaLeft; }
+		}
+
+		/// <summary>
+		/// Top of the body: the headers of the groups still going on repeat (once a page), then
+		/// the pieces that wait from the last page.
+		/// </summary>
+		private void BodyStart()
+		{
+			if (!repeatsPlaced)
+			{
+				repeatsPlaced = true;
+				for (int g = 0; repeats != null && g < repeats.Length; g++)
+				{
+					if (repeats[g] == null || full)
+						continue;
+					RenderItem item = new RenderItem();
+					item.jtt = layout.Sections[layout.FirstGroupHeaderIndex + g];
+					item.jtx = SectionType.GroupHeader;
+					item.jul = layout.CurrentExecSubId;
+					item.jue = item.jtt.repeatStyle;
+					item.jui = (repeats[g].jtf & 1) != 0 ? 1 : 0;
+					item.jug = true;
+					item.jto = repeats[g];
+					item.jtn = true;
+					Place(item, 0f);
+				}
+			}
+			PlaceCarry();
 		}
 
 		/// <summary>
@@ -534,12 +567,18 @@ namespace DataDynamics.ActiveReports
 				}
 				// Only empty space below the cut: nothing is left for the next page.
 				bool last = end >= height || end >= ContentBottom(section);
-				if (item.jtx == SectionType.GroupHeader && start == 0f)
+				if (item.jtx == SectionType.GroupHeader && start == 0f && !item.jug)
 				{
 					if (layout.GroupStartPages == null)
 						layout.GroupStartPages = new int[layout.GroupCount];
 					layout.GroupStartPages[section.pageIndex] = layout.Report.iit();
+					if (repeats == null)
+						repeats = new SectionState[layout.GroupCount];
+					bool repeat = section.repeatStyle == RepeatStyle.OnPage || section.repeatStyle == RepeatStyle.All || section.repeatStyle == RepeatStyle.OnPageIncludeNoDetail;
+					repeats[section.pageIndex] = repeat ? section.CreateSnapshot() : null;
 				}
+				if (item.jtx == SectionType.GroupFooter && last && repeats != null && section.pageIndex < repeats.Length)
+					repeats[section.pageIndex] = null;
 				RenderRegion region = NewRegion(item, y, start, end, last);
 				Output(item, region);
 				items.Add(item);
