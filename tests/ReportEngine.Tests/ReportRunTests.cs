@@ -195,6 +195,14 @@ namespace ReportEngine.Tests
 			Assert.Equal(3, pages.Count);
 			Assert.Equal(new[] { "A", "B", "C" }, pages.Select(p => Section(p, "GroupHeader1").Single()));
 			Assert.Equal(new[] { "P3", "P4" }, Section(pages[1], "Detail"));
+
+			// A repeating group header prints again at the top of the next page while its group goes on.
+			rpt = Banded(ThreeGroups());
+			((GroupHeader)rpt.Sections["GroupHeader1"]).RepeatStyle = RepeatStyle.OnPage;
+			rpt.Run();
+			pages = Texts(rpt);
+			Assert.Equal(new[] { "B", "C" }, Section(pages[1], "GroupHeader1"));
+			Assert.Equal("GroupHeader1:B", pages[1][1]);
 		}
 
 		[Fact]
@@ -378,6 +386,16 @@ namespace ReportEngine.Tests
 			sub.SummaryGroup = "GroupFooter1";
 			rpt.Run();
 			Assert.Equal(new[] { "6", "9", "6" }, Section(Texts(rpt).SelectMany(p => p).ToList(), "GroupFooter1"));
+		}
+
+		[Fact]
+		public void ScriptMethodsRunOnSectionAndReportEvents()
+		{
+			ActiveReport3 rpt = Banded(Products(2));
+			rpt.Script = "int rows;\npublic void ActiveReport_ReportStart() { rows = 100; }\n"
+				+ "public void Detail_Format() { rows++; ((DataDynamics.ActiveReports.TextBox)Detail.Controls[\"txtName\"]).Text = \"S\" + rows + \"/\" + rpt.PageNumber; }";
+			rpt.Run();
+			Assert.Equal(new[] { "S101/1", "S102/1" }, Section(Texts(rpt)[0], "Detail"));
 		}
 	}
 }
