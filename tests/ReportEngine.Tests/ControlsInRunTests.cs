@@ -201,6 +201,7 @@ namespace ReportEngine.Tests
 			fromFile.Image = Image.FromFile(file);
 			fromFile.SizeMode = SizeModes.Zoom;
 			fromFile.PictureAlignment = PictureAlignment.TopRight;
+			fromFile.LineWeight = 1.5f;
 			Picture bound = Add(d, new Picture(), "picRow", 3f, 0f, 0.5f, 0.5f);
 			bound.DataField = "Photo";
 			bound.SizeMode = SizeModes.Stretch;
@@ -227,6 +228,7 @@ namespace ReportEngine.Tests
 			again.Run();
 			Bitmap reloaded = (Bitmap)Items(again, "picFile", PageItemKind.Image)[0].Value.Image;
 			Assert.Equal(Color.Red.ToArgb(), reloaded.GetPixel(20, 10).ToArgb());
+			Assert.Equal(1.5f, ((Picture)again.Sections["Detail"].Controls["picFile"]).LineWeight);
 		}
 
 		[Fact]
