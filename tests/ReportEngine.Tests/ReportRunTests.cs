@@ -341,6 +341,18 @@ namespace ReportEngine.Tests
 			// Each parent row grows by the subreport's two 0.25" rows less its 0.1" design height.
 			Assert.Equal(0.25f, texts[1].Bounds.Top - texts[0].Bounds.Top, 3);
 			Assert.Equal(0.35f + 0.4f, texts[3].Bounds.Top - texts[0].Bounds.Top, 3);
+
+			// 50 subreport rows under each of two parent rows go on over the next pages, each once.
+			for (int i = 2; i < 50; i++)
+				lines.Rows.Add("L" + i);
+			rpt = Banded(Products(2));
+			rpt.Sections["Detail"].Controls.Add(sub);
+			rpt.Sections["Detail"].Height = 0.35f;
+			rpt.Run();
+			List<string> all = Texts(rpt).SelectMany(p => p).ToList();
+			List<string> expected = new[] { "x", "y" }.Concat(Enumerable.Range(2, 48).Select(i => "L" + i)).ToList();
+			Assert.Equal(new[] { "P0" }.Concat(expected).Concat(new[] { "P1" }).Concat(expected), all.Where(t => t.StartsWith("ChildDetail:") || t.StartsWith("Detail:P")).Select(t => t.Substring(t.IndexOf(':') + 1)));
+			Assert.True(rpt.Document.Pages.All(p => p.Items.Where(i => i.Kind == PageItemKind.Text).All(i => i.Bounds.Bottom <= 10f + 1e-4f)));
 		}
 
 		[Fact]

@@ -57,6 +57,8 @@ namespace DataDynamics.ActiveReports
 			public bool jur;
 			/// <summary>Where the piece goes when it was laid out but not drawn yet.</summary>
 			public RenderRegion kept;
+			/// <summary>The rest of a section whose subreports go on over the next page.</summary>
+			public bool subreportsGoOn;
 		}
 
 		/// <summary>
@@ -193,6 +195,17 @@ namespace DataDynamics.ActiveReports
 					lastId = item.jtu;
 			}
 			layout.ProcessRunningSummary(lastId, -1, true);
+			foreach (RenderItem rest in carry)
+			{
+				if (!rest.subreportsGoOn)
+					continue;
+				Section section = rest.jtt;
+				SectionState live = section.CreateSnapshot();
+				section.RestoreSnapshot(rest.jto);
+				section.RenderSubReports(rest.jtu, rest.jul, 0f, rest.juo, page);
+				rest.jto = section.FillSnapshot(rest.jto);
+				section.RestoreSnapshot(live);
+			}
 			if (!layout.IsPrintingPass())
 			{
 				layout.ProcessPageTotals();
@@ -512,13 +525,26 @@ namespace DataDynamics.ActiveReports
 			}
 			try
 			{
-				item.jtu = ++nextInstanceId;
+				// A continued piece keeps its id: it names the subreports' run.
+				if (!item.subreportsGoOn)
+					item.jtu = ++nextInstanceId;
 				float avail = areaBottom - bottomReserve - y;
-				if (start == 0f && section.HasSubReports())
+				if (start == 0f && section.HasSubReports() || item.subreportsGoOn)
 				{
 					// The subreports are laid out in the space left; the section grows to hold them.
-					if (live != null)
+					if (item.subreportsGoOn)
+						section.RenderPendingSubReports(item.jtu, item.jul, page);
+					else if (live != null)
+					{
+						// Moved whole to this page: the subreports start over.
+						foreach (ARControl control in section.Controls)
+						{
+							SubReport sub = control as SubReport;
+							if (sub != null && sub.Report != null)
+								sub.Report.iiv().SE_Shutdown();
+						}
 						section.ResetSubReports();
+					}
 					LayoutContext context = new LayoutContext();
 					context.jvl = item.jtu;
 					context.jvm = layout.CurrentExecSubId;
@@ -531,7 +557,14 @@ namespace DataDynamics.ActiveReports
 				float height = section.Height;
 				float end = height;
 				bool pageBreak = false;
-				if (section.breakList != null && section.breakList.Count != 0)
+				// Subreports not done yet go on over the next page: the piece takes the rest of this one.
+				bool goOn = section.HasSubReports() && section.HasPendingSubReport();
+				if (goOn)
+				{
+					end = start + avail;
+					pageBreak = true;
+				}
+				if (!goOn && section.breakList != null && section.breakList.Count != 0)
 				{
 					float pos = section.ComputeBreakPosition(start, avail, ref pageBreak);
 					if (pageBreak && (pos > start || !bodyEmpty))
@@ -566,7 +599,7 @@ namespace DataDynamics.ActiveReports
 					end = Math.Min(cut, height);
 				}
 				// Only empty space below the cut: nothing is left for the next page.
-				bool last = end >= height || end >= ContentBottom(section);
+				bool last = !goOn && (end >= height || end >= ContentBottom(section));
 				if (item.jtx == SectionType.GroupHeader && start == 0f && !item.jug)
 				{
 					if (layout.GroupStartPages == null)
@@ -602,8 +635,11 @@ namespace DataDynamics.ActiveReports
 					rest.jul = item.jul;
 					rest.jue = item.jue;
 					rest.jui = item.jui;
-					rest.jto = item.jto;
-					rest.jtn = item.jtn;
+					// A piece whose subreports go on keeps their state as it is now.
+					rest.jto = goOn ? null : item.jto;
+					rest.jtn = !goOn && item.jtn;
+					rest.jtu = item.jtu;
+					rest.subreportsGoOn = goOn;
 					Carry(rest, end);
 					full = true;
 				}
