@@ -194,7 +194,7 @@ namespace ReportEngine.Tests
 		{
 			string file = Path.Combine(Path.GetTempPath(), "controls-red.png");
 			Solid(40, 20, Color.Red).Save(file, ImageFormat.Png);
-			DataTable t = Table("Photo:System.Byte[]", new object[] { Png(Solid(8, 8, Color.Blue)) }, new object[] { Png(Solid(8, 8, Color.Lime)) });
+			DataTable t = Table("Photo:System.Byte[]", new object[] { Png(Solid(24, 12, Color.Blue)) }, new object[] { Png(Solid(24, 12, Color.Lime)) });
 			Section d;
 			ActiveReport3 rpt = Report(t, 1f, out d);
 			Picture fromFile = Add(d, new Picture(), "picFile", 0f, 0f, 2f, 0.5f);
@@ -204,7 +204,11 @@ namespace ReportEngine.Tests
 			fromFile.LineWeight = 1.5f;
 			Picture bound = Add(d, new Picture(), "picRow", 3f, 0f, 0.5f, 0.5f);
 			bound.DataField = "Photo";
-			bound.SizeMode = SizeModes.Stretch;
+			bound.SizeMode = SizeModes.Clip;
+			bound.PictureAlignment = PictureAlignment.BottomRight;
+			Picture made = Add(d, new Picture(), "picMade", 4f, 0f, 1f, 0.5f);
+			made.Image = Solid(48, 24, Color.Blue);
+			made.SizeMode = SizeModes.Clip;
 			rpt.Run();
 
 			// Zoomed to the height, the 2:1 image takes the right half of the box.
@@ -217,6 +221,15 @@ namespace ReportEngine.Tests
 			Assert.Equal(2, rows.Count);
 			Assert.Equal(Color.Blue.ToArgb(), ((Bitmap)rows[0].Value.Image).GetPixel(4, 4).ToArgb());
 			Assert.Equal(Color.Lime.ToArgb(), ((Bitmap)rows[1].Value.Image).GetPixel(4, 4).ToArgb());
+			// Clipped at its natural size (96 pixels an inch) in the bottom right corner, inside the frame.
+			RectangleF box = Items(rpt, "picRow", PageItemKind.Control)[0].Value.Bounds;
+			RectangleF at = rows[0].Value.Bounds;
+			Assert.Equal(0.25f, at.Width, 3);
+			Assert.Equal(0.125f, at.Height, 3);
+			Assert.Equal(box.Right - 1f / 144, at.Right, 3);
+			Assert.Equal(box.Bottom - 1f / 144, at.Bottom, 3);
+			// A bitmap made in memory has no resolution of its own: it is taken at 96 pixels an inch.
+			Assert.Equal(new SizeF(0.5f, 0.25f), Items(rpt, "picMade", PageItemKind.Image)[0].Value.Bounds.Size);
 
 			// Embedded in a saved layout, the picture loads and draws the same pixels.
 			MemoryStream layout = new MemoryStream();

@@ -37,11 +37,12 @@ namespace DataDynamics.ActiveReports
 		}
 
 		/// <summary>
-		/// Horizontal pixels per inch.
+		/// Horizontal pixels per inch; 96 (the screen's) for an image that gives none, as a bitmap
+		/// made in memory does here.
 		/// </summary>
 		internal float width_unit
 		{
-			get { return HorizontalResolution; }
+			get { return HorizontalResolution > 0 ? HorizontalResolution : 96f; }
 		}
 
 		/// <summary>
@@ -49,7 +50,7 @@ namespace DataDynamics.ActiveReports
 		/// </summary>
 		internal float height_unit
 		{
-			get { return VerticalResolution; }
+			get { return VerticalResolution > 0 ? VerticalResolution : 96f; }
 		}
 
 		internal void Write( BinaryWriter writer, bool writeMagic )
