@@ -279,6 +279,10 @@ namespace ReportEngine.Tests
 			// Lower case letters are not Code 39: the run reports the barcode's own error.
 			t.Rows[1][0] = "bad";
 			Assert.Throws<Barcode.BarCodeDataException>(() => rpt.Run());
+			Assert.Equal(ActiveReport3.ReportState.Completed, rpt.State);
+			t.Rows[1][0] = "OK-2";
+			rpt.Run();
+			Assert.Equal(2, Items(rpt, "c39", PageItemKind.Control).Count);
 		}
 
 		const string Letter = @"{\rtf1\ansi{\fonttbl{\f0 Arial;}}{\colortbl;\red255\green0\blue0;}\pard\f0\fs20 Dear \b [CustomerName]\b0 , \cf1 thanks\cf0\par}";

@@ -307,10 +307,12 @@ namespace DataDynamics.ActiveReports
 					m_document.Pages.Add(igu);
 				}
 				layout.FinalizeSummaries();
-				engine.SE_Shutdown();
 			}
 			finally
 			{
+				// Also after a control's error, so the data closes and the next run starts over.
+				if (initialized)
+					engine.SE_Shutdown();
 				ijo();
 				for (int i = 0; i < m_sections.Count; i++)
 					m_sections[i].ReleaseScriptHost();
