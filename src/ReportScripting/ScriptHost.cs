@@ -511,7 +511,7 @@ namespace ReportScripting
 				for (int idx = 0; idx < count; idx++)
 				{
 					ScriptItem namedItem = (ScriptItem)context.Items[idx];
-					source.AppendFormat("public {0} {1};\r\n", namedItem.ItemType.ToString(), namedItem.Name);
+					source.AppendFormat("public {0} {1};\r\n", namedItem.ItemType != null ? namedItem.ItemType.ToString() : namedItem.TypeString, namedItem.Name);
 				}
                 // One declaration line per item follows the expressions, e.g. 3 expressions and 2
                 // items give 21 + 2 = 23.
@@ -549,7 +549,7 @@ namespace ReportScripting
 				for (int idx = 0; idx < count; idx++)
 				{
 					ScriptItem namedItem = (ScriptItem)context.Items[idx];
-					source.AppendFormat("Public {0} as {1}\r\n", namedItem.Name, namedItem.ItemType.ToString());
+					source.AppendFormat("Public {0} as {1}\r\n", namedItem.Name, namedItem.ItemType != null ? namedItem.ItemType.ToString() : namedItem.TypeString);
 				}
                 scriptStartLine = itemStartLine + ((context.Items == null) ? 0 : context.Items.Count);
 				source.Append(context.Code);
@@ -655,6 +655,9 @@ namespace ReportScripting
 			for (int itemIndex = 0; itemIndex < itemTotal; itemIndex++)
 			{
 				ScriptItem typedItem = (ScriptItem)context.Items[itemIndex];
+				// Items added by type name need no reference of their own.
+				if (typedItem.ItemType == null)
+					continue;
 				location = typedItem.ItemType.Assembly.Location;
 				if (referenced.Contains(location) == false)
 				{

@@ -433,6 +433,13 @@ namespace ReportEngine.Tests
 			rpt.Script = "public void Detail_Format()\n{\n\ttxtName.Text = 5;\n}";
 			ReportScriptException ex = Assert.Throws<ReportScriptException>(() => rpt.Run());
 			Assert.Contains("line 3", ex.Message);
+
+			// An item added by its type name compiles as a field of that type.
+			ReportScripting.ScriptHost host = new ReportScripting.ScriptHost();
+			host.SetContext(rpt);
+			host.AddNamedItem("greeting", "System.String", "hi");
+			host.AddCode("public object Get() { return greeting; }");
+			Assert.Equal("hi", host.InvokeMethod("Get"));
 		}
 
 		[Fact]
