@@ -203,6 +203,23 @@ namespace ReportEngine.Tests
 			pages = Texts(rpt);
 			Assert.Equal(new[] { "B", "C" }, Section(pages[1], "GroupHeader1"));
 			Assert.Equal("GroupHeader1:B", pages[1][1]);
+
+			// A footer printed at the bottom ends its page; a header kept with its first detail moves on.
+			rpt = Banded(Products());
+			((GroupFooter)rpt.Sections["GroupFooter1"]).PrintAtBottom = true;
+			rpt.Run();
+			pages = Texts(rpt);
+			Assert.Equal(4, pages.Count);
+			Assert.Equal(new[] { "GroupFooter1:GroupFooter1", "PageFooter:PageFooter" }, pages[0].Skip(pages[0].Count - 2));
+			Assert.True(rpt.Document.Pages[0].Items.Where(i => i.Kind == PageItemKind.Text && i.SectionName == "GroupFooter1").All(i => i.Bounds.Top > 9.5f));
+
+			rpt = Banded(ThreeGroups());
+			rpt.Sections["ReportHeader"].Height = 2.75f;
+			((GroupHeader)rpt.Sections["GroupHeader1"]).GroupKeepTogether = GroupKeepTogether.FirstDetail;
+			rpt.Run();
+			pages = Texts(rpt);
+			Assert.Equal(new[] { "A" }, Section(pages[0], "GroupHeader1"));
+			Assert.Equal(new[] { "B", "C" }, Section(pages[1], "GroupHeader1"));
 		}
 
 		[Fact]

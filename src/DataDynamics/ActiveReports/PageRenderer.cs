@@ -564,6 +564,19 @@ namespace DataDynamics.ActiveReports
 					end = start + avail;
 					pageBreak = true;
 				}
+				else if (start == 0f && !bodyEmpty && item.jtx == SectionType.GroupHeader && section.groupKeepTogether != GroupKeepTogether.None
+					&& height + layout.Sections[layout.FirstGroupHeaderIndex + layout.GroupCount].Height > avail)
+				{
+					// The group header goes to the next page when its first detail would not fit under it.
+					Carry(item, 0f);
+					full = true;
+					return;
+				}
+				if (section.printAtBottom && start == 0f && height <= avail)
+				{
+					y = areaBottom - bottomReserve - height;
+					avail = height;
+				}
 				if (!goOn && section.breakList != null && section.breakList.Count != 0)
 				{
 					float pos = section.ComputeBreakPosition(start, avail, ref pageBreak);
@@ -617,7 +630,7 @@ namespace DataDynamics.ActiveReports
 				items.Add(item);
 				if ((section.anchorFlags & 2) != 0 && !section.underlayNext)
 					y += end - start;
-				if (end < height)
+				if (end < height || section.printAtBottom)
 					full = true;
 				bodyEmpty = false;
 				if (last)
