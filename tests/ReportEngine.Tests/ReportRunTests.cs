@@ -426,5 +426,40 @@ namespace ReportEngine.Tests
 			rpt.Run();
 			Assert.Equal(new[] { "S101/1", "S102/1" }, Section(Texts(rpt)[0], "Detail"));
 		}
+
+		[Fact]
+		public void DetailColumnsDownAcrossAndAcrossDown()
+		{
+			foreach (ColumnDirection direction in new[] { ColumnDirection.DownAcross, ColumnDirection.AcrossDown })
+			{
+				ActiveReport3 rpt = new ActiveReport3();
+				rpt.Sections.Insert(0, SectionType.Detail, "Detail");
+				rpt.Sections.InsertReportHF();
+				Detail detail = (Detail)rpt.Sections["Detail"];
+				detail.Height = 0.25f;
+				detail.ColumnCount = 2;
+				detail.ColumnSpacing = 0.5f;
+				detail.ColumnDirection = direction;
+				Box(detail, "txtName", "Name").Size = new SizeF(1f, 0.2f);
+				Box(rpt.Sections["ReportFooter"], "txtEnd", "Name");
+				rpt.DataSource = Products(40);
+				rpt.Run();
+				// 35 rows fill a column under the 0.25" report header; two 3" columns 0.5" apart.
+				List<PageItem> names = rpt.Document.Pages[0].Items.Where(i => i.Kind == PageItemKind.Text && i.SectionName == "Detail").ToList();
+				Assert.Equal(40, names.Count);
+				for (int row = 0; row < 40; row++)
+				{
+					int col = direction == ColumnDirection.DownAcross ? row / 35 : row % 2;
+					int line = direction == ColumnDirection.DownAcross ? row % 35 : row / 2;
+					PageItem name = names.Single(n => n.Text == "P" + row);
+					Assert.InRange(name.Bounds.Left - (1f + col * 3.5f), 0f, 0.02f);
+					Assert.InRange(name.Bounds.Top - (1.25f + line * 0.25f), 0f, 0.02f);
+				}
+				// The report footer goes under the lower column.
+				PageItem end = rpt.Document.Pages.Last().Items.Single(i => i.Kind == PageItemKind.Text && i.SectionName == "ReportFooter");
+				Assert.Equal(direction == ColumnDirection.DownAcross ? 2 : 1, rpt.Document.Pages.Count);
+				Assert.InRange(end.Bounds.Top - (direction == ColumnDirection.DownAcross ? 1f : 6.25f), 0f, 0.02f);
+			}
+		}
 	}
 }

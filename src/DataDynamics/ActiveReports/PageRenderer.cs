@@ -112,6 +112,11 @@ namespace DataDynamics.ActiveReports
 		/// <summary>Group headers to repeat at the top of the next page, by group index.</summary>
 		private SectionState[] repeats;
 		private bool repeatsPlaced;
+		// Multi-column detail: the column in use, where the columns start and how low they reach.
+		private bool inColumns;
+		private int column;
+		private float columnsTop, columnsBottom;
+		private float placeX, placeWidth;
 
 		/// <summary>Top of the parent page: repeated headers may print.</summary>
 		internal bool jqj;
@@ -158,6 +163,8 @@ namespace DataDynamics.ActiveReports
 
 		internal void jqq()
 		{
+			inColumns = false;
+			column = 0;
 		}
 
 		internal void jqr()
@@ -329,6 +336,8 @@ namespace DataDynamics.ActiveReports
 			full = false;
 			bodyEmpty = true;
 			repeatsPlaced = false;
+			inColumns = false;
+			column = 0;
 			items.Clear();
 			placedDetails = 0;
 			Section footer = layout.PageFooterSection;
@@ -393,7 +402,7 @@ namespace DataDynamics.ActiveReports
 
 		internal float jsc()
 		{
-			return y - areaTop;
+			return (inColumns ? Math.Max(y, columnsBottom) : y) - areaTop;
 		}
 
 		internal void jsd(bool all)
@@ -503,6 +512,8 @@ namespace DataDynamics.ActiveReports
 
 		private void PlaceWhole(RenderItem item, float top)
 		{
+			placeX = areaLeft;
+			placeWidth = Width;
 			item.jtu = ++nextInstanceId;
 			RenderRegion region = NewRegion(item, top, 0f, item.jtt.Height, true);
 			Output(item, region);
@@ -528,6 +539,10 @@ namespace DataDynamics.ActiveReports
 				// A continued piece keeps its id: it names the subreports' run.
 				if (!item.subreportsGoOn)
 					item.jtu = ++nextInstanceId;
+				bool columnar = layout.HasMultipleColumns() && (item.jtx == SectionType.Detail
+					|| (item.jtx == SectionType.GroupHeader || item.jtx == SectionType.GroupFooter) && section.columnLayoutEnabled);
+				ChooseColumn(columnar, section.Height - start);
+				float rowTop = y;
 				float avail = areaBottom - bottomReserve - y;
 				if (start == 0f && section.HasSubReports() || item.subreportsGoOn)
 				{
@@ -630,6 +645,21 @@ namespace DataDynamics.ActiveReports
 				items.Add(item);
 				if ((section.anchorFlags & 2) != 0 && !section.underlayNext)
 					y += end - start;
+				if (columnar)
+				{
+					columnsBottom = Math.Max(columnsBottom, y);
+					// Across then down: the next section goes beside this one while the row has room.
+					if (layout.ColumnLayout == ColumnDirection.AcrossDown)
+					{
+						if (++column < layout.ColumnCount)
+							y = rowTop;
+						else
+						{
+							column = 0;
+							y = columnsBottom;
+						}
+					}
+				}
 				if (end < height || section.printAtBottom)
 					full = true;
 				bodyEmpty = false;
@@ -667,16 +697,49 @@ namespace DataDynamics.ActiveReports
 		private RenderRegion NewRegion(RenderItem item, float top, float start, float end, bool last)
 		{
 			RenderRegion region = new RenderRegion();
-			region.jvb = new RectangleF(areaLeft, top, Width, end - start);
+			region.jvb = new RectangleF(placeX, top, placeWidth, end - start);
 			region.jvc = page;
 			region.jvd = start;
 			region.jve = end >= item.jtt.Height ? -1f : end;
-			item.jts = new PointF(0f, top - areaTop);
+			item.jts = new PointF(placeX - areaLeft, top - areaTop);
 			item.juo = start;
 			item.jup = end - start;
 			item.jtp = true;
 			item.jur = last;
 			return region;
+		}
+
+		/// <summary>
+		/// Picks where the next section goes: the full width under the columns, or a column; down
+		/// then across, a section that does not fit at the bottom of a column starts the next one.
+		/// </summary>
+		private void ChooseColumn(bool columnar, float needed)
+		{
+			placeX = areaLeft;
+			placeWidth = Width;
+			if (!columnar)
+			{
+				if (inColumns)
+					y = Math.Max(y, columnsBottom);
+				inColumns = false;
+				column = 0;
+				return;
+			}
+			if (!inColumns)
+			{
+				inColumns = true;
+				column = 0;
+				columnsTop = y;
+				columnsBottom = y;
+			}
+			else if (layout.ColumnLayout == ColumnDirection.DownAcross && needed > areaBottom - bottomReserve - y && column < layout.ColumnCount - 1)
+			{
+				column++;
+				y = columnsTop;
+			}
+			int count = layout.ColumnCount;
+			placeWidth = (Width - layout.ColumnWidth * (count - 1)) / count;
+			placeX = areaLeft + column * (placeWidth + layout.ColumnWidth);
 		}
 
 		/// <summary>
