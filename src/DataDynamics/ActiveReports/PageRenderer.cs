@@ -12,7 +12,7 @@ namespace DataDynamics.ActiveReports
 	/// fit is cut where no control is sliced, or moved whole to the next page; the part left over
 	/// waits (carry) and is placed under the page header of the next page.
 	/// </summary>
-	internal partial class PageRenderer : IDisposable
+	internal class PageRenderer : IDisposable
 	{
 		#region Nested types
 
@@ -112,6 +112,11 @@ namespace DataDynamics.ActiveReports
 		/// <summary>Group headers to repeat at the top of the next page, by group index.</summary>
 		private SectionState[] repeats;
 		private bool repeatsPlaced;
+		// Multi-column detail: the column in use, where the columns start and how low they reach.
+		private bool inColumns;
+		private int column;
+		private float columnsTop, columnsBottom;
+		private float placeX, placeWidth;
 
 		/// <summary>Top of the parent page: repeated headers may print.</summary>
 		internal bool jqj;
@@ -158,6 +163,8 @@ namespace DataDynamics.ActiveReports
 
 		internal void jqq()
 		{
+			inColumns = false;
+			column = 0;
 		}
 
 		internal void jqr()
@@ -326,10 +333,11 @@ namespace DataDynamics.ActiveReports
 		internal void jrp()
 		{
 			y = areaTop;
-			inColumns = false;
 			full = false;
 			bodyEmpty = true;
 			repeatsPlaced = false;
+			inColumns = false;
+			column = 0;
 			items.Clear();
 			placedDetails = 0;
 			Section footer = layout.PageFooterSection;
@@ -394,7 +402,7 @@ namespace DataDynamics.ActiveReports
 
 		internal float jsc()
 		{
-			return y - areaTop;
+			return (inColumns ? Math.Max(y, columnsBottom) : y) - areaTop;
 		}
 
 		internal void jsd(bool all)
@@ -504,6 +512,8 @@ namespace DataDynamics.ActiveReports
 
 		private void PlaceWhole(RenderItem item, float top)
 		{
+			placeX = areaLeft;
+			placeWidth = Width;
 			item.jtu = ++nextInstanceId;
 			RenderRegion region = NewRegion(item, top, 0f, item.jtt.Height, true);
 			Output(item, region);
@@ -529,7 +539,10 @@ namespace DataDynamics.ActiveReports
 				// A continued piece keeps its id: it names the subreports' run.
 				if (!item.subreportsGoOn)
 					item.jtu = ++nextInstanceId;
-				BeginColumn(item, section.Height - start);
+				bool columnar = layout.HasMultipleColumns() && (item.jtx == SectionType.Detail
+					|| (item.jtx == SectionType.GroupHeader || item.jtx == SectionType.GroupFooter) && section.columnLayoutEnabled);
+				ChooseColumn(columnar, section.Height - start);
+				float rowTop = y;
 				float avail = areaBottom - bottomReserve - y;
 				if (start == 0f && section.HasSubReports() || item.subreportsGoOn)
 				{
@@ -565,6 +578,19 @@ namespace DataDynamics.ActiveReports
 				{
 					end = start + avail;
 					pageBreak = true;
+				}
+				else if (start == 0f && !bodyEmpty && item.jtx == SectionType.GroupHeader && section.groupKeepTogether != GroupKeepTogether.None
+					&& height + layout.Sections[layout.FirstGroupHeaderIndex + layout.GroupCount].Height > avail)
+				{
+					// The group header goes to the next page when its first detail would not fit under it.
+					Carry(item, 0f);
+					full = true;
+					return;
+				}
+				if (section.printAtBottom && start == 0f && height <= avail)
+				{
+					y = areaBottom - bottomReserve - height;
+					avail = height;
 				}
 				if (!goOn && section.breakList != null && section.breakList.Count != 0)
 				{
@@ -619,8 +645,22 @@ namespace DataDynamics.ActiveReports
 				items.Add(item);
 				if ((section.anchorFlags & 2) != 0 && !section.underlayNext)
 					y += end - start;
-				EndColumn(item, end - start);
-				if (end < height)
+				if (columnar)
+				{
+					columnsBottom = Math.Max(columnsBottom, y);
+					// Across then down: the next section goes beside this one while the row has room.
+					if (layout.ColumnLayout == ColumnDirection.AcrossDown)
+					{
+						if (++column < layout.ColumnCount)
+							y = rowTop;
+						else
+						{
+							column = 0;
+							y = columnsBottom;
+						}
+					}
+				}
+				if (end < height || section.printAtBottom)
 					full = true;
 				bodyEmpty = false;
 				if (last)
@@ -657,16 +697,49 @@ namespace DataDynamics.ActiveReports
 		private RenderRegion NewRegion(RenderItem item, float top, float start, float end, bool last)
 		{
 			RenderRegion region = new RenderRegion();
-			region.jvb = ColumnBounds(item, top, end - start);
+			region.jvb = new RectangleF(placeX, top, placeWidth, end - start);
 			region.jvc = page;
 			region.jvd = start;
 			region.jve = end >= item.jtt.Height ? -1f : end;
-			item.jts = new PointF(0f, top - areaTop);
+			item.jts = new PointF(placeX - areaLeft, top - areaTop);
 			item.juo = start;
 			item.jup = end - start;
 			item.jtp = true;
 			item.jur = last;
 			return region;
+		}
+
+		/// <summary>
+		/// Picks where the next section goes: the full width under the columns, or a column; down
+		/// then across, a section that does not fit at the bottom of a column starts the next one.
+		/// </summary>
+		private void ChooseColumn(bool columnar, float needed)
+		{
+			placeX = areaLeft;
+			placeWidth = Width;
+			if (!columnar)
+			{
+				if (inColumns)
+					y = Math.Max(y, columnsBottom);
+				inColumns = false;
+				column = 0;
+				return;
+			}
+			if (!inColumns)
+			{
+				inColumns = true;
+				column = 0;
+				columnsTop = y;
+				columnsBottom = y;
+			}
+			else if (layout.ColumnLayout == ColumnDirection.DownAcross && needed > areaBottom - bottomReserve - y && column < layout.ColumnCount - 1)
+			{
+				column++;
+				y = columnsTop;
+			}
+			int count = layout.ColumnCount;
+			placeWidth = (Width - layout.ColumnWidth * (count - 1)) / count;
+			placeX = areaLeft + column * (placeWidth + layout.ColumnWidth);
 		}
 
 		/// <summary>
