@@ -504,17 +504,17 @@ namespace ReportScripting
 					source.AppendFormat("\treturn {0};\r\n", (string)context.Expressions[idx]);
 					source.Append("}\r\n");
 				}
-                // Each expression method is emitted as four lines, e.g. 3 expressions give
-                // itemStartLine 16.
-                itemStartLine = count * 4 + 4;
+                // Each expression method is emitted as four lines after the eight header lines,
+                // e.g. 3 expressions give itemStartLine 21.
+                itemStartLine = count * 4 + 9;
 				count = (context.Items == null) ? 0 : context.Items.Count;
 				for (int idx = 0; idx < count; idx++)
 				{
 					ScriptItem namedItem = (ScriptItem)context.Items[idx];
-					source.AppendFormat("public {0} {1};\r\n", namedItem.ItemType.ToString(), namedItem.Name);
+					source.AppendFormat("public {0} {1};\r\n", namedItem.ItemType != null ? namedItem.ItemType.ToString() : namedItem.TypeString, namedItem.Name);
 				}
                 // One declaration line per item follows the expressions, e.g. 3 expressions and 2
-                // items give 16 + 2 = 18.
+                // items give 21 + 2 = 23.
                 scriptStartLine = itemStartLine + ((context.Items == null) ? 0 : context.Items.Count);
 				source.Append(context.Code);
 				source.Append("\r\n}\r\n");
@@ -544,12 +544,12 @@ namespace ReportScripting
 					source.AppendFormat("\treturn {0}\r\n", (string)context.Expressions[idx]);
 					source.Append("End Sub\r\n");
 				}
-                itemStartLine = count * 4 + 4;
+                itemStartLine = count * 4 + 15;
 				count = (context.Items == null) ? 0 : context.Items.Count;
 				for (int idx = 0; idx < count; idx++)
 				{
 					ScriptItem namedItem = (ScriptItem)context.Items[idx];
-					source.AppendFormat("Public {0} as {1}\r\n", namedItem.Name, namedItem.ItemType.ToString());
+					source.AppendFormat("Public {0} as {1}\r\n", namedItem.Name, namedItem.ItemType != null ? namedItem.ItemType.ToString() : namedItem.TypeString);
 				}
                 scriptStartLine = itemStartLine + ((context.Items == null) ? 0 : context.Items.Count);
 				source.Append(context.Code);
@@ -655,6 +655,9 @@ namespace ReportScripting
 			for (int itemIndex = 0; itemIndex < itemTotal; itemIndex++)
 			{
 				ScriptItem typedItem = (ScriptItem)context.Items[itemIndex];
+				// Items added by type name need no reference of their own.
+				if (typedItem.ItemType == null)
+					continue;
 				location = typedItem.ItemType.Assembly.Location;
 				if (referenced.Contains(location) == false)
 				{
@@ -705,9 +708,10 @@ namespace ReportScripting
 						}
 						else
 						{
-							if (error.Line >= 4 && error.Line < itemStartLine)
+							int expressionStartLine = itemStartLine - 4 * ((context.Expressions == null) ? 0 : context.Expressions.Count);
+							if (error.Line >= expressionStartLine && error.Line < itemStartLine)
 							{
-								int expressionIndex = ((error.Line - 4) / 4) + 1;
+								int expressionIndex = (error.Line - expressionStartLine) / 4;
 								errors.AppendFormat("Script Compile Error in control expression {0} [={1}]\r\n", (string)context.ExpressionNames[expressionIndex], (string)context.Expressions[expressionIndex]);
 								errors.AppendFormat("\t {0}\r\n\r\n", error.ErrorText);
 							}

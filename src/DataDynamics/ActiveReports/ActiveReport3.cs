@@ -307,10 +307,12 @@ namespace DataDynamics.ActiveReports
 					m_document.Pages.Add(igu);
 				}
 				layout.FinalizeSummaries();
-				engine.SE_Shutdown();
 			}
 			finally
 			{
+				// Also after a control's error, so the data closes and the next run starts over.
+				if (initialized)
+					engine.SE_Shutdown();
 				ijo();
 				for (int i = 0; i < m_sections.Count; i++)
 					m_sections[i].ReleaseScriptHost();
@@ -433,7 +435,11 @@ namespace DataDynamics.ActiveReports
 			igy.SetContext(this);
 			igy.AddNamedTypedItem("rpt", GetType(), this);
 			for (int i = 0; i < m_sections.Count; i++)
+			{
 				igy.AddNamedTypedItem(m_sections[i].Name, m_sections[i].GetType(), m_sections[i]);
+				foreach (ARControl control in m_sections[i].Controls)
+					igy.AddNamedTypedItem(control.Name, control.GetType(), control);
+			}
 			igy.SetExternalReferences(m_referencedObjects);
 			igy.AddCode(Script);
 		}

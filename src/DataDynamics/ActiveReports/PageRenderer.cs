@@ -57,6 +57,8 @@ namespace DataDynamics.ActiveReports
 			public bool jur;
 			/// <summary>Where the piece goes when it was laid out but not drawn yet.</summary>
 			public RenderRegion kept;
+			/// <summary>The rest of a section whose subreports go on over the next page.</summary>
+			public bool subreportsGoOn;
 		}
 
 		/// <summary>
@@ -107,6 +109,14 @@ namespace DataDynamics.ActiveReports
 		private bool noData;
 		private ArrayList items = new ArrayList();
 		private ArrayList carry = new ArrayList();
+		/// <summary>Group headers to repeat at the top of the next page, by group index.</summary>
+		private SectionState[] repeats;
+		private bool repeatsPlaced;
+		// Multi-column detail: the column in use, where the columns start and how low they reach.
+		private bool inColumns;
+		private int column;
+		private float columnsTop, columnsBottom;
+		private float placeX, placeWidth;
 
 		/// <summary>Top of the parent page: repeated headers may print.</summary>
 		internal bool jqj;
@@ -143,7 +153,7 @@ namespace DataDynamics.ActiveReports
 				return;
 			// The body starts: what waits from the last page goes first.
 			headerDone = true;
-			PlaceCarry();
+			BodyStart();
 		}
 
 		internal void jqp(bool noData)
@@ -153,12 +163,15 @@ namespace DataDynamics.ActiveReports
 
 		internal void jqq()
 		{
+			inColumns = false;
+			column = 0;
 		}
 
 		internal void jqr()
 		{
 			items.Clear();
 			carry.Clear();
+			repeats = null;
 			nextInstanceId = 0;
 			placedDetails = 0;
 			full = false;
@@ -189,6 +202,17 @@ namespace DataDynamics.ActiveReports
 					lastId = item.jtu;
 			}
 			layout.ProcessRunningSummary(lastId, -1, true);
+			foreach (RenderItem rest in carry)
+			{
+				if (!rest.subreportsGoOn)
+					continue;
+				Section section = rest.jtt;
+				SectionState live = section.CreateSnapshot();
+				section.RestoreSnapshot(rest.jto);
+				section.RenderSubReports(rest.jtu, rest.jul, 0f, rest.juo, page);
+				rest.jto = section.FillSnapshot(rest.jto);
+				section.RestoreSnapshot(live);
+			}
 			if (!layout.IsPrintingPass())
 			{
 				layout.ProcessPageTotals();
@@ -311,6 +335,9 @@ namespace DataDynamics.ActiveReports
 			y = areaTop;
 			full = false;
 			bodyEmpty = true;
+			repeatsPlaced = false;
+			inColumns = false;
+			column = 0;
 			items.Clear();
 			placedDetails = 0;
 			Section footer = layout.PageFooterSection;
@@ -322,7 +349,7 @@ namespace DataDynamics.ActiveReports
 		internal void jrq()
 		{
 			if (headerDone && !full)
-				PlaceCarry();
+				BodyStart();
 		}
 
 		/// <summary>
@@ -349,11 +376,11 @@ namespace DataDynamics.ActiveReports
 				y += section.Height;
 				bodyEmpty = true;
 				headerDone = true;
-				PlaceCarry();
+				BodyStart();
 				return;
 			}
 			if (headerDone)
-				PlaceCarry();
+				BodyStart();
 			if (full || ((section.newPage == NewPage.Before || section.newPage == NewPage.BeforeAfter) && !bodyEmpty))
 			{
 				Carry(item, 0f);
@@ -375,7 +402,7 @@ namespace DataDynamics.ActiveReports
 
 		internal float jsc()
 		{
-			return y - areaTop;
+			return (inColumns ? Math.Max(y, columnsBottom) : y) - areaTop;
 		}
 
 		internal void jsd(bool all)
@@ -424,6 +451,34 @@ namespace DataDynamics.ActiveReports
 		}
 
 		/// <summary>
+		/// Top of the body: the headers of the groups still going on repeat (once a page), then
+		/// the pieces that wait from the last page.
+		/// </summary>
+		private void BodyStart()
+		{
+			if (!repeatsPlaced)
+			{
+				repeatsPlaced = true;
+				for (int g = 0; repeats != null && g < repeats.Length; g++)
+				{
+					if (repeats[g] == null || full)
+						continue;
+					RenderItem item = new RenderItem();
+					item.jtt = layout.Sections[layout.FirstGroupHeaderIndex + g];
+					item.jtx = SectionType.GroupHeader;
+					item.jul = layout.CurrentExecSubId;
+					item.jue = item.jtt.repeatStyle;
+					item.jui = (repeats[g].jtf & 1) != 0 ? 1 : 0;
+					item.jug = true;
+					item.jto = repeats[g];
+					item.jtn = true;
+					Place(item, 0f);
+				}
+			}
+			PlaceCarry();
+		}
+
+		/// <summary>
 		/// Places the pieces that wait from the last page, as long as the page is not full.
 		/// </summary>
 		private void PlaceCarry()
@@ -457,6 +512,8 @@ namespace DataDynamics.ActiveReports
 
 		private void PlaceWhole(RenderItem item, float top)
 		{
+			placeX = areaLeft;
+			placeWidth = Width;
 			item.jtu = ++nextInstanceId;
 			RenderRegion region = NewRegion(item, top, 0f, item.jtt.Height, true);
 			Output(item, region);
@@ -479,13 +536,30 @@ namespace DataDynamics.ActiveReports
 			}
 			try
 			{
-				item.jtu = ++nextInstanceId;
+				// A continued piece keeps its id: it names the subreports' run.
+				if (!item.subreportsGoOn)
+					item.jtu = ++nextInstanceId;
+				bool columnar = layout.HasMultipleColumns() && (item.jtx == SectionType.Detail
+					|| (item.jtx == SectionType.GroupHeader || item.jtx == SectionType.GroupFooter) && section.columnLayoutEnabled);
+				ChooseColumn(columnar, section.Height - start);
+				float rowTop = y;
 				float avail = areaBottom - bottomReserve - y;
-				if (start == 0f && section.HasSubReports())
+				if (start == 0f && section.HasSubReports() || item.subreportsGoOn)
 				{
 					// The subreports are laid out in the space left; the section grows to hold them.
-					if (live != null)
+					if (item.subreportsGoOn)
+						section.RenderPendingSubReports(item.jtu, item.jul, page);
+					else if (live != null)
+					{
+						// Moved whole to this page: the subreports start over.
+						foreach (ARControl control in section.Controls)
+						{
+							SubReport sub = control as SubReport;
+							if (sub != null && sub.Report != null)
+								sub.Report.iiv().SE_Shutdown();
+						}
 						section.ResetSubReports();
+					}
 					LayoutContext context = new LayoutContext();
 					context.jvl = item.jtu;
 					context.jvm = layout.CurrentExecSubId;
@@ -498,7 +572,27 @@ namespace DataDynamics.ActiveReports
 				float height = section.Height;
 				float end = height;
 				bool pageBreak = false;
-				if (section.breakList != null && section.breakList.Count != 0)
+				// Subreports not done yet go on over the next page: the piece takes the rest of this one.
+				bool goOn = section.HasSubReports() && section.HasPendingSubReport();
+				if (goOn)
+				{
+					end = start + avail;
+					pageBreak = true;
+				}
+				else if (start == 0f && !bodyEmpty && item.jtx == SectionType.GroupHeader && section.groupKeepTogether != GroupKeepTogether.None
+					&& height + layout.Sections[layout.FirstGroupHeaderIndex + layout.GroupCount].Height > avail)
+				{
+					// The group header goes to the next page when its first detail would not fit under it.
+					Carry(item, 0f);
+					full = true;
+					return;
+				}
+				if (section.printAtBottom && start == 0f && height <= avail)
+				{
+					y = areaBottom - bottomReserve - height;
+					avail = height;
+				}
+				if (!goOn && section.breakList != null && section.breakList.Count != 0)
 				{
 					float pos = section.ComputeBreakPosition(start, avail, ref pageBreak);
 					if (pageBreak && (pos > start || !bodyEmpty))
@@ -533,19 +627,40 @@ namespace DataDynamics.ActiveReports
 					end = Math.Min(cut, height);
 				}
 				// Only empty space below the cut: nothing is left for the next page.
-				bool last = end >= height || end >= ContentBottom(section);
-				if (item.jtx == SectionType.GroupHeader && start == 0f)
+				bool last = !goOn && (end >= height || end >= ContentBottom(section));
+				if (item.jtx == SectionType.GroupHeader && start == 0f && !item.jug)
 				{
 					if (layout.GroupStartPages == null)
 						layout.GroupStartPages = new int[layout.GroupCount];
 					layout.GroupStartPages[section.pageIndex] = layout.Report.iit();
+					if (repeats == null)
+						repeats = new SectionState[layout.GroupCount];
+					bool repeat = section.repeatStyle == RepeatStyle.OnPage || section.repeatStyle == RepeatStyle.All || section.repeatStyle == RepeatStyle.OnPageIncludeNoDetail;
+					repeats[section.pageIndex] = repeat ? section.CreateSnapshot() : null;
 				}
+				if (item.jtx == SectionType.GroupFooter && last && repeats != null && section.pageIndex < repeats.Length)
+					repeats[section.pageIndex] = null;
 				RenderRegion region = NewRegion(item, y, start, end, last);
 				Output(item, region);
 				items.Add(item);
 				if ((section.anchorFlags & 2) != 0 && !section.underlayNext)
 					y += end - start;
-				if (end < height)
+				if (columnar)
+				{
+					columnsBottom = Math.Max(columnsBottom, y);
+					// Across then down: the next section goes beside this one while the row has room.
+					if (layout.ColumnLayout == ColumnDirection.AcrossDown)
+					{
+						if (++column < layout.ColumnCount)
+							y = rowTop;
+						else
+						{
+							column = 0;
+							y = columnsBottom;
+						}
+					}
+				}
+				if (end < height || section.printAtBottom)
 					full = true;
 				bodyEmpty = false;
 				if (last)
@@ -563,8 +678,11 @@ namespace DataDynamics.ActiveReports
 					rest.jul = item.jul;
 					rest.jue = item.jue;
 					rest.jui = item.jui;
-					rest.jto = item.jto;
-					rest.jtn = item.jtn;
+					// A piece whose subreports go on keeps their state as it is now.
+					rest.jto = goOn ? null : item.jto;
+					rest.jtn = !goOn && item.jtn;
+					rest.jtu = item.jtu;
+					rest.subreportsGoOn = goOn;
 					Carry(rest, end);
 					full = true;
 				}
@@ -579,16 +697,49 @@ namespace DataDynamics.ActiveReports
 		private RenderRegion NewRegion(RenderItem item, float top, float start, float end, bool last)
 		{
 			RenderRegion region = new RenderRegion();
-			region.jvb = new RectangleF(areaLeft, top, Width, end - start);
+			region.jvb = new RectangleF(placeX, top, placeWidth, end - start);
 			region.jvc = page;
 			region.jvd = start;
 			region.jve = end >= item.jtt.Height ? -1f : end;
-			item.jts = new PointF(0f, top - areaTop);
+			item.jts = new PointF(placeX - areaLeft, top - areaTop);
 			item.juo = start;
 			item.jup = end - start;
 			item.jtp = true;
 			item.jur = last;
 			return region;
+		}
+
+		/// <summary>
+		/// Picks where the next section goes: the full width under the columns, or a column; down
+		/// then across, a section that does not fit at the bottom of a column starts the next one.
+		/// </summary>
+		private void ChooseColumn(bool columnar, float needed)
+		{
+			placeX = areaLeft;
+			placeWidth = Width;
+			if (!columnar)
+			{
+				if (inColumns)
+					y = Math.Max(y, columnsBottom);
+				inColumns = false;
+				column = 0;
+				return;
+			}
+			if (!inColumns)
+			{
+				inColumns = true;
+				column = 0;
+				columnsTop = y;
+				columnsBottom = y;
+			}
+			else if (layout.ColumnLayout == ColumnDirection.DownAcross && needed > areaBottom - bottomReserve - y && column < layout.ColumnCount - 1)
+			{
+				column++;
+				y = columnsTop;
+			}
+			int count = layout.ColumnCount;
+			placeWidth = (Width - layout.ColumnWidth * (count - 1)) / count;
+			placeX = areaLeft + column * (placeWidth + layout.ColumnWidth);
 		}
 
 		/// <summary>
