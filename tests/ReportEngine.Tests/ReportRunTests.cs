@@ -220,6 +220,13 @@ namespace ReportEngine.Tests
 			pages = Texts(rpt);
 			Assert.Equal(new[] { "A" }, Section(pages[0], "GroupHeader1"));
 			Assert.Equal(new[] { "B", "C" }, Section(pages[1], "GroupHeader1"));
+
+			// Landscape paper: 11" x 8.5", so a page holds 5.5" of body and the rows need three pages.
+			rpt = Banded(ThreeGroups());
+			rpt.Document.Printer.Landscape = true;
+			rpt.Run();
+			Assert.Equal(11f, rpt.Document.Pages[0].Width);
+			Assert.Equal(3, rpt.Document.Pages.Count);
 		}
 
 		[Fact]

@@ -249,6 +249,11 @@ namespace DataDynamics.ActiveReports
 			}
 		}
 
+		private bool Landscape
+		{
+			get { return m_pageSettings.Orientation == PageOrientation.Landscape || m_document.Printer.Landscape; }
+		}
+
 		/// <summary>
 		/// Paper size in inches, turned for landscape.
 		/// </summary>
@@ -256,7 +261,7 @@ namespace DataDynamics.ActiveReports
 		{
 			get
 			{
-				if (m_pageSettings.Orientation == PageOrientation.Landscape)
+				if (Landscape)
 					return new SizeF(m_pageSettings.PaperHeight, m_pageSettings.PaperWidth);
 				return new SizeF(m_pageSettings.PaperWidth, m_pageSettings.PaperHeight);
 			}
@@ -352,7 +357,7 @@ namespace DataDynamics.ActiveReports
 			SizeF paper = CanvasSize;
 			page.Width = paper.Width;
 			page.Height = paper.Height;
-			page.Orientation = m_pageSettings.Orientation;
+			page.Orientation = Landscape ? PageOrientation.Landscape : m_pageSettings.Orientation;
 			Margins m = iix();
 			page.Margins.Left = m.Left;
 			page.Margins.Right = m.Right;
