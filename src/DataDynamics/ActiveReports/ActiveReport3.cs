@@ -312,10 +312,14 @@ namespace DataDynamics.ActiveReports
 					m_document.Pages.Add(igu);
 				}
 				layout.FinalizeSummaries();
-				engine.SE_Shutdown();
 			}
 			finally
 			{
+				// The data closes and the sections unlock however the run ends.
+				if (initialized)
+					engine.SE_Shutdown();
+				else
+					ijz(false);
 				ijo();
 				for (int i = 0; i < m_sections.Count; i++)
 					m_sections[i].ReleaseScriptHost();
