@@ -563,7 +563,7 @@ namespace DataDynamics.ActiveReports
 					LayoutContext context = new LayoutContext();
 					context.jvl = item.jtu;
 					context.jvm = layout.CurrentExecSubId;
-					context.jvn = new RectangleF(areaLeft, y, Width, avail);
+					context.jvn = new RectangleF(placeX, y, placeWidth, avail);
 					context.jvo = start;
 					context.jvp = bodyEmpty;
 					context.jvq = page;
