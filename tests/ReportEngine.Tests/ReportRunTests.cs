@@ -467,6 +467,18 @@ namespace ReportEngine.Tests
 				Assert.Equal(direction == ColumnDirection.DownAcross ? 2 : 1, rpt.Document.Pages.Count);
 				Assert.InRange(end.Bounds.Top - (direction == ColumnDirection.DownAcross ? 1f : 6.25f), 0f, 0.02f);
 			}
+
+			// A group footer with NewColumn.After sends the next group to the next column, then page.
+			ActiveReport3 groups = Banded(Products());
+			Detail d = (Detail)groups.Sections["Detail"];
+			d.ColumnCount = 2;
+			d.ColumnSpacing = 0.5f;
+			((GroupFooter)groups.Sections["GroupFooter1"]).NewColumn = NewColumn.After;
+			groups.Run();
+			Assert.Equal(2, groups.Document.Pages.Count);
+			PageItem b = groups.Document.Pages[0].Items.Single(i => i.Kind == PageItemKind.Text && i.Text == "B");
+			Assert.InRange(b.Bounds.Left - 4.5f, 0f, 0.02f);
+			Assert.Equal(new[] { "C" }, Section(Texts(groups)[1], "GroupHeader1"));
 		}
 	}
 }

@@ -541,7 +541,7 @@ namespace DataDynamics.ActiveReports
 					item.jtu = ++nextInstanceId;
 				bool columnar = layout.HasMultipleColumns() && (item.jtx == SectionType.Detail
 					|| (item.jtx == SectionType.GroupHeader || item.jtx == SectionType.GroupFooter) && section.columnLayoutEnabled);
-				ChooseColumn(columnar, section.Height - start);
+				ChooseColumn(columnar, section.Height - start, start == 0f && (section.newColumn == NewColumn.Before || section.newColumn == NewColumn.BeforeAfter));
 				float rowTop = y;
 				float avail = areaBottom - bottomReserve - y;
 				if (start == 0f && section.HasSubReports() || item.subreportsGoOn)
@@ -669,6 +669,17 @@ namespace DataDynamics.ActiveReports
 						placedDetails++;
 					if (section.newPage == NewPage.After || section.newPage == NewPage.BeforeAfter)
 						full = true;
+					// A new column after this section: the next one starts the next column, or the next page.
+					if (columnar && layout.ColumnLayout == ColumnDirection.DownAcross && (section.newColumn == NewColumn.After || section.newColumn == NewColumn.BeforeAfter))
+					{
+						if (column < layout.ColumnCount - 1)
+						{
+							column++;
+							y = columnsTop;
+						}
+						else
+							full = true;
+					}
 				}
 				else
 				{
@@ -713,7 +724,7 @@ namespace DataDynamics.ActiveReports
 		/// Picks where the next section goes: the full width under the columns, or a column; down
 		/// then across, a section that does not fit at the bottom of a column starts the next one.
 		/// </summary>
-		private void ChooseColumn(bool columnar, float needed)
+		private void ChooseColumn(bool columnar, float needed, bool newColumn)
 		{
 			placeX = areaLeft;
 			placeWidth = Width;
@@ -732,7 +743,7 @@ namespace DataDynamics.ActiveReports
 				columnsTop = y;
 				columnsBottom = y;
 			}
-			else if (layout.ColumnLayout == ColumnDirection.DownAcross && needed > areaBottom - bottomReserve - y && column < layout.ColumnCount - 1)
+			else if (layout.ColumnLayout == ColumnDirection.DownAcross && (needed > areaBottom - bottomReserve - y || newColumn && y > columnsTop) && column < layout.ColumnCount - 1)
 			{
 				column++;
 				y = columnsTop;
