@@ -327,6 +327,10 @@ namespace ReportEngine.Tests
 			rpt.Run();
 			Assert.Single(rpt.Document.Pages);
 			Assert.Equal(1, ends);
+			rpt.ReportStart += (s, e) => rpt.Cancel();
+			rpt.Run();
+			Assert.Empty(rpt.Document.Pages);
+			Assert.Equal(2, ends);
 
 			rpt = Banded(ThreeGroups());
 			TextBox total = Box(rpt.Sections["ReportFooter"], "txtTotal", "Price");
