@@ -220,6 +220,13 @@ namespace ReportEngine.Tests
 			pages = Texts(rpt);
 			Assert.Equal(new[] { "A" }, Section(pages[0], "GroupHeader1"));
 			Assert.Equal(new[] { "B", "C" }, Section(pages[1], "GroupHeader1"));
+
+			// Landscape paper: 11" x 8.5", so a page holds 5.5" of body and the rows need three pages.
+			rpt = Banded(ThreeGroups());
+			rpt.Document.Printer.Landscape = true;
+			rpt.Run();
+			Assert.Equal(11f, rpt.Document.Pages[0].Width);
+			Assert.Equal(3, rpt.Document.Pages.Count);
 		}
 
 		[Fact]
@@ -320,6 +327,10 @@ namespace ReportEngine.Tests
 			rpt.Run();
 			Assert.Single(rpt.Document.Pages);
 			Assert.Equal(1, ends);
+			rpt.ReportStart += (s, e) => rpt.Cancel();
+			rpt.Run();
+			Assert.Empty(rpt.Document.Pages);
+			Assert.Equal(2, ends);
 
 			rpt = Banded(ThreeGroups());
 			TextBox total = Box(rpt.Sections["ReportFooter"], "txtTotal", "Price");
@@ -460,6 +471,18 @@ namespace ReportEngine.Tests
 				Assert.Equal(direction == ColumnDirection.DownAcross ? 2 : 1, rpt.Document.Pages.Count);
 				Assert.InRange(end.Bounds.Top - (direction == ColumnDirection.DownAcross ? 1f : 6.25f), 0f, 0.02f);
 			}
+
+			// A group footer with NewColumn.After sends the next group to the next column, then page.
+			ActiveReport3 groups = Banded(Products());
+			Detail d = (Detail)groups.Sections["Detail"];
+			d.ColumnCount = 2;
+			d.ColumnSpacing = 0.5f;
+			((GroupFooter)groups.Sections["GroupFooter1"]).NewColumn = NewColumn.After;
+			groups.Run();
+			Assert.Equal(2, groups.Document.Pages.Count);
+			PageItem b = groups.Document.Pages[0].Items.Single(i => i.Kind == PageItemKind.Text && i.Text == "B");
+			Assert.InRange(b.Bounds.Left - 4.5f, 0f, 0.02f);
+			Assert.Equal(new[] { "C" }, Section(Texts(groups)[1], "GroupHeader1"));
 		}
 	}
 }
