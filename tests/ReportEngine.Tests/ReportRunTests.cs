@@ -314,6 +314,12 @@ namespace ReportEngine.Tests
 				}
 				else
 					Assert.Equal(expected, rows);
+				if (source is List<Product>)
+				{
+					// A list is read again from its first item on the next run.
+					rpt.Run();
+					Assert.Equal(expected, Section(Texts(rpt).SelectMany(p => p).ToList(), "Detail"));
+				}
 			}
 		}
 

@@ -366,6 +366,9 @@ namespace DataDynamics.ActiveReports
 			if (m_dr != null)
 			{
 				m_IsDataReader = true;
+				// A list is read again from its first item on each run.
+				if (m_listReader != null)
+					m_listReader.Rewind();
 			}
 			else if (m_ds != null)
 			{

@@ -62,6 +62,12 @@ namespace DataDynamics.ActiveReports
 			return value;
 		}
 
+		internal void Rewind()
+		{
+			position = -1;
+			closed = false;
+		}
+
 		public bool Read()
 		{
 			if (position < list.Count)
