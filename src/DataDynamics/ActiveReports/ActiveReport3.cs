@@ -321,6 +321,7 @@ namespace DataDynamics.ActiveReports
 				else
 					ijz(false);
 				ijo();
+				ARControl.TerminateInterop();
 				for (int i = 0; i < m_sections.Count; i++)
 					m_sections[i].ReleaseScriptHost();
 				if (initialized)
@@ -434,6 +435,7 @@ namespace DataDynamics.ActiveReports
 		internal void ijl()
 		{
 			m_runDateTime = DateTime.Now;
+			ARControl.InitializeInterop();
 			igy = null;
 			if (Script == null || Script.Trim().Length == 0)
 				return;
