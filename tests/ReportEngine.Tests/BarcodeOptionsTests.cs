@@ -16,6 +16,9 @@ namespace ReportEngine.Tests
 			Assert.Equal(2, back.ErrorLevel);
 			Assert.Equal(PDF417Type.Simple, back.Type);
 			Assert.Equal("", new PDF417Options().ToString());
+			// The Barcode control names its option converters by string.
+			var converter = System.ComponentModel.TypeDescriptor.GetProperties(typeof(DataDynamics.ActiveReports.Barcode))["PDF417"].Converter;
+			Assert.Equal(3, ((PDF417Options)converter.ConvertFromInvariantString("Col=3")).Column);
 		}
 
 		[Fact]
