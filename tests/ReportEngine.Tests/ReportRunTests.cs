@@ -421,6 +421,8 @@ namespace ReportEngine.Tests
 			Assert.Equal(20, pages.Sum(p => Section(p, "ReportHeader").Count));
 			Assert.True(rpt.Document.Pages.All(p => p.Items.Where(i => i.Kind == PageItemKind.Text && i.SectionName == "ReportHeader").All(i => i.Bounds.Bottom <= 9.75f + 1e-4f)));
 			Assert.Equal(new[] { "P0" }, Section(pages[2], "Detail"));
+			// The last piece is clipped to the rest of the section, not to a negative height.
+			Assert.DoesNotContain(rpt.Document.Pages[2].Items, i => i.Kind == PageItemKind.IntersectClip && i.Bounds.Height <= 0);
 		}
 
 		[Fact]

@@ -2075,7 +2075,7 @@ namespace DataDynamics.ActiveReports
 			{
 				page.SaveClip();
 				bPageModeOn = true;
-                page.IntersectClip(pageOffset.X, pageOffset.Y, pageWidth, drawEndPos - drawStartPos);
+                page.IntersectClip(pageOffset.X, pageOffset.Y, pageWidth, (drawEndPos == -1 ? Height : drawEndPos) - drawStartPos);
 			}
 			float secHeight;
 			//Paint the section back first
@@ -2115,7 +2115,7 @@ namespace DataDynamics.ActiveReports
 					if (r.Right > pageWidth || r.Bottom - 1E-05f > this.Height)
 					{
 						page.SaveClip();
-						page.IntersectClip(pageOffset.X, pageOffset.Y, pageWidth, drawEndPos - drawStartPos);
+						page.IntersectClip(pageOffset.X, pageOffset.Y, pageWidth, (drawEndPos == -1 ? Height : drawEndPos) - drawStartPos);
 						bPageModeOn = true;
 					}
 				}
