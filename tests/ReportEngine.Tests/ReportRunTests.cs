@@ -230,6 +230,37 @@ namespace ReportEngine.Tests
 		}
 
 		[Fact]
+		public void GroupKeptTogetherMovesWholeToTheNextPage()
+		{
+			// Each 5.5" group (header, 20 rows, footer) that does not fit under the one before starts a page.
+			ActiveReport3 rpt = Banded(ThreeGroups());
+			((GroupHeader)rpt.Sections["GroupHeader1"]).GroupKeepTogether = GroupKeepTogether.All;
+			rpt.Run();
+			List<List<string>> pages = Texts(rpt);
+			Assert.Equal(3, pages.Count);
+			for (int g = 0; g < 3; g++)
+			{
+				Assert.Equal(new[] { "ABC".Substring(g, 1) }, Section(pages[g], "GroupHeader1"));
+				Assert.Equal(Enumerable.Range(g * 20, 20).Select(i => "P" + i), Section(pages[g], "Detail"));
+				Assert.Single(pages[g], "GroupFooter1:GroupFooter1");
+			}
+			Assert.Contains("ReportFooter:ReportFooter", pages[2]);
+
+			// A group taller than a page starts on a fresh page and goes on over the next one.
+			DataTable t = Products(0);
+			for (int i = 0; i < 45; i++)
+				t.Rows.Add(i < 5 ? "A" : "B", "P" + i, 1.0, i);
+			rpt = Banded(t);
+			((GroupHeader)rpt.Sections["GroupHeader1"]).GroupKeepTogether = GroupKeepTogether.All;
+			rpt.Run();
+			pages = Texts(rpt);
+			Assert.Equal(3, pages.Count);
+			Assert.Equal(Enumerable.Range(0, 5).Select(i => "P" + i), Section(pages[0], "Detail"));
+			Assert.Equal("GroupHeader1:B", pages[1][1]);
+			Assert.Equal(Enumerable.Range(0, 45).Select(i => "P" + i), Section(pages.SelectMany(p => p).ToList(), "Detail"));
+		}
+
+		[Fact]
 		public void EventsInOrderUnboundFetchDataAndNoData()
 		{
 			ActiveReport3 rpt = Banded(null);
@@ -491,6 +522,30 @@ namespace ReportEngine.Tests
 			PageItem b = groups.Document.Pages[0].Items.Single(i => i.Kind == PageItemKind.Text && i.Text == "B");
 			Assert.InRange(b.Bounds.Left - 4.5f, 0f, 0.02f);
 			Assert.Equal(new[] { "C" }, Section(Texts(groups)[1], "GroupHeader1"));
+		}
+
+		[Fact]
+		public void GroupKeptInOneColumnStartsTheNextColumn()
+		{
+			// Group A fills 27 of the column's 33 rows; group B (12 rows) goes whole to the second column.
+			DataTable t = Products(0);
+			for (int i = 0; i < 35; i++)
+				t.Rows.Add(i < 25 ? "A" : "B", "P" + i, 1.0, i);
+			ActiveReport3 rpt = Banded(t);
+			Detail detail = (Detail)rpt.Sections["Detail"];
+			detail.ColumnCount = 2;
+			detail.ColumnSpacing = 0.5f;
+			GroupHeader gh = (GroupHeader)rpt.Sections["GroupHeader1"];
+			gh.ColumnLayout = true;
+			gh.ColumnGroupKeepTogether = true;
+			((GroupFooter)rpt.Sections["GroupFooter1"]).ColumnLayout = true;
+			rpt.Run();
+			Assert.Single(rpt.Document.Pages);
+			List<PageItem> texts = rpt.Document.Pages[0].Items.Where(i => i.Kind == PageItemKind.Text).ToList();
+			PageItem hb = texts.Single(i => i.Text == "B");
+			Assert.InRange(hb.Bounds.Left - 4.5f, 0f, 0.02f);
+			Assert.InRange(hb.Bounds.Top - 1.5f, 0f, 0.02f);
+			Assert.All(texts.Where(i => i.SectionName == "Detail" && i.Text != "Detail"), i => Assert.Equal(int.Parse(i.Text.Substring(1)) >= 25, i.Bounds.Left > 4f));
 		}
 	}
 }

@@ -117,6 +117,13 @@ namespace DataDynamics.ActiveReports
 		private int column;
 		private float columnsTop, columnsBottom;
 		private float placeX, placeWidth;
+		// A group kept whole (GroupKeepTogether.All) begun under other sections: its pieces wait
+		// undrawn until its footer, or go together to the next page when the group does not fit;
+		// kept in one column (ColumnGroupKeepTogether), they go to the top of the next column.
+		private ArrayList held;
+		private int heldGroup;
+		private float heldTop, heldBottom;
+		private bool heldInColumn;
 
 		/// <summary>Top of the parent page: repeated headers may print.</summary>
 		internal bool jqj;
@@ -172,6 +179,7 @@ namespace DataDynamics.ActiveReports
 			items.Clear();
 			carry.Clear();
 			repeats = null;
+			held = null;
 			nextInstanceId = 0;
 			placedDetails = 0;
 			full = false;
@@ -195,6 +203,8 @@ namespace DataDynamics.ActiveReports
 		/// </summary>
 		internal void jqu()
 		{
+			if (held != null)
+				DrawHeld();
 			uint lastId = 0;
 			foreach (RenderItem item in items)
 			{
@@ -510,6 +520,51 @@ namespace DataDynamics.ActiveReports
 			carry.Add(item);
 		}
 
+		/// <summary>
+		/// Keeps the section (from start on) for the next page, which ends this one. The group kept
+		/// whole that has begun on this page goes with it, the section then whole.
+		/// </summary>
+		private void CarryOver(RenderItem item, float start)
+		{
+			if (held != null)
+			{
+				foreach (RenderItem done in held)
+				{
+					items.Remove(done);
+					done.kept = null;
+					if (done.jtx == SectionType.Detail)
+						placedDetails--;
+					Carry(done, 0f);
+				}
+				for (int g = heldGroup; g < repeats.Length; g++)
+					repeats[g] = null;
+				held = null;
+				y = heldTop;
+				start = 0f;
+			}
+			Carry(item, start);
+			full = true;
+		}
+
+		/// <summary>
+		/// The group kept whole fits on this page: its pieces are drawn (or wait for their summaries).
+		/// </summary>
+		private void DrawHeld()
+		{
+			ArrayList list = held;
+			held = null;
+			foreach (RenderItem item in list)
+			{
+				RenderRegion region = item.kept;
+				item.kept = null;
+				Section section = item.jtt;
+				SectionState live = section.CreateSnapshot();
+				section.RestoreSnapshot(item.jto);
+				Output(item, region);
+				section.RestoreSnapshot(live);
+			}
+		}
+
 		private void PlaceWhole(RenderItem item, float top)
 		{
 			placeX = areaLeft;
@@ -541,6 +596,10 @@ namespace DataDynamics.ActiveReports
 					item.jtu = ++nextInstanceId;
 				bool columnar = layout.HasMultipleColumns() && (item.jtx == SectionType.Detail
 					|| (item.jtx == SectionType.GroupHeader || item.jtx == SectionType.GroupFooter) && section.columnLayoutEnabled);
+				// A section after the group kept whole ends it: the group fits on this page.
+				if (held != null && start == 0f && (item.jtx == SectionType.ReportFooter || item.jtx == SectionType.GroupHeader && !item.jug && section.pageIndex <= heldGroup
+					|| item.jtx == SectionType.GroupFooter && section.pageIndex < heldGroup))
+					DrawHeld();
 				ChooseColumn(columnar, section.Height - start, start == 0f && (section.newColumn == NewColumn.Before || section.newColumn == NewColumn.BeforeAfter));
 				float rowTop = y;
 				float avail = areaBottom - bottomReserve - y;
@@ -583,8 +642,7 @@ namespace DataDynamics.ActiveReports
 					&& height + layout.Sections[layout.FirstGroupHeaderIndex + layout.GroupCount].Height > avail)
 				{
 					// The group header goes to the next page when its first detail would not fit under it.
-					Carry(item, 0f);
-					full = true;
+					CarryOver(item, 0f);
 					return;
 				}
 				if (section.printAtBottom && start == 0f && height <= avail)
@@ -614,8 +672,7 @@ namespace DataDynamics.ActiveReports
 					{
 						if (!bodyEmpty)
 						{
-							Carry(item, start);
-							full = true;
+							CarryOver(item, start);
 							return;
 						}
 						// Nothing above on this page: cut anyway so the report goes on.
@@ -628,8 +685,23 @@ namespace DataDynamics.ActiveReports
 				}
 				// Only empty space below the cut: nothing is left for the next page.
 				bool last = !goOn && (end >= height || end >= ContentBottom(section));
+				if (!last && held != null)
+				{
+					CarryOver(item, 0f);
+					return;
+				}
 				if (item.jtx == SectionType.GroupHeader && start == 0f && !item.jug)
 				{
+					bool inColumn = section.colKeepTogether && columnar && layout.ColumnLayout == ColumnDirection.DownAcross && y > columnsTop;
+					// Not again for a group already moved: taller than the page (or column), it is cut.
+					if (held == null && (section.groupKeepTogether == GroupKeepTogether.All && !bodyEmpty || inColumn) && !item.jtn)
+					{
+						held = new ArrayList();
+						heldInColumn = inColumn;
+						heldGroup = section.pageIndex;
+						heldTop = y;
+						heldBottom = columnsBottom;
+					}
 					if (layout.GroupStartPages == null)
 						layout.GroupStartPages = new int[layout.GroupCount];
 					layout.GroupStartPages[section.pageIndex] = layout.Report.iit();
@@ -643,6 +715,8 @@ namespace DataDynamics.ActiveReports
 				RenderRegion region = NewRegion(item, y, start, end, last);
 				Output(item, region);
 				items.Add(item);
+				if (held != null && item.jtx == SectionType.GroupFooter && last && section.pageIndex == heldGroup)
+					DrawHeld();
 				if ((section.anchorFlags & 2) != 0 && !section.underlayNext)
 					y += end - start;
 				if (columnar)
@@ -746,7 +820,21 @@ namespace DataDynamics.ActiveReports
 			else if (layout.ColumnLayout == ColumnDirection.DownAcross && (needed > areaBottom - bottomReserve - y || newColumn && y > columnsTop) && column < layout.ColumnCount - 1)
 			{
 				column++;
-				y = columnsTop;
+				float top = columnsTop;
+				if (held != null && heldInColumn)
+				{
+					// The group kept in one column starts the new one: its pieces move there.
+					float dx = (Width + layout.ColumnWidth) / layout.ColumnCount;
+					foreach (RenderItem done in held)
+					{
+						done.kept.jvb.Offset(dx, columnsTop - heldTop);
+						done.jts = new PointF(done.kept.jvb.X - areaLeft, done.kept.jvb.Y - areaTop);
+					}
+					top += y - heldTop;
+					columnsBottom = heldBottom;
+					DrawHeld();
+				}
+				y = top;
 			}
 			int count = layout.ColumnCount;
 			placeWidth = (Width - layout.ColumnWidth * (count - 1)) / count;
@@ -759,6 +847,17 @@ namespace DataDynamics.ActiveReports
 		private void Output(RenderItem item, RenderRegion region)
 		{
 			Section section = item.jtt;
+			if (held != null && item.jtx != SectionType.PageFooter)
+			{
+				if (!item.jtn)
+				{
+					item.jto = section.CreateSnapshot();
+					item.jtn = true;
+				}
+				item.kept = region;
+				held.Add(item);
+				return;
+			}
 			if (section.isMarkedForPrint)
 			{
 				layout.RegisterSummary(false, item, region);
