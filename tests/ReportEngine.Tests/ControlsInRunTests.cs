@@ -134,6 +134,7 @@ namespace ReportEngine.Tests
 			sh.Style = ShapeType.Ellipse;
 			sh.BackColor = Color.Blue;
 			sh.LineStyle = LineStyle.Dot;
+			Add(d, new Shape(), "rr", 2.6f, 0.05f, 0.5f, 0.1f).Style = ShapeType.RoundRect;
 			rpt.Run();
 
 			Assert.Equal(new[] { "Total", "Total" }, Texts(rpt, "lbl").Select(i => i.Text));
@@ -163,6 +164,8 @@ namespace ReportEngine.Tests
 			Assert.Equal(Color.Blue.ToArgb(), shape.BackColor.ToArgb());
 			Assert.Equal(LineStyle.Dot, shape.PenStyle);
 			Assert.Equal(new RectangleF(top.Bounds.X + 2f, top.Bounds.Y + 0.05f, 0.5f, 0.1f), shape.Bounds);
+			// A new rounded rectangle has its default corners of 10% of the shorter side.
+			Assert.Equal(0.01f, Items(rpt, "rr", PageItemKind.RoundRect)[0].Value.CornerW, 4);
 		}
 
 		[Fact]

@@ -33,6 +33,7 @@ namespace DataDynamics.ActiveReports
             _lineStyle = LineStyle.Solid;
             _lineColor = Color.Black;
             _lineWeight = 1f;
+            _roundingRadius = 0.1f;
             Size = new SizeF(1f, 0.5f);
         }
 
