@@ -401,6 +401,10 @@ namespace ReportEngine.Tests
 			TextBox text = Box(rpt.Sections["Detail"], "txtName", "Name");
 			text.Size = new SizeF(0.5f, 0.2f);
 			Box(rpt.Sections["Detail"], "txtQty", "Quantity", 0.3f);
+			// A second growing box beside the first: the box below moves by the larger growth, not the sum.
+			TextBox beside = Box(rpt.Sections["Detail"], "txtBeside", "Name");
+			beside.Location = new PointF(1f, 0f);
+			beside.Size = text.Size;
 			DataTable t = Products(1);
 			t.Rows[0]["Name"] = "one two three four five six seven eight nine ten";
 			rpt.DataSource = t;

@@ -57,12 +57,13 @@ namespace DataDynamics.ActiveReports
 			controls.Sort(new ControlTopComparer());
 			float newHeight = 0;
 			bool changed = false;
+			Hashtable pushed = new Hashtable();
 			foreach (ARControl c in controls)
 			{
 				SizeF size = c.Size;
 				if (c.FlexSizeWithBorder(g, ref size) && size.Height != c.Size.Height)
 				{
-					section.jbo(c, size.Height - c.Size.Height, ref newHeight);
+					section.jbo(c, size.Height - c.Size.Height, ref newHeight, pushed);
 					changed = true;
 				}
 			}

@@ -1819,10 +1819,13 @@ namespace DataDynamics.ActiveReports
 		/// Resizes ctrl by delta and moves the controls below its old bottom by the same amount;
 		/// newHeight becomes at least the lowest control bottom.
 		/// </summary>
-		internal void jbo(ARControl ctrl, float delta, ref float newHeight)
+		internal void jbo(ARControl ctrl, float delta, ref float newHeight, Hashtable pushed = null)
 		{
 			float oldBottom = ctrl.GetBounds().Bottom;
 			ctrl.Size = new SizeF(ctrl.Size.Width, ctrl.Size.Height + delta);
+			// With pushed (control -> distance moved so far), a control below several growing
+			// ones moves by the most any of them pushes it, not by the sum.
+			float push = delta + (pushed != null && pushed.Contains(ctrl) ? (float)pushed[ctrl] : 0f);
 			for (int j = 0; j < this.Controls.Count; j++)
 			{
 				ARControl other = this.Controls[j];
@@ -1831,17 +1834,27 @@ namespace DataDynamics.ActiveReports
 				{
 					if (Math.Min(ln.Y1, ln.Y2) >= oldBottom)
 					{
-						ln.Y1 += delta;
-						ln.Y2 += delta;
+						float by = Pushed(pushed, ln, push);
+						ln.Y1 += by;
+						ln.Y2 += by;
 					}
 					newHeight = Math.Max(newHeight, Math.Max(ln.Y1, ln.Y2));
 					continue;
 				}
 				if (other != ctrl && other.Location.Y >= oldBottom)
-					other.Location = new PointF(other.Location.X, other.Location.Y + delta);
+					other.Location = new PointF(other.Location.X, other.Location.Y + Pushed(pushed, other, push));
 				if (other.Visible)
 					newHeight = Math.Max(newHeight, other.GetBounds().Bottom);
 			}
+		}
+
+		private static float Pushed(Hashtable pushed, ARControl c, float push)
+		{
+			if (pushed == null)
+				return push;
+			float before = pushed.Contains(c) ? (float)pushed[c] : 0f;
+			pushed[c] = pushed.Contains(c) ? Math.Max(before, push) : push;
+			return (float)pushed[c] - before;
 		}
 
 		internal void AnchorLinesToHeight(float height)
