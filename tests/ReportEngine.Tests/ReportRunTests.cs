@@ -212,6 +212,10 @@ namespace ReportEngine.Tests
 			Assert.Equal(4, pages.Count);
 			Assert.Equal(new[] { "GroupFooter1:GroupFooter1", "PageFooter:PageFooter" }, pages[0].Skip(pages[0].Count - 2));
 			Assert.True(rpt.Document.Pages[0].Items.Where(i => i.Kind == PageItemKind.Text && i.SectionName == "GroupFooter1").All(i => i.Bounds.Top > 9.5f));
+			// Without a report footer after it, the last footer at the bottom adds no empty page.
+			rpt.Sections["ReportFooter"].Visible = false;
+			rpt.Run();
+			Assert.Equal(3, rpt.Document.Pages.Count);
 
 			rpt = Banded(ThreeGroups());
 			rpt.Sections["ReportHeader"].Height = 2.75f;

@@ -660,7 +660,7 @@ namespace DataDynamics.ActiveReports
 						}
 					}
 				}
-				if (end < height || section.printAtBottom)
+				if (end < height)
 					full = true;
 				bodyEmpty = false;
 				if (last)
