@@ -212,6 +212,10 @@ namespace ReportEngine.Tests
 			Assert.Equal(4, pages.Count);
 			Assert.Equal(new[] { "GroupFooter1:GroupFooter1", "PageFooter:PageFooter" }, pages[0].Skip(pages[0].Count - 2));
 			Assert.True(rpt.Document.Pages[0].Items.Where(i => i.Kind == PageItemKind.Text && i.SectionName == "GroupFooter1").All(i => i.Bounds.Top > 9.5f));
+			// Without a report footer after it, the last footer at the bottom adds no empty page.
+			rpt.Sections["ReportFooter"].Visible = false;
+			rpt.Run();
+			Assert.Equal(3, rpt.Document.Pages.Count);
 
 			rpt = Banded(ThreeGroups());
 			rpt.Sections["ReportHeader"].Height = 2.75f;
@@ -432,6 +436,10 @@ namespace ReportEngine.Tests
 			TextBox text = Box(rpt.Sections["Detail"], "txtName", "Name");
 			text.Size = new SizeF(0.5f, 0.2f);
 			Box(rpt.Sections["Detail"], "txtQty", "Quantity", 0.3f);
+			// A second growing box beside the first: the box below moves by the larger growth, not the sum.
+			TextBox beside = Box(rpt.Sections["Detail"], "txtBeside", "Name");
+			beside.Location = new PointF(1f, 0f);
+			beside.Size = text.Size;
 			DataTable t = Products(1);
 			t.Rows[0]["Name"] = "one two three four five six seven eight nine ten";
 			rpt.DataSource = t;
