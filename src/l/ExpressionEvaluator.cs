@@ -268,7 +268,14 @@ namespace l
 			if (pos < text.Length && (char.IsLetter(text[pos]) || text[pos] == '_'))
 				while (pos < text.Length && (char.IsLetterOrDigit(text[pos]) || text[pos] == '_'))
 					pos++;
-			return pos > start ? text.Substring(start, pos - start) : null;
+			string name = pos > start ? text.Substring(start, pos - start) : null;
+			// A parameter reads "param:Name"; the section takes the prefix out before it evaluates.
+			if (name == "param" && pos + 1 < text.Length && text[pos] == ':' && (char.IsLetter(text[pos + 1]) || text[pos + 1] == '_'))
+			{
+				pos++;
+				return "param:" + ReadName();
+			}
+			return name;
 		}
 
 		private Node[] ParseArgs(string close)

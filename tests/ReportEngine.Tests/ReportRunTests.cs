@@ -5,6 +5,7 @@ using System.Drawing;
 using System.Linq;
 using DataDynamics.ActiveReports;
 using DataDynamics.ActiveReports.Document;
+using DataDynamics.ActiveReports.DataSources;
 using Xunit;
 
 namespace ReportEngine.Tests
@@ -304,6 +305,14 @@ namespace ReportEngine.Tests
 			Assert.Equal(1, noData);
 			Assert.Empty(Section(all, "Detail"));
 			Assert.Contains("ReportFooter:ReportFooter", all);
+
+			// Unbound, a first FetchData that sets EOF leaves the report empty too.
+			rpt = Banded(null);
+			rpt.FetchData += (s, e) => e.EOF = true;
+			rpt.NoData += (s, e) => noData++;
+			rpt.Run();
+			Assert.Equal(2, noData);
+			Assert.Empty(Section(Texts(rpt).SelectMany(p => p).ToList(), "Detail"));
 		}
 
 		public class Product
@@ -324,15 +333,20 @@ namespace ReportEngine.Tests
 			second.TableName = "Second";
 			ds.Tables.Add(second);
 			List<Product> list = table.Rows.Cast<DataRow>().Select(r => new Product { Cat = (string)r["Cat"], Name = (string)r["Name"], Price = (double)r["Price"], Quantity = (int)r["Quantity"] }).ToList();
-			object[] sources = { table, ds, new DataView(table), table.CreateDataReader(), list };
+			// The XML records name their fields only as elements, which the expressions must reach too.
+			XMLDataSource xml = new XMLDataSource(null, "//Item");
+			xml.LoadXML("<Items>" + string.Concat(list.Select(p => string.Format(System.Globalization.CultureInfo.InvariantCulture,
+				"<Item><Cat>{0}</Cat><Name>{1}</Name><Price>{2}</Price><Quantity>{3}</Quantity></Item>", p.Cat, p.Name, p.Price, p.Quantity))) + "</Items>");
+			object[] sources = { table, ds, new DataView(table), table.CreateDataReader(), list, xml };
 			List<string> expected = null;
 			foreach (object source in sources)
 			{
 				ActiveReport3 rpt = Banded(source);
 				if (source is DataSet)
 					rpt.DataMember = "Second";
-				rpt.Sections["Detail"].Height = 0.5f;
+				rpt.Sections["Detail"].Height = 0.75f;
 				Box(rpt.Sections["Detail"], "txtAmount", "=Price * Quantity", 0.25f);
+				Box(rpt.Sections["Detail"], "txtShop", "=param:Title + \"/\" + Name", 0.5f);
 				Box(rpt.Sections["ReportHeader"], "txtTitle", "param:Title");
 				Parameter title = new Parameter();
 				title.Key = "Title";
@@ -345,7 +359,7 @@ namespace ReportEngine.Tests
 				if (expected == null)
 				{
 					expected = rows;
-					Assert.Equal(new[] { "P0", "1.5", "P1", "6" }, rows.Take(4).Select(t => t.Replace(',', '.')));
+					Assert.Equal(new[] { "P0", "1.5", "Stock/P0", "P1", "6" }, rows.Take(5).Select(t => t.Replace(',', '.')));
 				}
 				else
 					Assert.Equal(expected, rows);

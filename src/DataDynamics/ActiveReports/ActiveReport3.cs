@@ -569,11 +569,12 @@ namespace DataDynamics.ActiveReports
 		}
 
 		/// <summary>
-		/// True when the name is a field or a parameter (named item of an expression).
+		/// True when the name is a field, a parameter or, with an XML data source, an element of
+		/// the record (named item of an expression).
 		/// </summary>
 		internal bool ihw(string name)
 		{
-			return AllFields()[name] != null || m_parameters[name] != null;
+			return AllFields()[name] != null || m_parameters[name] != null || igd.IsFreeForm && ((XMLDataSource)igd.DataSource).HasField(name);
 		}
 
 		/// <summary>

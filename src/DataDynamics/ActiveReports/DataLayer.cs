@@ -936,15 +936,15 @@ namespace DataDynamics.ActiveReports
 
 			++this.m_RecordCount;
 			
-			if(this.m_RecordCount == 1)
-			{
-				IsEmpty = EOF;
-			}
 			if(!EOF)
 				this.m_Fields.IncrementIndex();
 			if (m_Report != null)
 			{
 				this.m_Report.MoveNext(ref EOF);
+			}
+			if(this.m_RecordCount == 1)
+			{
+				IsEmpty = EOF;
 			}
 			m_eof = EOF;
 			return !EOF;

@@ -80,8 +80,8 @@ namespace DataDynamics.ActiveReports
 						}
 						// In free-form mode a control is kept even when its field is not found, so
 						// defaultIndexes holds -1 and BindControls reads the value from the
-						// provider by name.
-						if (fieldIndex != -1 || report.dataProvider.IsFreeForm)
+						// provider by name; a parameter is not a name of the data.
+						if (fieldIndex != -1 || report.dataProvider.IsFreeForm && !control.DataField.StartsWith("param:"))
 						{
 							controls.Add(control);
 							defaultIndexes.Add(fieldIndex);
