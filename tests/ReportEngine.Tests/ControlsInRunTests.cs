@@ -436,6 +436,7 @@ namespace ReportEngine.Tests
 			rpt.Script = "public void Detail_Format()\n{\n\ttxtName.Text = 5;\n}";
 			ReportScriptException ex = Assert.Throws<ReportScriptException>(() => rpt.Run());
 			Assert.Contains("line 3", ex.Message);
+			Assert.Equal(ActiveReport3.ReportState.Completed, rpt.State);
 
 			// An item added by its type name compiles as a field of that type.
 			ReportScripting.ScriptHost host = new ReportScripting.ScriptHost();

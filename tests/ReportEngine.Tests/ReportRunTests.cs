@@ -494,9 +494,11 @@ namespace ReportEngine.Tests
 		{
 			ActiveReport3 rpt = Banded(Products(2));
 			rpt.Script = "int rows;\npublic void ActiveReport_ReportStart() { rows = 100; }\n"
-				+ "public void Detail_Format() { rows++; ((DataDynamics.ActiveReports.TextBox)Detail.Controls[\"txtName\"]).Text = \"S\" + rows + \"/\" + rpt.PageNumber; }";
+				+ "public void Detail_Format() { rows++; ((DataDynamics.ActiveReports.TextBox)Detail.Controls[\"txtName\"]).Text = System.Web.HttpUtility.HtmlEncode(\"<S\" + rows + \"/\" + rpt.PageNumber); }";
+			// The script reaches the assemblies the report references.
+			rpt.ReferencedObjects.Add(typeof(System.Web.HttpUtility).Assembly);
 			rpt.Run();
-			Assert.Equal(new[] { "S101/1", "S102/1" }, Section(Texts(rpt)[0], "Detail"));
+			Assert.Equal(new[] { "&lt;S101/1", "&lt;S102/1" }, Section(Texts(rpt)[0], "Detail"));
 		}
 
 		[Fact]

@@ -449,7 +449,6 @@ namespace DataDynamics.ActiveReports
 				foreach (ARControl control in m_sections[i].Controls)
 					igy.AddNamedTypedItem(control.Name, control.GetType(), control);
 			}
-			igy.SetExternalReferences(m_referencedObjects);
 			igy.AddCode(Script);
 		}
 
@@ -457,8 +456,19 @@ namespace DataDynamics.ActiveReports
 		{
 			if (ReportStart != null)
 				ReportStart(this, EventArgs.Empty);
-			if (igy != null)
+			if (igy == null)
+				return;
+			// The first call compiles the script; one that does not compile leaves no host to
+			// compile it again when the run ends.
+			try
+			{
 				igy.isf("ActiveReport_ReportStart");
+			}
+			catch (ReportScriptException)
+			{
+				igy = null;
+				throw;
+			}
 		}
 
 		internal void iio()
