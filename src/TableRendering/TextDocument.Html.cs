@@ -8,8 +8,9 @@ using System.Text.RegularExpressions;
 namespace TableRendering
 {
 	/// <summary>
-	/// A small HTML reader and writer for the tags a rich text box meets: p, div, li, br, b, strong,
-	/// i, em, u, s, strike and font (face, size 1-7, color). head, title, script and style are skipped.
+	/// A small HTML reader and writer for the tags a rich text box meets: p, h1-h6, div, li, br, b,
+	/// strong, i, em, u, s, strike and font (face, size 1-7, color); a table row reads as a paragraph
+	/// with its td or th cells separated by tabs. head, title, script and style are skipped.
 	/// </summary>
 	internal partial class TextDocument
 	{
@@ -62,7 +63,24 @@ namespace TableRendering
 					case "br":
 						EndHtmlParagraph(true);
 						break;
+					case "td":
+					case "th":
+						if (close)
+							ExternalTableCellEnd();
+						break;
+					case "tr":
+						if (close)
+							ExternalTableRowEnd();
+						else
+							EndHtmlParagraph(false);
+						break;
 					case "p":
+					case "h1":
+					case "h2":
+					case "h3":
+					case "h4":
+					case "h5":
+					case "h6":
 					case "div":
 					case "li":
 						EndHtmlParagraph(false);
@@ -160,7 +178,7 @@ namespace TableRendering
 			{
 				if (ch == ' ' || ch == '\t' || ch == '\r' || ch == '\n')
 				{
-					if (text.Length > 0 && text[text.Length - 1] != ' ' && text[text.Length - 1] != '\n')
+					if (text.Length > 0 && text[text.Length - 1] != ' ' && text[text.Length - 1] != '\n' && text[text.Length - 1] != '\t')
 						ExternalInsertChar(' ');
 				}
 				else

@@ -284,6 +284,10 @@ namespace ReportEngine.Tests
 			// Closing the font closes the b inside it.
 			Assert.False(((Font)doc.GetSelectionFont(12, 5)).Bold);
 			Assert.Equal(Color.Black.ToArgb(), ((Color)doc.GetCharColor(12, 5)).ToArgb());
+
+			// Headings, blocks and table rows end their paragraph; cells are separated by tabs.
+			doc.Html = "<h1>Title</h1>Body<table>\r\n<tr> <td>A</td> <td>B</td> </tr>\r\n<tr><td>C</td><td>D</td></tr></table><div>E</div><li>F</li>";
+			Assert.Equal("Title\nBody\nA\tB\nC\tD\nE\nF\n", doc.Text);
 		}
 
 		[Fact]
