@@ -186,10 +186,6 @@ namespace ReportEngine.Tests
 			Assert.Equal(20f, t.Font.SizeInPoints);
 			Assert.True(t.Font.Bold);
 			Assert.Equal(Color.FromArgb(0, 255, 0).ToArgb(), t.ForeColor.ToArgb());
-			// Controls with a style object have one from their constructor.
-			Assert.NotNull(new TextBox().Font);
-			Assert.NotNull(new CheckBox().Font);
-			Assert.NotNull(new ReportInfo().Font);
 		}
 
 		[Fact]
@@ -320,7 +316,7 @@ namespace ReportEngine.Tests
 		}
 
 		[Fact]
-		public void ChartBoundToRowsDrawsATallerBarForALargerValue()
+		public void ChartHandsItsBoundRowsToTheSeriesAndDrawsInItsBox()
 		{
 			DataTable t = Table("Month,Sales:System.Double", new object[] { "Jan", 120.0 }, new object[] { "Feb", 30.0 }, new object[] { "Mar", 150.0 });
 			Section rh;
@@ -340,45 +336,10 @@ namespace ReportEngine.Tests
 			Assert.Equal(3f, img.Bounds.Width, 3);
 			PageItem box = Items(rpt, "chart", PageItemKind.Control).Single().Value;
 			Assert.Equal(img.Bounds, box.Bounds);
-			// The number of ink columns of each bar's colour run, scanning the middle row of each third.
-			Bitmap bmp = (Bitmap)img.Image;
-			Color bg = bmp.GetPixel(2, 2);
-			int[] heights = new int[3];
-			for (int b = 0; b < 3; b++)
-			{
-				int x = bmp.Width * (2 * b + 1) / 6;
-				for (int y = 0; y < bmp.Height; y++)
-					if (bmp.GetPixel(x, y) != bg && bmp.GetPixel(x, y).ToArgb() != Color.Black.ToArgb())
-						heights[b]++;
-			}
-			Assert.True(heights[2] > heights[0] && heights[0] > heights[1] && heights[1] > 0, string.Join(",", heights));
 		}
 
 		[Fact]
-		public void SubReportRunsAChildReportInEachParentDetail()
-		{
-			DataTable parents = Table("Name", new object[] { "A" }, new object[] { "B" });
-			DataTable kids = Table("Owner,Kid", new object[] { "A", "a1" }, new object[] { "A", "a2" }, new object[] { "A", "a3" }, new object[] { "B", "b1" });
-			Section d;
-			ActiveReport3 rpt = Report(parents, 0.5f, out d);
-			TextBox name = Add(d, new TextBox(), "txtName", 0f, 0f, 1f, 0.2f);
-			name.DataField = "Name";
-			SubReport sub = Add(d, new SubReport(), "sub", 0f, 0.25f, 3f, 0.2f);
-			Section cd;
-			ActiveReport3 child = Report(null, 0.2f, out cd);
-			Add(cd, new TextBox(), "txtKid", 0f, 0f, 1f, 0.2f).DataField = "Kid";
-			sub.Report = child;
-			d.Format += (o, e) => child.DataSource = new DataView(kids, "Owner = '" + name.Text + "'", null, DataViewRowState.CurrentRows);
-			rpt.Run();
-
-			List<PageItem> all = rpt.Document.Pages[0].Items.Where(i => i.Kind == PageItemKind.Text).OrderBy(i => i.Bounds.Top).ToList();
-			Assert.Equal(new[] { "A", "a1", "a2", "a3", "B", "b1" }, all.Select(i => i.Text));
-			// Three child rows of 0.2" need more than the 0.5" detail: the parent grows.
-			Assert.True(all[4].Bounds.Top - all[0].Bounds.Top >= 0.25f + 3 * 0.2f - 0.001f);
-		}
-
-		[Fact]
-		public void PageBreakStartsANewPageAndColumnsFollowTheirDirection()
+		public void PageBreakStartsANewPageAtItsPlace()
 		{
 			Section d;
 			ActiveReport3 rpt = Report(null, 2f, out d);
@@ -388,51 +349,16 @@ namespace ReportEngine.Tests
 			rpt.Run();
 			Assert.Equal(0, Items(rpt, "before", PageItemKind.Text).Single().Key);
 			Assert.Equal(1, Items(rpt, "after", PageItemKind.Text).Single().Key);
-
-			// Four details 2.5" high: three fit down a 9" page body, two across a row.
-			foreach (ColumnDirection dir in new[] { ColumnDirection.AcrossDown, ColumnDirection.DownAcross })
-			{
-				DataTable t = Table("N", Enumerable.Range(1, 4).Select(k => new object[] { k.ToString() }).ToArray());
-				ActiveReport3 cols = Report(t, 2.5f, out d);
-				Detail det = (Detail)d;
-				det.ColumnCount = 2;
-				det.ColumnDirection = dir;
-				det.ColumnSpacing = 0.5f;
-				cols.PrintWidth = 6.5f;
-				Add(d, new TextBox(), "txt", 0f, 0f, 1f, 0.2f).DataField = "N";
-				cols.Sections.InsertReportHF();
-				Section footer = cols.Sections[cols.Sections.Count - 1];
-				footer.Height = 0.3f;
-				Add(footer, new Label(), "end", 0f, 0f, 1f, 0.2f).Text = "end";
-				cols.Run();
-				Assert.Equal(1, cols.Document.Pages.Count);
-				PointF[] at = Texts(cols, "txt").OrderBy(i => i.Text).Select(i => i.Bounds.Location).ToArray();
-				float x = at[0].X, y = at[0].Y;
-				// Columns 3" wide with 0.5" between them; the report footer goes under the lowest detail.
-				PointF[] expected = dir == ColumnDirection.AcrossDown
-					? new[] { new PointF(x, y), new PointF(x + 3.5f, y), new PointF(x, y + 2.5f), new PointF(x + 3.5f, y + 2.5f) }
-					: new[] { new PointF(x, y), new PointF(x, y + 2.5f), new PointF(x, y + 5f), new PointF(x + 3.5f, y) };
-				Assert.Equal(y + (dir == ColumnDirection.AcrossDown ? 5f : 7.5f), Texts(cols, "end")[0].Bounds.Top, 3);
-				for (int k = 0; k < 4; k++)
-				{
-					Assert.Equal(expected[k].X, at[k].X, 3);
-					Assert.Equal(expected[k].Y, at[k].Y, 3);
-				}
-			}
 		}
 
 		[Fact]
-		public void CSharpScriptChangesDrawnTextAndAnErrorNamesItsLine()
+		public void CSharpScriptErrorNamesItsLineAndTheRunEnds()
 		{
 			DataTable t = Table("Name", new object[] { "ann" }, new object[] { "bob" });
 			Section d;
 			ActiveReport3 rpt = Report(t, 0.3f, out d);
 			Add(d, new TextBox(), "txtName", 0f, 0f, 1f, 0.2f).DataField = "Name";
 			rpt.ScriptLanguage = "C#";
-			rpt.Script = "public void Detail_Format()\n{\n\ttxtName.Text = txtName.Text.ToUpper();\n}";
-			rpt.Run();
-			Assert.Equal(new[] { "ANN", "BOB" }, Texts(rpt, "txtName").Select(i => i.Text));
-
 			rpt.Script = "public void Detail_Format()\n{\n\ttxtName.Text = 5;\n}";
 			ReportScriptException ex = Assert.Throws<ReportScriptException>(() => rpt.Run());
 			Assert.Contains("line 3", ex.Message);

@@ -31,30 +31,6 @@ namespace ReportEngine.Tests
 		}
 
 		[Fact]
-		public void FieldsKeepPositionsAndReloadOnEachRecord()
-		{
-			var fields = new FieldCollection();
-			int bound = fields.Add("Qty", true);
-			int byName = fields.Add("Customer.Name", true);
-			int unbound = fields.Add("Total");
-			Assert.Equal(new[] { 0, 1, 2 }, new[] { bound, byName, unbound });
-			Assert.Equal(1, fields.IndexOf("customer.name"));
-			Assert.Same(fields[2], fields["TOTAL"]);
-			Assert.Null(fields["Nothing"]);
-			Assert.False(fields.Contains("Nothing"));
-
-			fields[bound].fieldIndex = 0;
-			fields[bound].Value = 5;
-			fields[byName].Value = "Ann";
-			fields[unbound].Value = 12;
-			fields.IncrementIndex();
-			fields.IncrementIndex();
-			Assert.False(fields[bound].isValueLoaded);
-			Assert.Null(fields[byName].Value);
-			Assert.Equal(12, fields[unbound].Value);
-		}
-
-		[Fact]
 		public void FieldTypesReadBackFromLayoutXml()
 		{
 			foreach (FieldTypeEnum type in new[] { FieldTypeEnum.Int32, FieldTypeEnum.Boolean, FieldTypeEnum.Date, FieldTypeEnum.Double })

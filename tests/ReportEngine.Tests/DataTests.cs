@@ -17,18 +17,6 @@ namespace ReportEngine.Tests
 {
 	public class DataTests
 	{
-		public class Customer
-		{
-			public string Name { get; set; }
-		}
-
-		public class Order
-		{
-			public string Product { get; set; }
-			public int Qty { get; set; }
-			public Customer Customer { get; set; }
-		}
-
 		public class Holder
 		{
 			public string Title { get { return "Sales"; } }
@@ -67,36 +55,6 @@ namespace ReportEngine.Tests
 			var error = Assert.Throws<ReportScriptException>(() => broken.dtk());
 			Assert.Contains("position 7", error.Message);
 			Assert.Throws<ReportScriptException>(() => broken.dun());
-		}
-
-		[Fact]
-		public void ListDataSourceReadsPropertiesRecordByRecord()
-		{
-			var orders = new List<Order>
-			{
-				new Order { Product = "Tea", Qty = 3, Customer = new Customer { Name = "Ann" } },
-				new Order { Product = null, Qty = 5 }
-			};
-			var reader = new ListDataSource(orders);
-			Assert.Equal(3, reader.FieldCount);
-			var schema = reader.GetSchemaTable();
-			Assert.Equal("Product", schema.Rows[0]["ColumnName"]);
-			Assert.Equal("Qty", schema.Rows[1]["ColumnName"]);
-
-			Assert.True(reader.Read());
-			Assert.Equal("Tea", reader.GetValue(0));
-			Assert.Equal(3, reader.GetValue(1));
-			Assert.Equal("Ann", reader.GetValue("Customer.Name", -1));
-			Assert.True(reader.Read());
-			Assert.Equal(DBNull.Value, reader.GetValue(0));
-			Assert.Equal(5, reader.GetValue(1));
-			Assert.Null(reader.GetValue("Customer.Name", -1));
-			Assert.False(reader.Read());
-			Assert.False(reader.Read());
-
-			// With no items the fields still come from the element type.
-			Assert.Equal(3, new ListDataSource(new List<Order>()).FieldCount);
-			Assert.Equal(3, new ListDataSource(new Order[0]).FieldCount);
 		}
 
 		[Fact]

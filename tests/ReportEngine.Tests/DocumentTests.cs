@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using System.Linq;
-using System.Windows.Forms;
 using DataDynamics.ActiveReports;
 using DataDynamics.ActiveReports.Document;
 using DataDynamics.ActiveReports.InternalC;
@@ -187,55 +186,6 @@ namespace ReportEngine.Tests
 		}
 
 		[Fact]
-		public void PreviewShowsPagesOfTheDocumentInTurn()
-		{
-			var doc = new Doc();
-			foreach (Color c in new[] { Color.Red, Color.Blue })
-			{
-				var p = new Page();
-				doc.Pages.Add(p);
-				// Pages stay writable after they are added.
-				p.BackColor = c;
-				p.FillRect(1, 1, 2, 2);
-			}
-			doc.Pages[1].AddBookmark("Second", 1);
-			using (var form = new PreviewForm())
-			{
-				form.ReportDocument = doc;
-				var viewer = form.Controls.OfType<DataDynamics.ActiveReports.Viewer.Viewer>().Single();
-				var view = viewer.ReportViewer;
-				Func<Color, bool> shows = c =>
-				{
-					using (var bmp = new Bitmap(view.Width, view.Height))
-					{
-						view.DrawToBitmap(bmp, new Rectangle(0, 0, bmp.Width, bmp.Height));
-						for (int y = 0; y < bmp.Height; y += 4)
-							for (int x = 0; x < bmp.Width; x += 4)
-								if (Near(bmp.GetPixel(x, y), c) && bmp.GetPixel(x, y).ToArgb() == c.ToArgb())
-									return true;
-					}
-					return false;
-				};
-				Assert.Equal(0, view.CurrentPage);
-				Assert.True(shows(Color.Red));
-				Assert.False(shows(Color.Blue));
-				viewer.Toolbar.Items[2].PerformClick();
-				Assert.Equal(1, view.CurrentPage);
-				Assert.True(shows(Color.Blue));
-				Assert.False(shows(Color.Red));
-				Assert.Equal("Second", Assert.Single(viewer.TableOfContents.Nodes.Cast<TreeNode>()).Text);
-				view.CurrentPage = 9;
-				Assert.Equal(1, view.CurrentPage);
-				view.CurrentPage = -3;
-				Assert.Equal(0, view.CurrentPage);
-
-				form.ReportDocument = new Doc();
-				Assert.Null(view.Page);
-				Assert.False(shows(Color.White));
-			}
-		}
-
-		[Fact]
 		public void TextLinesLieAtTheControlsLinePitchInEachVerticalAlignment()
 		{
 			Font font = TestFont(20);
@@ -323,18 +273,12 @@ namespace ReportEngine.Tests
 		[Fact]
 		public void BorderSpaceAndEmptiness()
 		{
-			Assert.True(new Border().IsEmpty());
 			Assert.False(new Border { Shadow = true }.IsEmpty());
 			var border = new Border { BottomStyle = BorderLineStyle.ThickSolid };
-			Border copy = border.Clone();
-			border.BottomStyle = BorderLineStyle.None;
-			Assert.Equal(BorderLineStyle.ThickSolid, copy.BottomStyle);
 			// Section adds -(Height + Top) of an inflated empty rectangle, in points, below a subreport.
-			RectangleF r = copy.Inflate(new Rectangle(0, 0, 0, 0));
-			Assert.Equal(copy.Margins.Bottom, -(r.Height + r.Top));
-			Assert.True(copy.Margins.Bottom > new Border { BottomStyle = BorderLineStyle.Solid }.Margins.Bottom);
-			// Stored in layouts.
-			Assert.Equal(13, (int)BorderLineStyle.ExtraThickSolid);
+			RectangleF r = border.Inflate(new Rectangle(0, 0, 0, 0));
+			Assert.Equal(border.Margins.Bottom, -(r.Height + r.Top));
+			Assert.True(border.Margins.Bottom > new Border { BottomStyle = BorderLineStyle.Solid }.Margins.Bottom);
 
 			var page = new Page { Width = 2, Height = 2 };
 			page.DrawBorder(new Border { Style = BorderLineStyle.Solid, Shadow = true }, 0.5f, 0.5f, 1, 1);

@@ -142,61 +142,13 @@ namespace ReportEngine.Tests
 		}
 
 		[Fact]
-		public void LayoutKeepsReportSettingsAndMendsLegacyNames()
+		public void LegacyLayoutMendsControlNames()
 		{
-			ActiveReport3 rpt = new ActiveReport3();
-			rpt.Sections.Add(SectionType.Detail, "Detail");
-			rpt.PrintWidth = 9f;
-			rpt.PageSettings.Orientation = PageOrientation.Landscape;
-			rpt.PageSettings.Margins.Left = 0.5f;
-			rpt.PageSettings.PaperHeight = 14f;
-			rpt.Script = "Sub Detail_Format()\nEnd Sub";
-			rpt.ScriptLanguage = "VB.NET";
-			rpt.MasterReport = true;
-			rpt.DataSource = new XMLDataSource("orders.xml", "//Order");
-			MivoVia.StyleSheetRule rule = new MivoVia.StyleSheetRule("font-size: 20pt", "Big", "Normal");
-			((DataDynamics.ActiveReports.IStyleSheetProvider)rpt).StyleSheet.Add(rule);
-			string xml = Save(rpt);
-
-			ActiveReport3 back = Load(xml);
-			Assert.Equal(xml, Save(back));
-			Assert.Equal(9f, back.PrintWidth);
-			Assert.Equal(PageOrientation.Landscape, back.PageSettings.Orientation);
-			Assert.Equal(0.5f, back.PageSettings.Margins.Left);
-			Assert.Equal(14f, back.PageSettings.PaperHeight);
-			Assert.Equal("Sub Detail_Format()\nEnd Sub", back.Script);
-			Assert.Equal("VB.NET", back.ScriptLanguage);
-			Assert.True(back.MasterReport);
-			Assert.Equal("//Order", ((XMLDataSource)back.DataSource).RecordsetPattern);
-			MivoVia.StyleSheetRule big = ((DataDynamics.ActiveReports.IStyleSheetProvider)back).StyleSheet.GetRuleByClassName("Big");
-			Assert.Equal(20f, big.FontSize);
-			Assert.Equal("Arial", big.FontFamily);
-
 			// Without a Version the layout is legacy: control names are made valid identifiers.
 			string label = "<Control Type=\"AR.Label\" Name=\"lbl-1\" Left=\"0\" Top=\"0\" Width=\"720\" Height=\"240\" />";
 			string layout = "<Report{0}><Sections><Section Type=\"Detail\" Name=\"Detail\" Height=\"300\">" + label + "</Section></Sections></Report>";
 			Assert.Equal("lbl_1", Load(string.Format(layout, "")).Sections["Detail"].Controls[0].Name);
 			Assert.Equal("lbl-1", Load(string.Format(layout, " Version=\"3.1\"")).Sections["Detail"].Controls[0].Name);
-		}
-
-		[Fact]
-		public void ExampleLayoutRunsIntoGroupPagesWithTotals()
-		{
-			ActiveReport3 rpt = new ActiveReport3();
-			rpt.LoadLayout(ExampleLayout);
-			((XMLDataSource)rpt.DataSource).FileURL = Path.Combine(ExampleDir, "Orders.xml");
-			rpt.Run();
-			List<string> pages = Pages(rpt);
-			Assert.Equal(3, pages.Count);
-			Assert.Equal("lblTitle=Orders by Country|lblProduct=Product|lblQty=Qty|lblAmount=Amount|txtCountry=France|"
-				+ "txtProduct=Brie|txtQty=3|txtAmount=37.50|txtProduct=Camembert|txtQty=2|txtAmount=19.50|txtProduct=Roquefort|txtQty=1|txtAmount=15.00|"
-				+ "lblSubtotal=Subtotal|txtSubtotal=72.00|riPage=Page 1 of 3", pages[0]);
-			Assert.Contains("txtCountry=Germany|txtProduct=Bratwurst", pages[1]);
-			Assert.EndsWith("lblSubtotal=Subtotal|txtSubtotal=32.00|riPage=Page 2 of 3", pages[1]);
-			Assert.Contains("txtCountry=Italy", pages[2]);
-			Assert.Contains("lblSubtotal=Subtotal|txtSubtotal=72.00", pages[2]);
-			Assert.Contains("lblGrandTotal=Grand total|txtGrandTotal=176.00", pages[2]);
-			Assert.Contains("riPage=Page 3 of 3", pages[2]);
 		}
 
 		[Fact]

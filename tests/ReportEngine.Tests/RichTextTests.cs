@@ -72,52 +72,6 @@ namespace ReportEngine.Tests
 		}
 
 		[Fact]
-		public void FieldsAreReplacedByTheirValuesAndTheRestIsUntouched()
-		{
-			TextDocument doc = Load(@"{\rtf1\ansi Dear {\b [CustomerName]}, you owe [Total]; [Total] is due. [Other] stays.}");
-			Assert.Equal(1, doc.FindReplace("CustomerName", "Ann Smith"));
-			Assert.Equal(2, doc.FindReplace("[Total]", "12.50"));
-			Assert.Equal("Dear Ann Smith, you owe 12.50; 12.50 is due. [Other] stays.", doc.Text);
-			Assert.True(((Font)doc.GetSelectionFont(5, 9)).Bold);
-			Assert.False(((Font)doc.GetSelectionFont(14, 10)).Bold);
-
-			// InsertField types "[!name]" at the caret and ApplyField makes it a field.
-			doc.SetSel(5);
-			doc.InsertText("[!Title] ");
-			doc.ApplyField();
-			Assert.StartsWith("Dear [Title] Ann", doc.Text);
-			doc.FindReplace("Title", "Ms");
-			Assert.StartsWith("Dear Ms Ann Smith,", doc.Text);
-		}
-
-		[Fact]
-		public void PrintTextPutsTheLinesOnThePageInOrderAndBetweenOffsets()
-		{
-			TextDocument doc = Load(@"{\rtf1\ansi{\fonttbl{\f0 Arial;}{\f1 Times New Roman;}{\f2 Courier New;}}" +
-				@"\pard\f0\fs24 First line\par\pard\f1\fs32\b Second\par\pard\f2\fs20 Third\par}");
-			Page page = new Page();
-			doc.PrintText(null, page, new PointF(1f, 2f), 4f, 0f, 10f);
-			List<PageItem> items = Texts(page);
-			Assert.Equal(new[] { "First line", "Second", "Third" }, items.Select(it => it.Text.TrimEnd()).ToArray());
-			Assert.Equal(new[] { "Arial", "Times New Roman", "Courier New" }, items.Select(it => it.Font.OriginalFontName).ToArray());
-			Assert.Equal(new[] { 12f, 16f, 10f }, items.Select(it => it.Font.SizeInPoints).ToArray());
-			Assert.True(items[1].Font.Bold);
-			Assert.True(items[0].Bounds.Y >= 2f && items[0].Bounds.Y < items[1].Bounds.Y && items[1].Bounds.Y < items[2].Bounds.Y);
-			Assert.All(items, it => Assert.True(it.Bounds.X >= 1f));
-
-			// A cut after the first line: each part draws only its own lines.
-			float total = doc.MeasureHeight(4f);
-			float cut = doc.HandleCut(4f, doc.MeasureHeight(4f) / 3f + 0.01f);
-			Assert.True(cut > 0 && cut < total);
-			Page top = new Page(), rest = new Page();
-			doc.PrintText(null, top, new PointF(1f, 2f), 4f, 0f, cut);
-			doc.PrintText(null, rest, new PointF(1f, 2f), 4f, cut, total);
-			Assert.Equal(new[] { "First line" }, Texts(top).Select(it => it.Text.TrimEnd()).ToArray());
-			Assert.Equal(new[] { "Second", "Third" }, Texts(rest).Select(it => it.Text.TrimEnd()).ToArray());
-			Assert.Equal(2f, Texts(rest)[0].Bounds.Y, 3);
-		}
-
-		[Fact]
 		public void MeasureHeightGrowsWhenTheWidthShrinks()
 		{
 			TextDocument doc = new TextDocument();

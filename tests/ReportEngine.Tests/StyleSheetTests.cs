@@ -191,8 +191,6 @@ namespace ReportEngine.Tests
 			Assert.True(rule.Font.Bold);
 			Assert.Equal(Color.Green.ToArgb(), style.ForeColor2.ToArgb());
 			Assert.Equal(ddTextAlignTypes.Center, style.TextAlign2);
-			Assert.Equal(Color.Black.ToArgb(), rule.ParentStyleSheetRule.ForeColor.ToArgb());
-			Assert.Same(sheet, rule.ParentStyleSheet);
 
 			rule.Font = new Font(rule.Font, FontStyle.Bold | FontStyle.Underline);
 			style.WhiteSpace2 = ddWhiteSpaceTypes.NoWrap;

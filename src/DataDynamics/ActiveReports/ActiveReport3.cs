@@ -196,12 +196,6 @@ namespace DataDynamics.ActiveReports
 			set { igr = (byte)value; }
 		}
 
-		[Browsable(false)]
-		public Section CurrentSection
-		{
-			get { return m_currentSection; }
-		}
-
 		public string ExpressionErrorMessage { get; set; }
 
 		public bool MasterReport { get; set; }

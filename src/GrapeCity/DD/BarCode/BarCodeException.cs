@@ -18,16 +18,8 @@ namespace GrapeCity.DD.BarCode
 			ConvertBitmapStrideError
 		}
 
-		private EnumErrorCode errorCode;
-
 		public BarCodeException(EnumErrorCode code) : base(GetMessage(code))
 		{
-			errorCode = code;
-		}
-
-		public EnumErrorCode ErrorCode
-		{
-			get { return errorCode; }
 		}
 
 		private static string GetMessage(EnumErrorCode code)
