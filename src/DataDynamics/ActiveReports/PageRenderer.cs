@@ -285,17 +285,11 @@ namespace DataDynamics.ActiveReports
 				float dy = top - areaTop;
 				foreach (RenderItem item in items)
 				{
-					RenderRegion region = item.kept;
-					if (region == null)
+					if (item.kept == null)
 						continue;
-					item.kept = null;
-					region.jvb.Offset(dx, dy);
-					region.jvc = newPage;
-					Section section = item.jtt;
-					SectionState live = section.CreateSnapshot();
-					section.RestoreSnapshot(item.jto);
-					Draw(item, region);
-					section.RestoreSnapshot(live);
+					item.kept.jvb.Offset(dx, dy);
+					item.kept.jvc = newPage;
+					DrawKept(item, Draw);
 				}
 				y += dy;
 			}
@@ -511,13 +505,21 @@ namespace DataDynamics.ActiveReports
 		/// </summary>
 		private void Carry(RenderItem item, float start)
 		{
+			Snapshot(item);
+			item.juo = start;
+			carry.Add(item);
+		}
+
+		/// <summary>
+		/// Keeps the state of the piece's section as it is now, unless the piece has one already.
+		/// </summary>
+		private static void Snapshot(RenderItem item)
+		{
 			if (!item.jtn)
 			{
 				item.jto = item.jtt.CreateSnapshot();
 				item.jtn = true;
 			}
-			item.juo = start;
-			carry.Add(item);
 		}
 
 		/// <summary>
@@ -554,15 +556,21 @@ namespace DataDynamics.ActiveReports
 			ArrayList list = held;
 			held = null;
 			foreach (RenderItem item in list)
-			{
-				RenderRegion region = item.kept;
-				item.kept = null;
-				Section section = item.jtt;
-				SectionState live = section.CreateSnapshot();
-				section.RestoreSnapshot(item.jto);
-				Output(item, region);
-				section.RestoreSnapshot(live);
-			}
+				DrawKept(item, Output);
+		}
+
+		/// <summary>
+		/// Draws (or outputs) a piece laid out earlier where it was kept, its section as it was then.
+		/// </summary>
+		private void DrawKept(RenderItem item, Action<RenderItem, RenderRegion> draw)
+		{
+			RenderRegion region = item.kept;
+			item.kept = null;
+			Section section = item.jtt;
+			SectionState live = section.CreateSnapshot();
+			section.RestoreSnapshot(item.jto);
+			draw(item, region);
+			section.RestoreSnapshot(live);
 		}
 
 		private void PlaceWhole(RenderItem item, float top)
@@ -849,11 +857,7 @@ namespace DataDynamics.ActiveReports
 			Section section = item.jtt;
 			if (held != null && item.jtx != SectionType.PageFooter)
 			{
-				if (!item.jtn)
-				{
-					item.jto = section.CreateSnapshot();
-					item.jtn = true;
-				}
+				Snapshot(item);
 				item.kept = region;
 				held.Add(item);
 				return;
@@ -865,11 +869,7 @@ namespace DataDynamics.ActiveReports
 			}
 			if (layout.NeedsNewPage)
 			{
-				if (!item.jtn)
-				{
-					item.jto = section.CreateSnapshot();
-					item.jtn = true;
-				}
+				Snapshot(item);
 				item.kept = region;
 				return;
 			}
