@@ -64,7 +64,6 @@ namespace DataDynamics.ActiveReports
 		private bool m_reportEndRaised;
 		private bool m_noDataRaised;
 		private bool m_calculatedMerged;
-		private Section m_currentSection;
 		private DateTime m_runDateTime;
 
 		internal Page igu;
@@ -397,7 +396,6 @@ namespace DataDynamics.ActiveReports
 
 		internal void iiz(Section section)
 		{
-			m_currentSection = section;
 		}
 
 		internal void ija(int pageIndex)
