@@ -35,7 +35,6 @@ namespace TableRendering
 		private void ReadHtml(string html)
 		{
 			Stack open = new Stack();
-			current = new CharFormat();
 			string skip = null;
 			int pos = 0;
 			foreach (Match m in tagPattern.Matches(html))

@@ -79,17 +79,16 @@ namespace TableRendering
 			return font;
 		}
 
-		/// <summary>Ascent and descent of the format's font in inches, shifted by its offset.</summary>
-		private void Metrics(CharFormat cf, out float ascent, out float descent)
+		/// <summary>Ascent and descent of the font in inches, shifted by the offset in points (+ = down).</summary>
+		private static void Metrics(Font font, int offset, out float ascent, out float descent)
 		{
-			Font font = FontOf(cf);
 			FontFamily family = font.FontFamily;
 			float em = family.GetEmHeight(font.Style);
 			float size = font.SizeInPoints / 72f;
 			ascent = size * family.GetCellAscent(font.Style) / em;
 			descent = size * family.GetLineSpacing(font.Style) / em - ascent;
-			ascent -= cf.gxp / 72f;
-			descent += cf.gxp / 72f;
+			ascent -= offset / 72f;
+			descent += offset / 72f;
 		}
 
 		private static bool Same(CharFormat a, CharFormat b)
@@ -148,6 +147,7 @@ namespace TableRendering
 				}
 				float a, d, w, trimmed;
 				string token = null;
+				Font font = null;
 				PictureFormat pic = cf as PictureFormat;
 				if (pic != null)
 				{
@@ -157,7 +157,8 @@ namespace TableRendering
 				}
 				else
 				{
-					Metrics(cf, out a, out d);
+					font = FontOf(cf);
+					Metrics(font, cf.gxp, out a, out d);
 					if (s[i] == '\t')
 						w = trimmed = NextTab(pf, x) - x;
 					else
@@ -172,9 +173,9 @@ namespace TableRendering
 						token = s.Substring(i, j - i);
 						if (cf.gxk)
 							token = token.ToUpper();
-						w = Measure(g, fmt, token, cf);
+						w = Measure(g, fmt, token, font);
 						string trim = token.TrimEnd(' ');
-						trimmed = trim.Length == token.Length ? w : trim.Length == 0 ? 0 : Measure(g, fmt, trim, cf);
+						trimmed = trim.Length == token.Length ? w : trim.Length == 0 ? 0 : Measure(g, fmt, trim, font);
 					}
 				}
 				if (wordWrap && !empty && x + trimmed > right)
@@ -210,7 +211,7 @@ namespace TableRendering
 						else
 						{
 							piece.frp = token;
-							piece.frm = FontOf(cf);
+							piece.frm = font;
 							piece.frq = ForeOf(cf);
 							piece.frr = BackOf(cf);
 						}
@@ -225,15 +226,18 @@ namespace TableRendering
 				i = j;
 			}
 			if (empty)
-				Metrics(end < chars.Count ? (CharFormat)chars[end] : current, out ascent, out descent);
+			{
+				CharFormat cf = end < chars.Count ? (CharFormat)chars[end] : current;
+				Metrics(FontOf(cf), cf.gxp, out ascent, out descent);
+			}
 			FinishLine(lines, line, pf, first, ascent, descent, contentLeft, contentRight);
 			line.fqt += pf.gyv / 1440f;
 		}
 
 		/// <summary>Width of s in inches.</summary>
-		private float Measure(Graphics g, StringFormat fmt, string s, CharFormat cf)
+		private static float Measure(Graphics g, StringFormat fmt, string s, Font font)
 		{
-			return g.MeasureString(s, FontOf(cf), PointF.Empty, fmt).Width / g.DpiX;
+			return g.MeasureString(s, font, PointF.Empty, fmt).Width / g.DpiX;
 		}
 
 		private void FinishLine(ArrayList lines, TextLayout2.TextLine line, ParaFormat pf, bool first, float ascent, float descent, float contentLeft, float contentRight)

@@ -146,13 +146,16 @@ namespace TableRendering
 			MemoryStream ms = new MemoryStream();
 			s.CopyTo(ms);
 			byte[] data = ms.ToArray();
-			// The parser decodes each byte through the font's code page, so every byte becomes one char.
-			char[] raw = new char[data.Length];
-			for (int i = 0; i < data.Length; i++)
-				raw[i] = (char)data[i];
-			string str = new string(raw);
-			if (str.TrimStart().StartsWith("{"))
-				Rtf = str;
+			int first = 0;
+			while (first < data.Length && char.IsWhiteSpace((char)data[first]))
+				first++;
+			if (first < data.Length && data[first] == '{')
+			{
+				// The parser reads each byte as one char and decodes it through the font's code page.
+				RemoveAllText();
+				ms.Position = 0;
+				new RtfParser().ParseStream(ms, this);
+			}
 			else
 				Text = new StreamReader(new MemoryStream(data), true).ReadToEnd().Replace("\r\n", "\n");
 		}
@@ -683,11 +686,7 @@ namespace TableRendering
 			pos = Clamp(pos);
 			int end = Clamp(pos + len);
 			if (end == pos)
-			{
-				if (chars.Count == 0)
-					return get(current);
 				return get(FormatNear(pos));
-			}
 			object value = get((CharFormat)chars[pos]);
 			for (int i = pos + 1; i < end; i++)
 			{
