@@ -2083,19 +2083,19 @@ namespace DataDynamics.ActiveReports
 		{
 			page.SectionInfoBegin(Type, Name);
 			bool bPageModeOn = false;
+			float secHeight;
+			if (drawEndPos == -1)
+				secHeight = Height - drawStartPos;
+			else
+				secHeight = drawEndPos - drawStartPos;
 			//Modifiy the clipping region to include the section range
 			if (drawStartPos != 0 || (drawEndPos != -1 && drawEndPos != Height))
 			{
 				page.SaveClip();
 				bPageModeOn = true;
-                page.IntersectClip(pageOffset.X, pageOffset.Y, pageWidth, (drawEndPos == -1 ? Height : drawEndPos) - drawStartPos);
+                page.IntersectClip(pageOffset.X, pageOffset.Y, pageWidth, secHeight);
 			}
-			float secHeight;
 			//Paint the section back first
-			if (drawEndPos == -1)
-				secHeight = Height - drawStartPos;
-			else
-				secHeight = drawEndPos - drawStartPos;
 			// If there's a background color, fill the section first.
 			if ((BackColor != Color.Empty && BackColor != Color.Transparent) && secHeight != 0)
 			{					
@@ -2128,7 +2128,7 @@ namespace DataDynamics.ActiveReports
 					if (r.Right > pageWidth || r.Bottom - 1E-05f > this.Height)
 					{
 						page.SaveClip();
-						page.IntersectClip(pageOffset.X, pageOffset.Y, pageWidth, (drawEndPos == -1 ? Height : drawEndPos) - drawStartPos);
+						page.IntersectClip(pageOffset.X, pageOffset.Y, pageWidth, secHeight);
 						bPageModeOn = true;
 					}
 				}
