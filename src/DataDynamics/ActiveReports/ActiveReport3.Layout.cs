@@ -224,8 +224,11 @@ namespace DataDynamics.ActiveReports
 			{
 				foreach (Section section in Sections)
 					foreach (ARControl control in section.Controls)
-						if (control.Name != ARControl.SanitizeName(control.Name))
-							control.Name = ARControl.SanitizeName(control.Name);
+					{
+						string name = ARControl.SanitizeName(control.Name);
+						if (control.Name != name)
+							control.Name = name;
+					}
 			}
 		}
 	}
