@@ -55,10 +55,11 @@ namespace MivoVia
 			if (parentStyleSheet != null)
 			{
 				// Looks up the class name set before the sheet was attached, else the one the
-				// current parent reports ("Normal" when there is no parent yet); an unknown name
-				// falls back to "Normal".
-				intStyleRule = parentStyleSheet.GetRuleByClassName(pendingClassName ?? ClassName2) ?? parentStyleSheet.GetRuleByClassName("Normal");
+				// current parent reports ("Normal" when there is no parent yet); the setter takes
+				// an unknown name as "Normal".
+				string name = pendingClassName ?? ClassName2;
 				pendingClassName = null;
+				ClassName2 = name;
 			}
 			mbModified = true;
 		}
