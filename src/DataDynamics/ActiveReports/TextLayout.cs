@@ -374,12 +374,12 @@ namespace DataDynamics.ActiveReports
 					string line = lines[i] ?? "";
 					bool stretch = align == TextAlignment.Justify && !line.EndsWith("\n") && i < lines.Length - 1;
 					line = line.TrimEnd('\n');
-					float w = Measure(g, line, f, fmt, cs);
 					if (stretch)
 					{
 						DrawJustified(g, line, f, brush, fmt, cs, box.X, y, box.Width);
 						continue;
 					}
+					float w = Measure(g, line, f, fmt, cs);
 					float x = box.X;
 					if (align == TextAlignment.Right)
 					{
@@ -410,16 +410,18 @@ namespace DataDynamics.ActiveReports
 		private static void DrawJustified(Graphics g, string line, Font f, Brush brush, StringFormat fmt, float cs, float x, float y, float width)
 		{
 			string[] words = line.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+			float[] widths = new float[words.Length];
 			float total = 0;
-			foreach (string w in words)
+			for (int i = 0; i < words.Length; i++)
 			{
-				total += Measure(g, w, f, fmt, cs);
+				widths[i] = Measure(g, words[i], f, fmt, cs);
+				total += widths[i];
 			}
 			float gap = words.Length > 1 ? (width - total) / (words.Length - 1) : 0;
-			foreach (string w in words)
+			for (int i = 0; i < words.Length; i++)
 			{
-				DrawRun(g, w, f, brush, fmt, cs, x, y);
-				x += Measure(g, w, f, fmt, cs) + gap;
+				DrawRun(g, words[i], f, brush, fmt, cs, x, y);
+				x += widths[i] + gap;
 			}
 		}
 
