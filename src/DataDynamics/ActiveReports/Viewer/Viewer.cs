@@ -15,7 +15,6 @@ namespace DataDynamics.ActiveReports.Viewer
 		private TreeView _toc;
 		private ToolStrip _toolbar;
 		private ToolStripLabel _pageLabel;
-		private DataDynamics.ActiveReports.Document.Document _document;
 
 		public Viewer()
 		{
@@ -62,10 +61,9 @@ namespace DataDynamics.ActiveReports.Viewer
 		/// <summary>The document shown; setting it goes to the first page and rebuilds the contents.</summary>
 		public DataDynamics.ActiveReports.Document.Document Document
 		{
-			get { return _document; }
+			get { return _view.Document; }
 			set
 			{
-				_document = value;
 				_toc.Nodes.Clear();
 				if (value != null)
 				{
@@ -88,7 +86,7 @@ namespace DataDynamics.ActiveReports.Viewer
 
 		private void OnPageChanged(object sender, EventArgs e)
 		{
-			int count = _document == null ? 0 : _document.Pages.Count;
+			int count = _view.Document == null ? 0 : _view.Document.Pages.Count;
 			_pageLabel.Text = count == 0 ? "0 / 0" : (_view.CurrentPage + 1) + " / " + count;
 		}
 
