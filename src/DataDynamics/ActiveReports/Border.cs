@@ -159,16 +159,10 @@ namespace DataDynamics.ActiveReports
 					g.FillRectangle(b, px.Left + 2 * pt, px.Bottom, px.Width, 2 * pt);
 				}
 			}
-			// Each line is drawn along the middle of the band it takes inside the bounds.
-			float w;
-			w = LineWidth(_top) * pt;
-			DrawSide(g, _top, _topColor, pt, px.Left, px.Top + w / 2, px.Right, px.Top + w / 2, 0, 1);
-			w = LineWidth(_bottom) * pt;
-			DrawSide(g, _bottom, _bottomColor, pt, px.Left, px.Bottom - w / 2, px.Right, px.Bottom - w / 2, 0, -1);
-			w = LineWidth(_left) * pt;
-			DrawSide(g, _left, _leftColor, pt, px.Left + w / 2, px.Top, px.Left + w / 2, px.Bottom, 1, 0);
-			w = LineWidth(_right) * pt;
-			DrawSide(g, _right, _rightColor, pt, px.Right - w / 2, px.Top, px.Right - w / 2, px.Bottom, -1, 0);
+			DrawSide(g, _top, _topColor, pt, px.Left, px.Top, px.Right, px.Top, 0, 1);
+			DrawSide(g, _bottom, _bottomColor, pt, px.Left, px.Bottom, px.Right, px.Bottom, 0, -1);
+			DrawSide(g, _left, _leftColor, pt, px.Left, px.Top, px.Left, px.Bottom, 1, 0);
+			DrawSide(g, _right, _rightColor, pt, px.Right, px.Top, px.Right, px.Bottom, -1, 0);
 		}
 
 		private static void DrawSide(Graphics g, BorderLineStyle style, Color color, float pt, float x1, float y1, float x2, float y2, int dx, int dy)
@@ -178,6 +172,12 @@ namespace DataDynamics.ActiveReports
 				return;
 			}
 			float w = LineWidth(style) * pt;
+			// The edge moves inward (dx, dy) by half the width: the line runs along the middle
+			// of the band it takes inside the bounds.
+			x1 += dx * w / 2;
+			x2 += dx * w / 2;
+			y1 += dy * w / 2;
+			y2 += dy * w / 2;
 			using (Pen pen = new Pen(color, w))
 			{
 				switch (style)
