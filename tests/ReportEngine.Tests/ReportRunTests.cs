@@ -315,6 +315,28 @@ namespace ReportEngine.Tests
 			Assert.Empty(Section(Texts(rpt).SelectMany(p => p).ToList(), "Detail"));
 		}
 
+		[Fact]
+		public void BookmarksAddedInFormatReachThePagesAndTheViewersContents()
+		{
+			ActiveReport3 rpt = Banded(Products(4));
+			Section detail = rpt.Sections["Detail"];
+			detail.Format += (s, e) =>
+			{
+				detail.AddBookmark("Product " + rpt.Fields["Name"].Value);
+				if (rpt.Fields["Name"].Value.Equals("P1"))
+					detail.AddBookmark("");
+			};
+			rpt.Run();
+			string[] want = { "Product P0", "Product P1", "Product P2", "Product P3" };
+			Assert.Equal(want, rpt.Document.Pages.SelectMany(p => p.Items)
+				.Where(i => i.Kind == PageItemKind.Bookmark).Select(i => i.Text));
+			using (DataDynamics.ActiveReports.Viewer.Viewer viewer = new DataDynamics.ActiveReports.Viewer.Viewer())
+			{
+				viewer.Document = rpt.Document;
+				Assert.Equal(want, viewer.TableOfContents.Nodes.Cast<System.Windows.Forms.TreeNode>().Select(n => n.Text));
+			}
+		}
+
 		public class Product
 		{
 			public string Cat { get; set; }
