@@ -341,7 +341,7 @@ namespace DataDynamics.ActiveReports
 		{
 			// if query is parameterized, process
 			string query = null;
-			object od = GetDataSourceToSerialize();
+			object od = this._datasource;
 			if ( od as OleDBDataSource != null )
 			{
 				query = ( (OleDBDataSource)od ).SQL;
