@@ -811,7 +811,7 @@ namespace DataDynamics.ActiveReports
 									{
 										if (name != null)
 										{
-											ctrl = host.CreateComponent(typeof(CustomControl)) as ARControl;
+											ctrl = host.CreateComponent(typeof(CustomControl), name) as ARControl;
 										}
 										else
 											ctrl = host.CreateComponent(typeof(CustomControl)) as ARControl;
@@ -844,6 +844,8 @@ namespace DataDynamics.ActiveReports
 									// never read.
 									continue;
 								case 17: // ar.oleobject
+								case 18: // ar.ole
+								case 19: // ar.activex
 									if (host != null)
 									{
                                         if (name != null)
@@ -855,9 +857,7 @@ namespace DataDynamics.ActiveReports
                                     }
 									else ctrl = new OleObject();
 									break;
-								case 18:
-								case 19:
-								case 20:
+								case 20: // ar.reportinfo
 									if (host != null)
 									{
 										if (name != null)
