@@ -53,6 +53,8 @@ namespace DataDynamics.ActiveReports
 				m_type = value;
 				if (m_type == null)
 					return;
+				m_typeName = null;
+				m_typeAssemblyName = null;
 				CreateObject(m_type);
 			}
 		}
@@ -590,6 +592,7 @@ namespace DataDynamics.ActiveReports
                 ActivateObject(true);
                 return;
             }
+            this.m_isARControl = false;
 
             if (type == null)
             {
