@@ -419,6 +419,8 @@ namespace DataDynamics.ActiveReports
                             }
                             catch (System.Exception)
                             {
+                                myDbConnection.Close();
+                                throw;
                             }
                         }
                         else
