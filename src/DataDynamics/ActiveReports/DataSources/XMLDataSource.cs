@@ -103,6 +103,12 @@ namespace DataDynamics.ActiveReports.DataSources {
 			get {return this.FileName;}
 			set 
 			{
+				if(value!=this.FileName)
+				{
+					this.doc = null;
+					this.docList = null;
+					this.current = null;
+				}
 				this.FileName = value;
 				RaiseChangeEvent();
 			}
@@ -117,15 +123,18 @@ namespace DataDynamics.ActiveReports.DataSources {
 			set
 			{ 
 				this.patternForRecords = value; 
-				// The list is rebuilt only when none exists yet. Changing the pattern after
-				// records are read keeps the old list.
-				if(this.docList==null && this.doc!=null)
+				// The list is rebuilt from the loaded document whenever the pattern changes,
+				// and the cursor returns to the first record.
+				if(this.doc!=null)
 				{
+					this.current = null;
+					ResetCursors();
 					NodeListFrom(this.doc, this.RecordsetPattern, out this.docList);
 					if(this.docList!=null)
 					{
 						this.recCount = this.docList.Count;
 					}
+					this.isEOF = this.recCount==0;
 				}
 				RaiseChangeEvent();
 			}
