@@ -148,7 +148,7 @@ namespace DataDynamics.ActiveReports.Design
 				string sep = string.Concat(culture.TextInfo.ListSeparator, " ");
 				// The format keeps at most two decimals and always appends the unit. SizeF(1.5, 2)
 				// gives "1.5, 2 in" and 1.234 gives "1.23", so a round trip can lose precision.
-				return string.Format("{0:0.##}{2}{1:0.##} in", sizeF.Width, sizeF.Height, sep);
+				return string.Format(culture, "{0:0.##}{2}{1:0.##} in", sizeF.Width, sizeF.Height, sep);
 			}
 
 			// to InstanceDescriptor
