@@ -175,6 +175,7 @@ namespace DataDynamics.ActiveReports
             string[] lines = textProcess.GetLines();
             if (lines == null)
             {
+                page.TextAngle = 0;
                 return;
             }
             // This copy of the wrapped lines is taken before justification may replace them, so
