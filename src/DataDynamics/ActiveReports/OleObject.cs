@@ -716,6 +716,7 @@ namespace DataDynamics.ActiveReports
 			Metafile meta = new Metafile(dc, new RectangleF(0, 0, renderWidth, renderHeight),
 			                             MetafileFrameUnit.Pixel);
 			g.ReleaseHdc(dc);
+			g.Dispose();
 
 			if(_backColor != System.Drawing.Color.Empty && _backColor != System.Drawing.Color.Transparent)
 			{
