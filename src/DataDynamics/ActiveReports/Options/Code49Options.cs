@@ -94,7 +94,7 @@ namespace DataDynamics.ActiveReports.Options
 		{
 			// Equality compares the ToString forms, so two objects holding the same settings are
 			// equal.
-			return obj.ToString().Equals(this.ToString());
+			return obj != null && obj.ToString().Equals(this.ToString());
 		}
 
         public override int GetHashCode()
