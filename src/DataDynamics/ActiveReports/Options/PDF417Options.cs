@@ -78,6 +78,7 @@ namespace DataDynamics.ActiveReports.Options
 
 		public override bool Equals(object obj)
 		{
+			if(obj == null) return false;
 			return obj.ToString().Equals(this.ToString());
 		}
 
