@@ -984,6 +984,8 @@ namespace DataDynamics.ActiveReports
 			UInt32 lFlag = 0;
 			if ( _back != Color.Transparent) lFlag |= (UInt32)StreamFlags.HasBackColor;
 			if (_hyperLink!=null && _hyperLink.Length != 0) lFlag |= (UInt32)StreamFlags.HasHyperLink;
+			if (!string.IsNullOrEmpty(_title)) lFlag |= (UInt32)StreamFlags.HasTitle;
+			if (!string.IsNullOrEmpty(_goesto)) lFlag |= (UInt32)StreamFlags.HasDescription;
 			if (_lineColor != Color.Transparent) lFlag |= (UInt32)StreamFlags.HasLineColor;
 			if (_lineStyle != LineStyle.Transparent) lFlag |= (UInt32)StreamFlags.HasLineStyle;
 			// The binary defaults are Transparent, an empty hyperlink and weight 0. They differ
@@ -1004,6 +1006,10 @@ namespace DataDynamics.ActiveReports
 				binWriter.Write(_back.ToArgb());
 			if ( ( lFlag & (UInt32) StreamFlags.HasHyperLink ) > 0 )
 				binWriter.Write(_hyperLink); 
+			if ( ( lFlag & (UInt32)StreamFlags.HasTitle ) > 0 )
+				binWriter.Write(_title);
+			if ( ( lFlag & (UInt32)StreamFlags.HasDescription ) > 0 )
+				binWriter.Write(_goesto);
 			if ( ( lFlag & (UInt32)StreamFlags.HasLineColor ) > 0 )
 				binWriter.Write(_lineColor.ToArgb());
 			if ( ( lFlag & (UInt32)StreamFlags.HasLineStyle ) > 0 )
@@ -1043,6 +1049,14 @@ namespace DataDynamics.ActiveReports
 				this._hyperLink = binReader.ReadString();
 			else
 				this._hyperLink = "";
+			if ( ( lFlag & (UInt32)StreamFlags.HasTitle ) > 0 )
+				this._title = binReader.ReadString();
+			else
+				this._title = string.Empty;
+			if ( ( lFlag & (UInt32)StreamFlags.HasDescription ) > 0 )
+				this._goesto = binReader.ReadString();
+			else
+				this._goesto = string.Empty;
 			if ( ( lFlag & (UInt32)StreamFlags.HasLineColor ) > 0 )
 				this._lineColor = System.Drawing.Color.FromArgb( binReader.ReadInt32());
 			else
@@ -1103,6 +1117,8 @@ namespace DataDynamics.ActiveReports
 		{
 			HasBackColor		= 0x01,
 			HasHyperLink		= 0x02,
+			HasTitle			= 0x04,
+			HasDescription		= 0x08,
 			HasLineColor		= 0x10,
 			HasLineStyle		= 0x20,
 			HasLineWeight		= 0x40,
