@@ -104,9 +104,19 @@ namespace DataDynamics.ActiveReports
         {
             try
             {
-                // When there are no original bytes, ToArray throws here and no "Data" entry is
-                // written. Deserializing then yields an instance with a null image.
-                si.AddValue("Data", imageData.ToArray(), typeof(byte[]));
+                // When there are no original bytes, the image is encoded as PNG. With no image,
+                // no "Data" entry is written and deserializing yields a null image.
+                byte[] bytes;
+                if (imageData != null)
+                    bytes = imageData.ToArray();
+                else
+                {
+                    MemoryStream tempStream = new MemoryStream();
+                    image.Save(tempStream, ImageFormat.Png);
+                    bytes = tempStream.ToArray();
+                    tempStream.Close();
+                }
+                si.AddValue("Data", bytes, typeof(byte[]));
             }
             catch (Exception)
             {
@@ -150,7 +160,12 @@ namespace DataDynamics.ActiveReports
         public System.Drawing.Image Picture
         {
             get { return image; } 
-            set { image = value; }
+            set
+            {
+                if (value != image)
+                    imageData = null;
+                image = value;
+            }
         }
 
         /// <summary>
