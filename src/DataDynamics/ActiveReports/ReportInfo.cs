@@ -617,7 +617,7 @@ namespace DataDynamics.ActiveReports{
 							// Only the first measured range that crosses pos decides the cut. If
 							// even the first one ends below pos plus the top padding, the control
 							// reports that it cannot be cut there.
-							pos = prevRegion.GetBounds(gr).Bottom;
+							pos = prevRegion.GetBounds(gr).Bottom/my + pad;
 							return true;
 						}
 						prevRegion = region;
@@ -710,7 +710,7 @@ namespace DataDynamics.ActiveReports{
 					int startStr=(int)(startPos / lineAdv);
 					// When every line was printed on earlier pages, nothing is drawn.
 					// ControlInfoBegin and the back fill have still run.
-					if(startStr==strs.Length) return;
+					if(startStr>=strs.Length) return;
 					int newlen=strs.Length-startStr;
 					if(newlen>0) {
 						string[] newstrs=new string[newlen];
