@@ -157,7 +157,7 @@ namespace DataDynamics.ActiveReports
 					XmlNodeList nodes = (XmlNodeList)xmlSource.Field(subReport.DataField, true);
 					if (subReport.Report != null)
 					{
-						if (subReport.Report.DataSource == null)
+						if (!(subReport.Report.DataSource is XMLDataSource))
 						{
 							subReport.Report.DataSource = new XMLDataSource();
 						}
@@ -228,7 +228,7 @@ namespace DataDynamics.ActiveReports
 					}
 					if (binding.DistinctFieldIndexes[i] != -1)
 					{
-						((IDesignableControl)control).SetDistinctValue(cache.GetValue(control.DataField));
+						((IDesignableControl)control).SetDistinctValue(cache.GetValue(((TextBox)control).DistinctField));
 					}
 				}
 			}
@@ -675,10 +675,19 @@ namespace DataDynamics.ActiveReports
 				{
 					number = 0d;
 				}
-				// This indexes DistinctFieldIndexes by the position in totals, not by the
-				// accumulator's control position as AccumulateTotals does, so the two agree only
-				// when totals line up with the section's bound controls.
-				if (binding.DistinctFieldIndexes[t] != -1)
+				// DistinctFieldIndexes is indexed by the control's position in its own section's
+				// binding, as in AccumulateTotals; a control missing from it gets no distinct handling.
+				SectionBinding controlBinding = (SectionBinding)bindingsBySection[report.Sections[accumulator.SectionIndex]];
+				int controlIndex = -1;
+				for (int i = 0; controlBinding != null && i < controlBinding.Controls.Length; i++)
+				{
+					if (accumulator.Control == controlBinding.Controls[i])
+					{
+						controlIndex = i;
+						break;
+					}
+				}
+				if (controlIndex != -1 && controlBinding.DistinctFieldIndexes[controlIndex] != -1)
 				{
 					object distinct = null;
 					if (fields.Contains(accumulator.TextControl.DataField))
