@@ -1137,9 +1137,9 @@ namespace DataDynamics.ActiveReports
 					{
 						if(r.GetBounds(g).Bottom/dpiy + vmargin > pos)
 						{
-							// This pos is the region bottom in pixels. It is not divided by dpiy
-							// like the comparisons above.
-							pos = lastRegion.GetBounds(g).Bottom;
+							// This pos is the region bottom turned into inches, like the
+							// comparisons above.
+							pos = lastRegion.GetBounds(g).Bottom/dpiy + vmargin;
 							return true;
 						}
 						lastRegion = r;
@@ -1282,7 +1282,7 @@ namespace DataDynamics.ActiveReports
 				// nothing is drawn. Note that the background above was filled anyway.
 				int pos = (int)((startPos - numStartLineHeight) / lineHeight);
 				if( pos < 0 ) pos = 0;
-				if( pos == lines.Length) return ;
+				if( pos >= lines.Length) return ;
 
 				int size = lines.Length - pos;
 				if(size>0)
