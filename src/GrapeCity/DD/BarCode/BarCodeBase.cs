@@ -27,6 +27,7 @@ namespace GrapeCity.DD.BarCode
 			{
 				// プロパティにセット
 				rawValue = value;
+				CodeConverted = false;
 
 				// Byte配列に変換
 				if(rawValue.GetType() == typeof(byte[]))
@@ -406,9 +407,17 @@ namespace GrapeCity.DD.BarCode
 				hEx = (DpiX == -1 ? 4000 : ScaleToDpi(4000,DpiX));	// サンプル部
 			// The subclass sizes the code against the height left after the sample band is taken
 			// out.
+			int oldHeight = BaseSize.Height;
 			BaseSize.Height -= hEx;
-			EnsureCodeConverted();
-			ImageSize = NaturalSize = OnAdjustSize();
+			try
+			{
+				EnsureCodeConverted();
+				ImageSize = NaturalSize = OnAdjustSize();
+			}
+			finally
+			{
+				BaseSize.Height = oldHeight;
+			}
 			// The sample band is added back so the image holds both the code and the band.
 			ImageSize.Height += hEx;
 			return ImageSize;
@@ -693,21 +702,22 @@ namespace GrapeCity.DD.BarCode
 			Canvas.ResetTransform();
 			// The origin is translated first so the rotated drawing lands inside the image.
 			// ImageSize stays in unrotated dimensions.
+			float unitDiv = (DpiX != -1) ? 1f : 1000f;
 			switch(Rotation)
 			{
 				case GrapeCity.DD.BarCode.ValueType.RotationAngle.Rotate90:
 					Canvas.ResetTransform();
-					Canvas.TranslateTransform(ImageSize.Height,0);
+					Canvas.TranslateTransform(ImageSize.Height/unitDiv,0);
 					Canvas.RotateTransform(90);
 					break;
 				case GrapeCity.DD.BarCode.ValueType.RotationAngle.Rotate180:
 					Canvas.ResetTransform();
-					Canvas.TranslateTransform(ImageSize.Width, ImageSize.Height);
+					Canvas.TranslateTransform(ImageSize.Width/unitDiv, ImageSize.Height/unitDiv);
 					Canvas.RotateTransform(180);
 					break;
 				case GrapeCity.DD.BarCode.ValueType.RotationAngle.Rotate270:
 					Canvas.ResetTransform();
-					Canvas.TranslateTransform(0,ImageSize.Width);
+					Canvas.TranslateTransform(0,ImageSize.Width/unitDiv);
 					Canvas.RotateTransform(270);
 					break;
 			}
