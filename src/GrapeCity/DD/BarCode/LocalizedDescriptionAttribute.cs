@@ -18,6 +18,7 @@ namespace GrapeCity.DD.BarCode
 		/// <param name="resID">リソース ID</param>
 		public LocalizedDescriptionAttribute(string resID) : base(resID)
 		{
+			this.resourceId = resID;
 		}
 
 		/// <summary>
@@ -36,12 +37,13 @@ namespace GrapeCity.DD.BarCode
 
 				// The constructor argument is used as the resource key and is looked up in the
 				// current UI-independent culture.
-				string retVal = resourceManager.GetString(base.Description, CultureInfo.CurrentCulture);
+				string retVal = resourceManager.GetString(resourceId, CultureInfo.CurrentCulture);
 				// A missing key yields an empty string, which is also cached into
 				// DescriptionValue.
 				return base.DescriptionValue = retVal == null ? "" : retVal;
 			}
 		}
 		static private ResourceManager resourceManager = null;
+		private readonly string resourceId;
 	}
 }
