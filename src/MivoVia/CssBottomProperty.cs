@@ -68,7 +68,7 @@ namespace MivoVia
 			switch (_activeVal)
 			{
 				case ValueKind.Color:
-					return _StringVal;
+					return _ColorVal.ToString();
 				case ValueKind.Float:
 					return _FloatVal.ToString();
 				case ValueKind.Int:
