@@ -468,6 +468,10 @@ namespace MivoVia
 				if (value == null || value == System.String.Empty)
 				{
 					meHashtable.Remove(eCSSProperty.Font_family);
+					if (meCSSDeclaration != null)
+					{
+						meCSSDeclaration.RemoveProperty((int) eCSSProperty.Font_family);
+					}
 					return ;
 				}
 				setStringProp(eCSSProperty.Font_family, value);
