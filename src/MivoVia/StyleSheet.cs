@@ -135,7 +135,13 @@ namespace MivoVia
 		public StyleSheetRule this[int index]
 		{
 			get { return m_Styles[ index ] as StyleSheetRule; }
-			set { m_Styles[ index ] = value; }
+			set
+			{
+				Unmap ( m_Styles[ index ] ) ;
+				m_Styles[ index ] = value;
+				if ( null != value )
+					rules[ value.ClassName ] = value ;
+			}
 		}
 
         /// <summary>
@@ -274,7 +280,14 @@ namespace MivoVia
         object IList.this[int index]
         {
             get { return m_Styles[index]; }
-            set { m_Styles[index] = value; }
+            set
+            {
+                Unmap(m_Styles[index]);
+                m_Styles[index] = value;
+                StyleSheetRule rule = value as StyleSheetRule;
+                if (null != rule)
+                    rules[rule.ClassName] = rule;
+            }
         }
 
         /// <summary>
@@ -282,7 +295,9 @@ namespace MivoVia
         ///   </summary>
         public void RemoveAt(int index)
         {
+            object value = m_Styles[index];
             m_Styles.RemoveAt(index);
+            Unmap(value);
         }
 
         /// <summary>
@@ -290,6 +305,12 @@ namespace MivoVia
         ///   </summary>
         public void Insert(int index, object value)
         {
+            StyleSheetRule rule = value as StyleSheetRule;
+            if (null != rule)
+            {
+                rules.Add(rule.ClassName, rule);
+                rule.ParentStyleSheet = this;
+            }
             m_Styles.Insert(index, value);
         }
 
@@ -299,6 +320,17 @@ namespace MivoVia
         public void Remove(object value)
         {
             m_Styles.Remove(value);
+            Unmap(value);
+        }
+
+        /// <summary>
+        ///   Drops the name entry of a rule when it still maps to that rule.
+        ///   </summary>
+        private void Unmap(object value)
+        {
+            StyleSheetRule rule = value as StyleSheetRule;
+            if (null != rule && rules[rule.ClassName] == rule)
+                rules.Remove(rule.ClassName);
         }
 
         /// <summary>
