@@ -58,6 +58,7 @@ namespace MivoVia
         {
             m_ClassName = className;
             m_pCSSDeclaration = new CSSDeclaration();
+            m_sStyle = parentStyleName;
             if (cssText == null)
             {
                 return;
@@ -67,7 +68,6 @@ namespace MivoVia
                 CssParser parser = new CssParser();
                 parser.ParseDeclarationBlock(cssText, m_pCSSDeclaration);
             }
-            m_sStyle = parentStyleName;
         }
 
         public StyleSheetRule(string cssText, string className)
@@ -825,6 +825,7 @@ namespace MivoVia
             {
                 // Reset clears every previous value before parsing, so properties missing from the
                 // new text become unset and are inherited again.
+                m_bFontChanged = true;
                 m_pCSSDeclaration.Reset();
                 CssParser	parser = new CssParser();
                 parser.ParseDeclarationBlock(value, m_pCSSDeclaration);
