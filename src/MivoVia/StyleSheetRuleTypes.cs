@@ -45,7 +45,7 @@ namespace MivoVia
     /// <summary>
     /// Bit flags: Underline 1, Overline 2, Linethrough 4 and Blink 8 combine by OR, for example
     /// Blink_Underline is 8+1=9 and all four make 15. Inherit is 16, outside the combinations. Some
-    /// names share a value (14 and 10 each have two), so ToString may return either one.
+    /// names share a value (14 has two), so ToString may return either one.
     /// </summary>
     public enum ddTextDecorationTypes
     {
@@ -63,7 +63,7 @@ namespace MivoVia
         Blink_Overline_Linethrough_Underline = 15,
         Blink_Linethrough_Underline = 13,
         Blink_Linethrough_Overline = 14,
-        Linethrough_Overline = 10,
+        Linethrough_Overline = 6,
         Linethrough_Underline = 5,
         Linethrough_Overline_Underline = 7,
         Overline_Underline = 3,
