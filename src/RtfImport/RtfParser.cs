@@ -427,6 +427,7 @@ namespace RtfImport
 			fontIndexMap = new System.Collections.Hashtable();
 			fontTable = new System.Collections.ArrayList();
 			colorTable = new System.Collections.ArrayList();
+			styleNumberMap = new System.Collections.Hashtable();
 			charFormat = new CharFormat();
 			paraFormat = new ParaFormat();
 		}
@@ -2772,8 +2773,12 @@ namespace RtfImport
 			if(AtEnd())
 				return CharProperty.badNumber;
 
-			if(ch1 != '\\' && ch2 != '\'')
+			if(ch1 != '\\' || ch2 != '\'')
+			{
+				UnreadChar();
+				UnreadChar();
 				return 0;
+			}
 
 			if(AtEnd())
 				return CharProperty.badNumber;
@@ -2969,7 +2974,10 @@ namespace RtfImport
 					
 					b=(byte) this.source.ReadByte();
 					while(b==0x0d || b==0x0a)
+					{
 						b=(byte) this.source.ReadByte();
+						bytesRead++;
+					}
 
 					if(b=='}')
 					{
