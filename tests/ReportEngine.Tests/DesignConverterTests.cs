@@ -29,6 +29,9 @@ namespace ReportEngine.Tests
 			Assert.Equal(new SizeF(3f, 0.25f), size);
 			string text = (string)converter.ConvertTo(null, En, size, typeof(string));
 			Assert.Equal(size, converter.ConvertFrom(null, En, text));
+			// The numbers are written in the given culture, so they read back in it.
+			CultureInfo de = CultureInfo.GetCultureInfo("de-DE");
+			Assert.Equal(size, converter.ConvertFrom(null, de, converter.ConvertTo(null, de, size, typeof(string))));
 		}
 
 		[Fact]

@@ -149,6 +149,8 @@ namespace ReportEngine.Tests
 			string layout = "<Report{0}><Sections><Section Type=\"Detail\" Name=\"Detail\" Height=\"300\">" + label + "</Section></Sections></Report>";
 			Assert.Equal("lbl_1", Load(string.Format(layout, "")).Sections["Detail"].Controls[0].Name);
 			Assert.Equal("lbl-1", Load(string.Format(layout, " Version=\"3.1\"")).Sections["Detail"].Controls[0].Name);
+			// The older OLE and ActiveX entries load as an OLE object.
+			Assert.IsType<OleObject>(Load(string.Format(layout.Replace("AR.Label", "AR.OLE"), "")).Sections["Detail"].Controls[0]);
 		}
 
 		[Fact]

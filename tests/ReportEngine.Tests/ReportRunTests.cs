@@ -391,6 +391,13 @@ namespace ReportEngine.Tests
 					rpt.Run();
 					Assert.Equal(expected, Section(Texts(rpt).SelectMany(p => p).ToList(), "Detail"));
 				}
+				if (source is XMLDataSource)
+				{
+					// A new pattern picks its records from the loaded document on the next run.
+					xml.RecordsetPattern = "//Item[Cat='B']";
+					rpt.Run();
+					Assert.Equal(new[] { "P3", "P4" }, Section(Texts(rpt).SelectMany(p => p).ToList(), "Detail").Where(t => t.StartsWith("P")));
+				}
 			}
 		}
 
@@ -498,6 +505,14 @@ namespace ReportEngine.Tests
 			Assert.Equal(new[] { "P0" }, Section(pages[2], "Detail"));
 			// The last piece is clipped to the rest of the section, not to a negative height.
 			Assert.DoesNotContain(rpt.Document.Pages[2].Items, i => i.Kind == PageItemKind.IntersectClip && i.Bounds.Height <= 0);
+
+			// A one-line text box taller than a page draws its line on the first piece only.
+			rpt = Banded(Products(1));
+			rpt.Sections["ReportHeader"].Height = 14f;
+			Box(rpt.Sections["ReportHeader"], "txtTall", "Name").Size = new SizeF(3f, 14f);
+			rpt.Run();
+			Assert.Equal(2, rpt.Document.Pages.Count);
+			Assert.Single(Texts(rpt).SelectMany(p => Section(p, "ReportHeader")));
 		}
 
 		[Fact]

@@ -98,6 +98,11 @@ namespace ReportEngine.Tests
 			Assert.Equal(10f, red.FontSize);
 			Assert.Equal(Color.Red.ToArgb(), red.ForeColor.ToArgb());
 			Assert.Null(sheet.GetRuleByClassName("Missing"));
+
+			// A rule taken out by position frees its name for a new rule.
+			sheet.RemoveAt(sheet.IndexOf(red));
+			Assert.Null(sheet.GetRuleByClassName("Red"));
+			Assert.Same(sheet.Add("Red", "color: blue"), sheet.GetRuleByClassName("Red"));
 		}
 
 		[Fact]
