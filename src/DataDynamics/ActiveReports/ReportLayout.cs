@@ -373,9 +373,9 @@ namespace DataDynamics.ActiveReports
 			{
                 Section g = sectionList[FirstGroupHeaderIndex + i];
 				g.pageIndex = i;
-				Report.ige.cux( FirstGroupHeaderIndex + i );
-				Report.ige.cuy( FirstGroupHeaderIndex + i );
-				Report.ige.cuw( g );
+				Report.ige.UpdateSectionValue( FirstGroupHeaderIndex + i );
+				Report.ige.CommitSectionValue( FirstGroupHeaderIndex + i );
+				Report.ige.BindControls( g );
 			}
 			for (i=GroupCount+1; i<=GroupCount*2; i++)
 			{
@@ -388,7 +388,7 @@ namespace DataDynamics.ActiveReports
 			}
 
             Section sDetail = sectionList[detailIndex];
-			Report.ige.cuw( sDetail );
+			Report.ige.BindControls( sDetail );
 
             // Initialize parameter lists per section
 			for (i = 0; i < sectionList.Count; i++)
@@ -723,7 +723,7 @@ namespace DataDynamics.ActiveReports
 
         private void ResetSummaryState()
         {
-            Report.ige.cut();
+            Report.ige.Build();
         }
 
         //--- rendering current section to the specified page cordinates
@@ -806,9 +806,9 @@ namespace DataDynamics.ActiveReports
                 if (PageHeaderSection != null)
                 {
                     // First set up to collect summary function information
-                    Report.ige.cuw( PageHeaderSection );
+                    Report.ige.BindControls( PageHeaderSection );
                     if (PageFooterSection != null)
-                        Report.ige.cuw( PageFooterSection );
+                        Report.ige.BindControls( PageFooterSection );
                     pageHeaderFields = new DataFieldCache();
                     pageHeaderFields.CollectDataFields( PageHeaderSection );
                     pageHeaderFields.LoadFieldValues(Report);
@@ -823,7 +823,7 @@ namespace DataDynamics.ActiveReports
 			}
             else if (PageFooterSection!=null && Report.ige != null)
             {
-                Report.ige.cuv( PageFooterSection, pageFooterFields );
+                Report.ige.BindControlsFromCache( PageFooterSection, pageFooterFields );
             }
 
             float pageHdrHeight = 0;
@@ -895,7 +895,7 @@ namespace DataDynamics.ActiveReports
                         else
                         {
                             ReportHeaderSection.UpdateIdentities();
-                            Report.ige.cuw( ReportHeaderSection );
+                            Report.ige.BindControls( ReportHeaderSection );
                             RenderSection( ReportHeaderSection);
                             ReportHeaderSection.isDirty = true;
                             if ( IsCancelRequested() ) goto Finish;
@@ -919,7 +919,7 @@ namespace DataDynamics.ActiveReports
                         {
                             pageHeaderFields.LoadFieldValues(Report);
                             if( Report.ige != null )
-                                Report.ige.cuv( PageHeaderSection, pageHeaderFields );
+                                Report.ige.BindControlsFromCache( PageHeaderSection, pageHeaderFields );
                         }
                     }
                     
@@ -952,7 +952,7 @@ namespace DataDynamics.ActiveReports
                                 // Prepare for the aggregate functions...
                                 if( sectionType != SectionType.GroupFooter
                                 		&& sectionType != SectionType.PageHeader )
-                                	Report.ige.cuw( pSection );
+                                	Report.ige.BindControls( pSection );
                                 if( sectionType == SectionType.Detail )
 								{
 									lGroupChanged = 0;
@@ -960,7 +960,7 @@ namespace DataDynamics.ActiveReports
 									// detail is skipped and control moves to the footers.
 									for( ; lGroupChanged < GroupCount; lGroupChanged++ )
 									{
-										if( Report.ige.cuz( FirstGroupHeaderIndex + lGroupChanged ))
+										if( Report.ige.HasSectionChanged( FirstGroupHeaderIndex + lGroupChanged ))
 										{
 											break;
 										}
@@ -972,31 +972,31 @@ namespace DataDynamics.ActiveReports
 									}
 									// Summaries are updated only when the source has records.
 									if( !Report.igd.IsEmpty )
-										Report.ige.cva( pSection, SummaryHelper.Summaries );
+										Report.ige.AccumulateTotals( pSection, SummaryHelper.Summaries );
 									Sections.reportInitialized = false;
 								}
                                 SummaryHelper.UpdateSectionSummaries( currentSectionIndex );
                                 pSection.keepLayout = false;
                                 // Prepare for the aggregate functions...
                                 if( sectionType != SectionType.GroupFooter )
-	                                Report.ige.cuu( pSection );
+	                                Report.ige.BindSubReports( pSection );
 
                                 // Do normal section
                                 RenderSection( pSection );
                                 // Render it
                                 if( sectionType != SectionType.GroupFooter )
-	                                Report.ige.cuu( pSection );
+	                                Report.ige.BindSubReports( pSection );
 
                                 pSection.isDirty = true;
                                 if( sectionType == SectionType.Detail )
                                 {
                                     for( int lGroup = 0; lGroup < GroupCount; lGroup++ )
                                     {
-									    if( Report.ige.cuz( FirstGroupHeaderIndex + lGroup ))
+									    if( Report.ige.HasSectionChanged( FirstGroupHeaderIndex + lGroup ))
                                         {
                                         	if( !Report.igd.IsEmpty )
                                         	{
-											    Report.ige.cvb( pSection, SummaryHelper.Summaries );
+											    Report.ige.RetractTotals( pSection, SummaryHelper.Summaries );
                                             	pSection.isInitialized = true;
 											}
                                         	if( lGroupChanged != lGroup )
@@ -1016,7 +1016,7 @@ namespace DataDynamics.ActiveReports
                             else if( sectionType == SectionType.Detail && pSection.isInitialized )
                             {
                                 pSection.isInitialized = false;
-								Report.ige.cva( pSection, SummaryHelper.Summaries );
+								Report.ige.AccumulateTotals( pSection, SummaryHelper.Summaries );
                             }
                             
                             if( bGroupChanged )
@@ -1035,8 +1035,8 @@ namespace DataDynamics.ActiveReports
 								for( lGroupChanged = 0; lGroupChanged < GroupCount; lGroupChanged ++ )
 								{
 									pLastGroup = Sections[FirstGroupFooterIndex + lGroupChanged];
-									Report.ige.cuw( pLastGroup );
-									Report.ige.cuu( pLastGroup );
+									Report.ige.BindControls( pLastGroup );
+									Report.ige.BindSubReports( pLastGroup );
 									pLastGroup.ApplyScriptValues(Report);
 								}
 								currentSectionIndex ++;
@@ -1060,7 +1060,7 @@ namespace DataDynamics.ActiveReports
                                 {
                                     case SectionType.GroupHeader: //Group Header
 
-                                        Report.ige.cuy( currentSectionIndex );
+                                        Report.ige.CommitSectionValue( currentSectionIndex );
 
                                         currentSectionIndex ++;
                                         break;
@@ -1069,8 +1069,8 @@ namespace DataDynamics.ActiveReports
                                         for (; lGroupChanged < GroupCount; lGroupChanged++)
                                         {
                                             pLastGroup = Sections[FirstGroupFooterIndex + lGroupChanged];
-                                            Report.ige.cuw(pLastGroup);
-                                            Report.ige.cuu(pLastGroup);
+                                            Report.ige.BindControls(pLastGroup);
+                                            Report.ige.BindSubReports(pLastGroup);
                                             pLastGroup.ApplyScriptValues(Report);
                                         }
                                         if (null != pageHeaderFields)
@@ -1099,7 +1099,7 @@ namespace DataDynamics.ActiveReports
                                             {
 												// Clear the syncronized flag.
                                                 for (lGroupChanged = 0; lGroupChanged < GroupCount; lGroupChanged++)
-                                                    Report.ige.cux(FirstGroupHeaderIndex + lGroupChanged);
+                                                    Report.ige.UpdateSectionValue(FirstGroupHeaderIndex + lGroupChanged);
                                             }
                                         }
                                         break;
@@ -1133,7 +1133,7 @@ namespace DataDynamics.ActiveReports
                                         // header.
                                         for( int i = 0; i < GroupCount - ( currentSectionIndex - detailIndex - 1 ) - 1; i ++ )
                                         {
-                                            if( Report.ige.cuz( FirstGroupHeaderIndex + i ) )
+                                            if( Report.ige.HasSectionChanged( FirstGroupHeaderIndex + i ) )
                                             {
                                             	currentSectionIndex ++;
                                                 goto CONTINUE_RUNNING;
@@ -1199,7 +1199,7 @@ namespace DataDynamics.ActiveReports
                         else
                         {
                             ReportFooterSection.UpdateIdentities( );
-                            Report.ige.cuw( ReportFooterSection );
+                            Report.ige.BindControls( ReportFooterSection );
                             SummaryHelper.UpdateSectionSummaries( reportFooterIndex );
                             
                             RenderSection( ReportFooterSection);
@@ -1372,7 +1372,7 @@ namespace DataDynamics.ActiveReports
                     {
                         PageHeaderSection.UpdateIdentities();
                         if ( !Report.igd.EOF )
-                             Report.ige.cuw( PageHeaderSection );
+                             Report.ige.BindControls( PageHeaderSection );
                         SummaryHelper.UpdateSectionSummaries( pageHeaderIndex );
                         RenderSection( PageHeaderSection );
                         if( bAllowGrowth )

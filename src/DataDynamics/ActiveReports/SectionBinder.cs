@@ -35,7 +35,7 @@ namespace DataDynamics.ActiveReports
 			bindings = null;
 		}
 
-		public void cut()
+		public void Build()
 		{
 			// Build can run again; earlier bindings are dropped rather than merged.
 			Clear();
@@ -129,7 +129,7 @@ namespace DataDynamics.ActiveReports
 			return -1;
 		}
 
-		public void cuu(Section section)
+		public void BindSubReports(Section section)
 		{
 			SectionBinding binding = (SectionBinding)bindingsBySection[section];
 			if (binding == null)
@@ -181,7 +181,7 @@ namespace DataDynamics.ActiveReports
 		/// Same binding as BindControls, but values come from a field cache captured earlier
 		/// instead of the live data provider.
 		/// </summary>
-		public void cuv(Section section, DataFieldCache cache)
+		public void BindControlsFromCache(Section section, DataFieldCache cache)
 		{
 			if (section == null)
 			{
@@ -234,7 +234,7 @@ namespace DataDynamics.ActiveReports
 			}
 		}
 
-		public void cuw(Section section)
+		public void BindControls(Section section)
 		{
 			SectionBinding binding = bindingsBySection[section] as SectionBinding;
 			if (binding == null)
@@ -384,7 +384,7 @@ namespace DataDynamics.ActiveReports
 		/// Works out the section's group value for the current record. CurrentValue changes only
 		/// when the text form differs, so 1 and "1" count as equal.
 		/// </summary>
-		public void cux(int sectionIndex)
+		public void UpdateSectionValue(int sectionIndex)
 		{
 			Section section = report.Sections[sectionIndex];
 			SectionBinding binding = (SectionBinding)bindings[sectionIndex];
@@ -436,7 +436,7 @@ namespace DataDynamics.ActiveReports
 		/// Call after the group break has been handled, so the next HasSectionChanged compares
 		/// against this record.
 		/// </summary>
-		public void cuy(int sectionIndex)
+		public void CommitSectionValue(int sectionIndex)
 		{
 			SectionBinding binding = (SectionBinding)bindings[sectionIndex];
 			binding.PreviousValue = binding.CurrentValue;
@@ -446,7 +446,7 @@ namespace DataDynamics.ActiveReports
 		/// null and a value count as a change; two non-null values are compared by their ToString
 		/// text.
 		/// </summary>
-		public bool cuz(int sectionIndex)
+		public bool HasSectionChanged(int sectionIndex)
 		{
 			Section section = report.Sections[sectionIndex];
 			SectionBinding binding = (SectionBinding)bindingsBySection[section];
@@ -475,7 +475,7 @@ namespace DataDynamics.ActiveReports
 		/// looked up so the distinct index can be found; a control missing from the binding gets no
 		/// distinct handling.
 		/// </summary>
-		public void cva(Section section, ArrayList totals)
+		public void AccumulateTotals(Section section, ArrayList totals)
 		{
 			if (totals == null)
 			{
@@ -629,7 +629,7 @@ namespace DataDynamics.ActiveReports
 		/// Reverses AccumulateTotals for a section, removing the current record's value from
 		/// pending or committed totals. DBNull values are always skipped here.
 		/// </summary>
-		public void cvb(Section section, ArrayList totals)
+		public void RetractTotals(Section section, ArrayList totals)
 		{
 			SectionBinding binding = (SectionBinding)bindingsBySection[section];
 			if (binding == null)
