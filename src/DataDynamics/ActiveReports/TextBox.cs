@@ -9,7 +9,6 @@ using DataDynamics.ActiveReports.Document;
 using DataDynamics.ActiveReports.Design;
 using DataDynamics.ActiveReports.InternalC;
 
-using GDI = System.Drawing.Graphics;
 using Region = System.Drawing.Region;
 using MivoVia;
 using ValueFormatting;
@@ -1059,7 +1058,7 @@ namespace DataDynamics.ActiveReports
 
 		void IDesignableControl.Draw(IARControlSite controlSite, GraphicsCache cache, PointF offsetP)
 		{
-			GDI g = cache.Graphics;
+			Graphics g = cache.Graphics;
 			RectangleF ctl = new RectangleF(location, size);
 			ctl.Offset(offsetP);
 			controlSite.ToDeviceF(ctl);
@@ -1117,7 +1116,7 @@ namespace DataDynamics.ActiveReports
 			// first region reaches past pos.
 			if(VerticalAlignment==VerticalTextAlignment.Middle)
 			{
-				GDI g=GDI.FromHwnd(IntPtr.Zero);
+				Graphics g=Graphics.FromHwnd(IntPtr.Zero);
 				float dpix=g.DpiX;
 				float dpiy=g.DpiY;
 				StringFormat strFormat = StringFormat.GenericDefault.Clone() as StringFormat;
