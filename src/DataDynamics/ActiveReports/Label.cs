@@ -83,7 +83,7 @@ namespace DataDynamics.ActiveReports
                 textProcess.rightToLeft = _rightToLeft;
                 textProcess.charSpacing = CharacterSpacing / 72f;
                 textProcess.lineSpace = _lineSpacing / 72f;
-                rect.Inflate(-0.013888889f * horizontalBorderOffset, -0.013888889f * verticalBorderOffset);
+                rect.Inflate(-InchesPerPoint * horizontalBorderOffset, -InchesPerPoint * verticalBorderOffset);
                 textProcess.WrapText(cache, rect.Width);
 
                 string[] lines = textProcess.GetLines();
@@ -158,9 +158,9 @@ namespace DataDynamics.ActiveReports
                 pageOffset.Y + location.Y,
                 size.Width,
                 size.Height);
-            // 0.013888889 is 1/72. It turns the border offsets from points into inches, so the
+            // InchesPerPoint is 1/72. It turns the border offsets from points into inches, so the
             // text area shrinks inside the border on each side.
-            rect.Inflate(-0.013888889f * horizontalBorderOffset, -0.013888889f * verticalBorderOffset);
+            rect.Inflate(-InchesPerPoint * horizontalBorderOffset, -InchesPerPoint * verticalBorderOffset);
 
             // Angle is held in tenths of a degree, so 900 and 2700 are 90 and 270 degrees. Upright
             // text wraps against the height instead of the width.
@@ -249,11 +249,11 @@ namespace DataDynamics.ActiveReports
             }
             float lineHt = GetLineHeight(this.Font);
 
-            // The integer cast floors to whole lines, and 0.013888889 is 1/72 so the border offset
+            // The integer cast floors to whole lines, and InchesPerPoint is 1/72 so the border offset
             // in points becomes inches. Only a position on a line boundary, within 1e-05, counts
             // as a cut. For example, with a line height of 0.2 and no border, 0.4 gives line 2, so
             // the cut is allowed; 0.45 gives 0.4, so it is not.
-            int line = (int)((pos - 0.013888889f * verticalBorderOffset) / (lineHt));
+            int line = (int)((pos - InchesPerPoint * verticalBorderOffset) / (lineHt));
             float availPos;
             // Inside the first line, the only boundary is the top of the control.
             if (line == 0)
@@ -262,7 +262,7 @@ namespace DataDynamics.ActiveReports
             }
             else
             {
-                availPos = line * lineHt + 0.013888889f * verticalBorderOffset;
+                availPos = line * lineHt + InchesPerPoint * verticalBorderOffset;
             }
 
             float diff = Math.Abs(availPos - pos);
@@ -281,14 +281,14 @@ namespace DataDynamics.ActiveReports
             // This snaps the position down to the last whole line boundary, so a line is never
             // split across pages. With a line height of 0.2, a position of 0.45 becomes 0.4, and
             // 0.1 becomes 0. It always reports success.
-            int line = (int)((pos - 0.013888889f * verticalBorderOffset) / (lineHt));
+            int line = (int)((pos - InchesPerPoint * verticalBorderOffset) / (lineHt));
             if (line == 0)
             {
                 pos = 0;
             }
             else
             {
-                pos = line * lineHt + 0.013888889f * verticalBorderOffset;
+                pos = line * lineHt + InchesPerPoint * verticalBorderOffset;
             }
             return true;
         }

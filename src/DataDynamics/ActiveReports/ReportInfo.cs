@@ -135,12 +135,12 @@ namespace DataDynamics.ActiveReports{
 				tp.Text=Text;
 				tp.Font(0,tp.Text.Length,Font,ForeColor);
 				tp.IsMultiline=multiLn;
-				// 0.013888889 is 1/72, the same factor applied to point sizes below. The border
+				// InchesPerPoint is 1/72, the same factor applied to point sizes below. The border
 				// offset is taken off each side before measuring and added back afterwards. For
 				// example, an offset of 2 adds 2 * 2 / 72 = 0.0556 to the width.
-				newsize=tp.GetPreferredSize(cache,size.Width-0.013888889f*horizontalBorderOffset*2f);
-				newsize.Width+=0.013888889f*horizontalBorderOffset*2f;
-				newsize.Height+=0.013888889f*verticalBorderOffset*2f;
+				newsize=tp.GetPreferredSize(cache,size.Width-InchesPerPoint*horizontalBorderOffset*2f);
+				newsize.Width+=InchesPerPoint*horizontalBorderOffset*2f;
+				newsize.Height+=InchesPerPoint*verticalBorderOffset*2f;
 			}
 			// Growing happens only when the text is strictly taller. An equal height falls through
 			// to the shrink branch, which still reports a change.
@@ -576,7 +576,7 @@ namespace DataDynamics.ActiveReports{
 				tp.IsMultiline=MultiLine;
 				tp.WrapAttribute=WordWrap;
 				tp.IsRTL=rtl;
-				rectArea.Inflate(-(0.013888889f * horizontalBorderOffset),-(0.013888889f * verticalBorderOffset));
+				rectArea.Inflate(-(InchesPerPoint * horizontalBorderOffset),-(InchesPerPoint * verticalBorderOffset));
 				tp.Prepare(cache,rectArea.Width);
 				string[] strs=tp.GetLines();
 				if(strs==null) strs=new string[0];
@@ -591,7 +591,7 @@ namespace DataDynamics.ActiveReports{
 		#region IPageSection Members
 
 		bool IDesignableControl.CalcCut(ref float pos) {
-			float pad=0.013888889f * verticalBorderOffset;
+			float pad=InchesPerPoint * verticalBorderOffset;
 			if(VerticalAlignment==VerticalTextAlignment.Middle)
 			{
 				Graphics gr = Graphics.FromHwnd(IntPtr.Zero);
@@ -650,9 +650,9 @@ namespace DataDynamics.ActiveReports{
 			int ls=ff.GetLineSpacing(font.Style);
 			float fontSize=font.SizeInPoints;
 			float lineAdv=((float)ls / (float)ff.GetEmHeight(font.Style)) * (fontSize/72f);
-			int q = (int)((pos-(0.013888889f * verticalBorderOffset)) / lineAdv);
+			int q = (int)((pos-(InchesPerPoint * verticalBorderOffset)) / lineAdv);
 			float newpos;
-			if(q==0) newpos=0f; else newpos=(float) q*lineAdv + (0.013888889f * verticalBorderOffset);
+			if(q==0) newpos=0f; else newpos=(float) q*lineAdv + (InchesPerPoint * verticalBorderOffset);
 			float chk=Math.Abs(newpos-pos);
 			if(chk < 0.00001f) return true;
 			return false;
@@ -694,7 +694,7 @@ namespace DataDynamics.ActiveReports{
 				tp.WrapAttribute=WordWrap;
 				
 				RectangleF newbounds=new RectangleF(pageOffset.X + location.X, pageOffset.Y + location.Y, size.Width, size.Height);
-				newbounds.Inflate(-(0.013888889f * horizontalBorderOffset),-(0.013888889f * verticalBorderOffset));
+				newbounds.Inflate(-(InchesPerPoint * horizontalBorderOffset),-(InchesPerPoint * verticalBorderOffset));
 				tp.Prepare(cache,newbounds.Width);
 				string[] strs=tp.GetLines();
 				if(strs==null) strs=new string[0];
@@ -718,7 +718,7 @@ namespace DataDynamics.ActiveReports{
 						newbounds.Offset(0, ((float)startStr * lineAdv));
 						strs=newstrs;
 					}
-					newbounds.Height-=startPos-0.013888889f*verticalBorderOffset;
+					newbounds.Height-=startPos-InchesPerPoint*verticalBorderOffset;
 				}
 
 				if(strs.Length==1 && Alignment==TextAlignment.Justify) page.TextAlignment=TextAlignment.Left;

@@ -412,12 +412,12 @@ namespace DataDynamics.ActiveReports
 				// for TextLayout. For example, a spacing of 36 becomes 0.5.
 				_textLayout.CharacterSpacingAttribute = this.CharacterSpacing / 72f;
 				_textLayout.LineSpacingAttribute = this.LineSpacing / 72f;
-				// 0.013888889 is 1/72, which turns the border offset from points into inches. The
+				// InchesPerPoint is 1/72, which turns the border offset from points into inches. The
 				// offset is subtracted on both sides before measuring and added back to the
 				// result. For example, an offset of 3 takes 6/72 = 0.0833 in off the width.
-				sz = _textLayout.GetOptimizeSize( cache , size.Width - 0.013888889f * this.horizontalBorderOffset * 2f );
-				sz.Width += 0.013888889f * this.horizontalBorderOffset * 2f;
-				sz.Height += 0.013888889f * this.verticalBorderOffset * 2f;
+				sz = _textLayout.GetOptimizeSize( cache , size.Width - InchesPerPoint * this.horizontalBorderOffset * 2f );
+				sz.Width += InchesPerPoint * this.horizontalBorderOffset * 2f;
+				sz.Height += InchesPerPoint * this.verticalBorderOffset * 2f;
 			}
 
 			if( sz.Height > size.Height && _bCanGrow )			
@@ -1084,7 +1084,7 @@ namespace DataDynamics.ActiveReports
 			dynText.RTLAttribute = this._bRtl;
 			dynText.CharacterSpacingAttribute = this.CharacterSpacing/72f;
 			dynText.LineSpacingAttribute = this._lineSpacing/72f;
-			ctl.Inflate(-(0.013888889f * this.horizontalBorderOffset), -(0.013888889f * this.verticalBorderOffset));
+			ctl.Inflate(-(InchesPerPoint * this.horizontalBorderOffset), -(InchesPerPoint * this.verticalBorderOffset));
 			
 			dynText.Wrap(cache, ctl.Width) ;
 			string[] lines = dynText.GetLines();
@@ -1110,7 +1110,7 @@ namespace DataDynamics.ActiveReports
 		/// <returns></returns>
 		bool IDesignableControl.CalcCut(ref float pos)
 		{
-			float vmargin = 0.013888889f * this.verticalBorderOffset;
+			float vmargin = InchesPerPoint * this.verticalBorderOffset;
 			// Middle alignment is measured with GDI+ in device pixels at screen DPI, and the
 			// results are turned into inches by dividing by dpiy. Returns false when even the
 			// first region reaches past pos.
@@ -1168,12 +1168,12 @@ namespace DataDynamics.ActiveReports
 			if(pos > Height) return true;
 
 			float fontHeight = CalcFontHeight(Font);
-			int lines = (int)((pos - 0.013888889f * this.verticalBorderOffset) / fontHeight);
+			int lines = (int)((pos - InchesPerPoint * this.verticalBorderOffset) / fontHeight);
 			float result;
 			if(lines==0)
 				result = 0;
 			else
-				result = lines * fontHeight + 0.013888889f * this.verticalBorderOffset;
+				result = lines * fontHeight + InchesPerPoint * this.verticalBorderOffset;
 
 			float dif = Math.Abs(result-pos);
 			if (dif < 0.00001)
@@ -1240,7 +1240,7 @@ namespace DataDynamics.ActiveReports
 			dynText.LineSpacingAttribute = LineSpacing / 72f;
 			
 			RectangleF r = new RectangleF(pageOffset.X + location.X, pageOffset.Y + location.Y, size.Width, size.Height);
-			r.Inflate(-(0.013888889f * this.horizontalBorderOffset), -(0.013888889f * this.verticalBorderOffset));
+			r.Inflate(-(InchesPerPoint * this.horizontalBorderOffset), -(InchesPerPoint * this.verticalBorderOffset));
 			dynText.Wrap(cache, r.Width) ;
 			string[] lines = dynText.GetLines();
 			
@@ -1309,7 +1309,7 @@ namespace DataDynamics.ActiveReports
 					r.Offset(0, startPos );
 					lines = tmp;
 				}
-				r.Height-= startPos - 0.013888889f * this.verticalBorderOffset;
+				r.Height-= startPos - InchesPerPoint * this.verticalBorderOffset;
 			}
 			else
 			{
