@@ -61,7 +61,7 @@ namespace DataDynamics.ActiveReports
                     m_compiledAssembly = null;
                     try
                     {
-                        SetFileAttributes(asmloc, (uint)0x80);
+                        SetFileAttributes(asmloc, 0x80);
                         DeleteFile(asmloc);
                     }
                     catch (Exception)
