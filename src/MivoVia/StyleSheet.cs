@@ -135,13 +135,7 @@ namespace MivoVia
 		public StyleSheetRule this[int index]
 		{
 			get { return m_Styles[ index ] as StyleSheetRule; }
-			set
-			{
-				Unmap ( m_Styles[ index ] ) ;
-				m_Styles[ index ] = value;
-				if ( null != value )
-					rules[ value.ClassName ] = value ;
-			}
+			set { ( ( IList ) this )[ index ] = value ; }
 		}
 
         /// <summary>
