@@ -492,15 +492,7 @@ namespace DataDynamics.ActiveReports
 				{
 					continue;
 				}
-				int controlIndex = -1;
-				for (int i = 0; i < binding.Controls.Length; i++)
-				{
-					if (control == binding.Controls[i])
-					{
-						controlIndex = i;
-						break;
-					}
-				}
+				int controlIndex = Array.IndexOf(binding.Controls, control);
 				if (control is SubReport || control is ReportInfo)
 				{
 					continue;
@@ -678,15 +670,7 @@ namespace DataDynamics.ActiveReports
 				// DistinctFieldIndexes is indexed by the control's position in its own section's
 				// binding, as in AccumulateTotals; a control missing from it gets no distinct handling.
 				SectionBinding controlBinding = (SectionBinding)bindingsBySection[report.Sections[accumulator.SectionIndex]];
-				int controlIndex = -1;
-				for (int i = 0; controlBinding != null && i < controlBinding.Controls.Length; i++)
-				{
-					if (accumulator.Control == controlBinding.Controls[i])
-					{
-						controlIndex = i;
-						break;
-					}
-				}
+				int controlIndex = controlBinding == null ? -1 : Array.IndexOf(controlBinding.Controls, accumulator.Control);
 				if (controlIndex != -1 && controlBinding.DistinctFieldIndexes[controlIndex] != -1)
 				{
 					object distinct = null;
