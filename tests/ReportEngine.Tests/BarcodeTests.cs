@@ -110,6 +110,8 @@ namespace ReportEngine.Tests
 		public void Code128KeepsControlCharactersAndAcceptsAFunctionCodeAtTheEnd()
 		{
 			Assert.Equal("abc\tdef", ReadText(Style.Code128, "abc\tdef", BarcodeFormat.CODE_128));
+			// Shift-JIS "～" is 81 60: byte 81 is FNC4 + 01 after a full switch to set A, not a Shift.
+			Assert.Equal("a\u0081`a", ReadText(Style.Code128, "a\uFF5Ea", BarcodeFormat.CODE_128));
 			var coder = new Code128Barcode { Value = "AB\u2001", ShowChecksum = true };
 			// Start A, 'A', 'B', FNC2, check (103 + 33 + 2*34 + 3*97) % 103 = 83.
 			Assert.Equal(new byte[] { 103, 33, 34, 97, 83 }, coder.GetEncodedBits());

@@ -260,7 +260,7 @@ namespace GrapeCity.DD.BarCode
                         case StartCodeA:
                             if (mode == StartCodeB)
                             {
-                                if (j + 1 < EncodedData.Length && IsControlChar(EncodedData[datptr + 1]))
+                                if (coloron == 0 && j + 1 < EncodedData.Length && IsControlChar(EncodedData[datptr + 1]))
                                     breakf = true;
                                 bc[pos++] = breakf ? ShiftCode : (byte)100;   // シフト or コードB切替
                             }
@@ -271,7 +271,7 @@ namespace GrapeCity.DD.BarCode
                         case StartCodeB:
                             if (mode == StartCodeA)
                             {
-                                if (j + 1 < EncodedData.Length && IsLowerChar(EncodedData[datptr + 1]))
+                                if (coloron == 0 && j + 1 < EncodedData.Length && IsLowerChar(EncodedData[datptr + 1]))
                                     breakf = true;
                                 bc[pos++] = breakf ? ShiftCode : (byte)101;   // シフト or コードA切替
                             }
