@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.Linq;
+using System.Reflection;
 using DataDynamics.ActiveReports.Document;
 using GrapeCity.DD.BarCode;
 using Symbology;
@@ -115,6 +116,10 @@ namespace ReportEngine.Tests
 			var coder = new Code128Barcode { Value = "AB\u2001", ShowChecksum = true };
 			// Start A, 'A', 'B', FNC2, check (103 + 33 + 2*34 + 3*97) % 103 = 83.
 			Assert.Equal(new byte[] { 103, 33, 34, 97, 83 }, coder.GetEncodedBits());
+			// A new value replaces the caption instead of adding to it.
+			coder.Value = "XYZ";
+			coder.GetEncodedBits();
+			Assert.Equal("XYZ", typeof(BarCodeBase).GetField("DisplayText", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(coder));
 		}
 
 		[Fact]

@@ -435,6 +435,7 @@ namespace GrapeCity.DD.BarCode
                 DisplayText = Text;
                 return;
             }
+            DisplayText = string.Empty;
             for (datptr = 0; datptr < len; datptr++)
             {
                 byte tmp;
