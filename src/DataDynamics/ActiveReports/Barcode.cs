@@ -197,7 +197,7 @@ namespace DataDynamics.ActiveReports
 		public bool CheckSumEnabled
 		{
 			get{ return this.isChecksumEnabled; }
-			set{ this.isChecksumEnabled = value; }
+			set{ this.isChecksumEnabled = value; UpdateAutoSize(); }
 		}
 
 		[Category("Appearance"),
@@ -241,6 +241,7 @@ namespace DataDynamics.ActiveReports
 					throw new System.ArgumentOutOfRangeException(Resources2.ReportStrings.GetString("BarWidth", "BarWidth"));
 				}
 				this.barWidth = value;
+				UpdateAutoSize();
 			}
 		}
 
