@@ -112,7 +112,7 @@ namespace Symbology
 		
 		/// <summary>
 		/// Each digit holds a width and a bar flag: '0'-'3' give spaces of width 0-3, '4'-'8' give
-		/// bars of width 0-4. E.g. "27" adds a space of width 2 and a bar of width 2.
+		/// bars of width 0-4. E.g. "27" adds a space of width 2 and a bar of width 3.
 		/// </summary>
 		public bool AddWidthDigits(string data505)
 		{
@@ -143,7 +143,7 @@ namespace Symbology
 					case '7':
 					case '8':
 					{
-						num = chr - '5';
+						num = chr - '4';
 						num2 = 1;
 						break;
 					}
