@@ -2556,12 +2556,13 @@ namespace MivoVia
                         break;
                     }
 
-                // The same loop serves counter-reset, writing counter names separated by spaces.
+                // The same loop serves counter-reset, writing counter names separated by spaces,
+                // each followed by its value when set.
                 case eCSSProperty.Counter_reset:
                     {
                         CSSCounterData aList = m_pContent.m_cdCounterReset;
 
-                        aList.m_vValue = default(CSSValue);
+                        aList.m_vValue = m_pContent.m_cdCounterReset.m_vValue;
 
                         bool append = true;
                         do
