@@ -428,13 +428,15 @@ namespace MivoVia
 		}
 
 		/// <summary>
-		/// Only the None unit is special; any other unit has its integer cast straight to the flag
-		/// type, so the bits written by TextDecorationToCss must match that type's values.
+		/// The None and Inherit units are special; any other unit has its integer cast straight to
+		/// the flag type, so the bits written by TextDecorationToCss must match that type's values.
 		/// </summary>
 		public static ddTextDecorationTypes TextDecorationFromCss(CSSValue cssTD)
 		{
 			if (eCSSUnit.None == cssTD.Unit)
 				return ddTextDecorationTypes.None;
+			if (eCSSUnit.Inherit == cssTD.Unit)
+				return ddTextDecorationTypes.Inherit;
 
 			return (ddTextDecorationTypes)cssTD.GetIntValue();
 		}
