@@ -2664,9 +2664,7 @@ namespace MivoVia
                             case eCSSUnit.Millimeter: { strBuilder.Append(val); strBuilder.Append("mm"); break; }
                             case eCSSUnit.Point: { strBuilder.Append(val); strBuilder.Append("pt"); break; }
                             case eCSSUnit.EM: { strBuilder.Append(val); strBuilder.Append("em"); break; }
-                            // An EN size writes no text, so the property comes out empty and
-                            // ToString omits it.
-                            case eCSSUnit.EN: break;
+                            case eCSSUnit.EN: { strBuilder.Append(val); strBuilder.Append("en"); break; }
                             case eCSSUnit.Pixel: { strBuilder.Append(val); strBuilder.Append("px"); break; }
                             case eCSSUnit.XHeight: { strBuilder.Append(val); strBuilder.Append("ex"); break; }
                         }
