@@ -510,6 +510,10 @@ namespace MivoVia
 				if (value == null || value == System.String.Empty)
 				{
 					meHashtable.Remove(eCSSProperty.Ddo_char_set);
+					if (meCSSDeclaration != null)
+					{
+						meCSSDeclaration.RemoveProperty((int) eCSSProperty.Ddo_char_set);
+					}
 					return ;
 				}
 				setStringProp(eCSSProperty.Ddo_char_set, value);
