@@ -227,6 +227,7 @@ namespace MivoVia
             }
             set
             {
+                m_bFontChanged = true;
                 // Only true has an effect: it marks the size unset so the parent's size applies.
                 // false leaves the declaration as it is.
                 if (value && m_pCSSDeclaration != null)
