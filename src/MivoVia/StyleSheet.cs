@@ -362,9 +362,7 @@ namespace MivoVia
                 int index = 0;
                 foreach(StyleSheetRule rule2 in m_Styles)
                 {
-                    // String.CompareTo is case-sensitive, unlike the hashtable. If no list entry
-                    // compares equal, the rule is appended instead.
-                    if(rule2.ClassName.CompareTo(rule.ClassName) == 0)
+                    if(string.Compare(rule2.ClassName, rule.ClassName, true) == 0)
                     {
                         ItemExists = true;
                         break;
