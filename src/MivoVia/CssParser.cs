@@ -2195,7 +2195,6 @@ namespace MivoVia
 
                     case CssParseState.Function:
                         sbResult.Append(this.token.cqr);
-                        sbResult.Append("(");
                         break;
 
                     case CssParseState.ID:
