@@ -74,6 +74,13 @@ namespace ReportEngine.Tests
 			Assert.Equal("foo-bar: 1 2 3; color: red; ", r.CSSText);
 			r.CSSText = r.CSSText;
 			Assert.Equal("foo-bar: 1 2 3; color: red; ", r.CSSText);
+			Assert.Equal("foo: f(x); ", Rule("foo: f(x)").CSSText);
+
+			var d = new CSSDeclaration();
+			d.AppendValue(eCSSProperty.Counter_reset, new CSSValue("section", eCSSUnit.String));
+			d.m_pContent.m_cdCounterReset.m_vValue = new CSSValue(3, eCSSUnit.Integer);
+			d.AppendValue(eCSSProperty.Font_size, new CSSValue(2f, eCSSUnit.EN));
+			Assert.Equal("counter-reset: section 3; font-size: 2en; ", d.ToString());
 		}
 
 		[Fact]
@@ -92,6 +99,9 @@ namespace ReportEngine.Tests
 			Assert.Equal("Arial", h1.FontFamily);
 			Assert.Equal(ddTextDecorationTypes.None, h1.TextDecoration);
 			Assert.Equal(FontStyle.Bold, h1.Font.Style);
+			h1.InheritsFontSize = true;
+			Assert.Equal(10f, h1.Font.SizeInPoints);
+			Assert.Equal(1, sheet.Add((object)new StyleSheetRule("", "heading1")));
 
 			sheet.Add((object)new StyleSheetRule("color: red", "Red", "Normal"));
 			StyleSheetRule red = sheet.GetRuleByClassName("red");
@@ -208,6 +218,11 @@ namespace ReportEngine.Tests
 
 			style.ClassName2 = "NoSuchClass";
 			Assert.Equal("Normal", style.ClassName2);
+
+			style = new CssRuleStyle();
+			style.CssText = "text-decoration: inherit; ddo-char-set: 2";
+			style.DdCharset2 = "";
+			Assert.Equal("text-decoration: inherit; ", style.CssText);
 		}
 	}
 }
