@@ -166,9 +166,7 @@ internal class TableCell : DataDynamics.ActiveReports.ITableCell, System.IDispos
 				return;
 			}
 
-			// The stored value is ColumnIndex minus RowIndex, never the assigned value; the
-			// assigned value only decides whether anything changes.
-			_spanCount = ColumnIndex - RowIndex;
+			_spanCount = value;
 
 		}
 		get
@@ -441,9 +439,7 @@ _left = 0;
 				// Bounds are in inches and are shifted by the context offset before they are
 				// scaled by the Graphics DPI for filling.
 				rect.Offset(rc.kts);
-				// This test is true for every color because no color equals both Transparent and
-				// Empty, so the background fill always runs.
-				if (this.BackColor != System.Drawing.Color.Transparent || this.BackColor != System.Drawing.Color.Empty)
+				if (this.BackColor != System.Drawing.Color.Transparent && this.BackColor != System.Drawing.Color.Empty)
 				{
 					var objBackPaint = new System.Drawing.SolidBrush(this.BackColor);
 					float rectX = rect.X * rc.ktr.DpiX;
@@ -984,6 +980,7 @@ get
 							{
 								page.ForeColor = fragment.frq;
 							}
+							page.TextAlignment = DataDynamics.ActiveReports.TextAlignment.Left;
 							page.Font = fragment.frm;
 							if (line.fqz != 0)
 							{
@@ -1017,6 +1014,7 @@ get
 							{
 								page.ForeColor = fragment.frq;
 							}
+							page.TextAlignment = DataDynamics.ActiveReports.TextAlignment.Left;
 							page.Font = fragment.frm;
 							if (line.fqz != 0)
 							{
@@ -1042,7 +1040,7 @@ get
 				{
 					float offSetX = 0;
 						if (line.fqw == 1) 
-							offSetX = ((rect.Width-(line.fqx)) / 2);
+							offSetX = ((rect.Width-(line.fqx)- idtLeft) / 2);
 
 						if (Context != null && Context.knq != null)
 						{
