@@ -1911,15 +1911,15 @@ namespace RtfImport
 							break;
 
 						case BorderSide.Left :
-							this.currentRow.kqv.kry = this.cellSpacing/1440f;
+							this.currentRow.kqv.krz = this.cellSpacing/1440f;
 							break;
 
 						case BorderSide.Bottom :
-							this.currentRow.kqv.kry = this.cellSpacing/1440f;
+							this.currentRow.kqv.ksa = this.cellSpacing/1440f;
 							break;
 
 						case BorderSide.Right :
-							this.currentRow.kqv.kry = this.cellSpacing/1440f;
+							this.currentRow.kqv.ksb = this.cellSpacing/1440f;
 							break;
 						default:
 							break;
@@ -2926,6 +2926,8 @@ namespace RtfImport
 					
 					b1 <<= 4;
 					b=(byte) this.sourceString[this.sourcePosition++];
+					while(b=='\r' || b=='\n')
+						b=(byte) this.sourceString[this.sourcePosition++];
 					b2=hexTable[b];
 					if(b2==255)
 						return false;
