@@ -124,6 +124,11 @@ namespace ReportEngine.Tests
 			Assert.Equal(printed, PrintAll(back));
 
 			Assert.Equal("A1\tB1\nafter\n", Load(@"{\rtf1\ansi\trowd\cellx1000\cellx2000\intbl A1\cell B1\cell\row\pard after\par}").Text);
+			// \brsp after a row border side sets the row's margin on that side.
+			RtfImport.RtfParser parser = new RtfImport.RtfParser();
+			parser.ParseString(@"{\rtf1\ansi\trowd\trbrdrl\brsp144 ", new TextDocument());
+			CellMargins row = ((jv)typeof(RtfImport.RtfParser).GetField("currentRow", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(parser)).kqv;
+			Assert.Equal(new[] { 0f, 0.1f, 0f, 0f }, new[] { row.kry, row.krz, row.ksa, row.ksb });
 			Assert.Throws<hd>(() => Load(@"{\rtf1\ansi\f3 text}"));
 		}
 
@@ -143,6 +148,11 @@ namespace ReportEngine.Tests
 			doc.ApplyParaAlignment(0, 1, 1);
 			doc.ApplyParaAlignment(4, 5, 2);
 			Assert.Equal(new[] { 2, 1, 1 }, doc.Layout(5f).Cast<TextLayout2.TextLine>().Select(l => l.fqw).ToArray());
+			// An alignment left on the page by an earlier control does not move the pieces.
+			Page page = new Page();
+			page.TextAlignment = DataDynamics.ActiveReports.TextAlignment.Center;
+			doc.PrintText(null, page, PointF.Empty, 5f, 0f, 5f);
+			Assert.All(Texts(page), it => Assert.Equal(DataDynamics.ActiveReports.TextAlignment.Left, it.TextAlignment));
 			doc.SetParagraphIndent(TextDocument.IndentKind.StartIndent, 9, 2, 36f);
 			Assert.Equal(36f, doc.GetParaFormat(TextDocument.IndentKind.StartIndent, 10));
 			Assert.Equal(0f, doc.GetParaFormat(TextDocument.IndentKind.StartIndent, 5));
@@ -211,8 +221,17 @@ namespace ReportEngine.Tests
 				png = ms.ToArray();
 			}
 			string hex = string.Concat(png.Select(b => b.ToString("x2")));
-			TextDocument doc = Load(@"{\rtf1\ansi a{\pict\pngblip\picw4\pich2\picwgoal1440\pichgoal720 " + hex + @"}b\par}");
+			string pict = @"{\pict\pngblip\picw4\pich2\picwgoal1440\pichgoal720 " + hex + "}";
+			TextDocument doc = Load(@"{\rtf1\ansi a" + pict + @"b\par}");
 			Assert.Equal("a\ufffcb\n", doc.Text);
+			// A line break inside a hex byte is skipped in a string as in a stream.
+			Assert.Equal(doc.Text, Load(@"{\rtf1\ansi a" + pict.Insert(pict.Length - 10, "\r\n") + @"b\par}").Text);
+			// A centred picture keeps the first-line indent: "cd" starts where it ends.
+			Page centred = new Page();
+			centred.TextAlignment = DataDynamics.ActiveReports.TextAlignment.Right;
+			Load(@"{\rtf1\ansi\qc\li1440 ab" + pict + @"cd\par}").PrintText(null, centred, PointF.Empty, 6f, 0f, 5f);
+			Assert.Equal(Texts(centred)[1].Bounds.X - 1f, centred.Items.Single(it => it.Kind == PageItemKind.Image).Bounds.X, 3);
+			Assert.All(Texts(centred), it => Assert.Equal(DataDynamics.ActiveReports.TextAlignment.Left, it.TextAlignment));
 			Page page = new Page();
 			doc.PrintText(null, page, new PointF(1f, 1f), 5f, 0f, 5f);
 			PageItem image = page.Items.Single(it => it.Kind == PageItemKind.Image);
@@ -276,6 +295,21 @@ namespace ReportEngine.Tests
 				Assert.True(yellow > markedWidth * 8, yellow + " yellow pixels for " + markedWidth);
 				Assert.True(firstYellow > 20, "highlight starts at " + firstYellow);
 				Assert.True(dark > 50);
+			}
+
+			// A transparent cell leaves what is under it, even in copy mode.
+			TableCell cell = new TableCell();
+			cell.BackColor = Color.Transparent;
+			((DataDynamics.ActiveReports.ILayoutItem)cell).Bounds = new RectangleF(0f, 0f, 1f, 1f);
+			using (Bitmap bmp = new Bitmap(20, 20))
+			{
+				using (Graphics g = Graphics.FromImage(bmp))
+				{
+					g.Clear(Color.Red);
+					g.CompositingMode = System.Drawing.Drawing2D.CompositingMode.SourceCopy;
+					((DataDynamics.ActiveReports.ILayoutItem)cell).Render(new DataDynamics.ActiveReports.DrawingContext { ktr = g });
+				}
+				Assert.Equal(Color.Red.ToArgb(), bmp.GetPixel(10, 10).ToArgb());
 			}
 		}
 	}
