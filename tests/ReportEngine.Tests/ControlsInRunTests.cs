@@ -104,6 +104,15 @@ namespace ReportEngine.Tests
 			return ms.ToArray();
 		}
 
+		// Copies a control's state the way a section snapshot does: QuickSave, then QuickLoad.
+		static void Snapshot(ARControl from, ARControl to)
+		{
+			MemoryStream ms = new MemoryStream();
+			((IDesignableControl)from).QuickSave(new BinaryWriter(ms));
+			ms.Position = 0;
+			((IDesignableControl)to).QuickLoad(new BinaryReader(ms));
+		}
+
 		[Fact]
 		public void TextControlsDrawWithTheirFormatsColoursAndGrowth()
 		{
@@ -114,6 +123,10 @@ namespace ReportEngine.Tests
 			Label lbl = Add(d, new Label(), "lbl", 0f, 0f, 1f, 0.2f);
 			lbl.Text = "Total";
 			lbl.ForeColor = Color.Red;
+			// Set between BeginInit and EndInit, as designer code does.
+			lbl.BeginInit();
+			lbl.CharacterSpacing = 2;
+			lbl.EndInit();
 			TextBox amt = Add(d, new TextBox(), "txtAmt", 1f, 0f, 1.5f, 0.2f);
 			amt.DataField = "Amount";
 			amt.OutputFormat = "#,##0.00";
@@ -139,6 +152,14 @@ namespace ReportEngine.Tests
 
 			Assert.Equal(new[] { "Total", "Total" }, Texts(rpt, "lbl").Select(i => i.Text));
 			Assert.All(Texts(rpt, "lbl"), i => Assert.Equal(Color.Red.ToArgb(), i.ForeColor.ToArgb()));
+			Assert.All(Texts(rpt, "lbl"), i => Assert.Equal(2f / 72, i.CharacterSpacing, 5));
+			// A text-only snapshot loaded over a spaced label takes its spacings back to 0.
+			Label plain = new Label(), spaced = new Label();
+			plain.Text = "a";
+			spaced.CharacterSpacing = 5;
+			spaced.LineSpacing = 3;
+			Snapshot(plain, spaced);
+			Assert.Equal(new[] { 0f, 0f }, new[] { spaced.CharacterSpacing, spaced.LineSpacing });
 			List<PageItem> amounts = Texts(rpt, "txtAmt");
 			Assert.Equal(new[] { 1234.5.ToString("#,##0.00"), 7.0.ToString("#,##0.00") }, amounts.Select(i => i.Text));
 			Assert.All(amounts, i => Assert.Equal(TextAlignment.Right, i.TextAlignment));

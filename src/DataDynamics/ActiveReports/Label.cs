@@ -38,7 +38,7 @@ namespace DataDynamics.ActiveReports
 		private string _className;
 
 		private float _characterSpacing;
-		private float _characterSpacingOld;
+		private float _characterSpacingOld = -1;
 		private float _lineSpacing;
 		private object _value;
 
@@ -459,6 +459,8 @@ namespace DataDynamics.ActiveReports
                 }
                 this.Style = "";
                 _hyperLink = null;
+                _characterSpacing = 0;
+                _lineSpacing = 0;
                 return;
             }
 
