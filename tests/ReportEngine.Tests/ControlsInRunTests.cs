@@ -201,12 +201,18 @@ namespace ReportEngine.Tests
 			lbl.ClassName = "Big";
 			lbl.Style = "color: #00ff00";
 			Add(d, lbl, "lbl", 0f, 0f, 3f, 0.4f);
+			// A control sited in a designer's container takes its class at once too.
+			ReportInfo ri = Add(d, new ReportInfo(), "ri", 3f, 0f, 3f, 0.4f);
+			new System.ComponentModel.Container().Add(ri, "ri");
+			ri.FormatString = "Sited";
+			ri.ClassName = "Big";
 			rpt.Run();
 
 			PageItem t = Texts(rpt, "lbl")[0];
 			Assert.Equal(20f, t.Font.SizeInPoints);
 			Assert.True(t.Font.Bold);
 			Assert.Equal(Color.FromArgb(0, 255, 0).ToArgb(), t.ForeColor.ToArgb());
+			Assert.Equal(20f, Texts(rpt, "ri")[0].Font.SizeInPoints);
 		}
 
 		[Fact]

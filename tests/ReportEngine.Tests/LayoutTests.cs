@@ -70,6 +70,9 @@ namespace ReportEngine.Tests
 			sum.OutputFormat = "0.00";
 			gf.Controls.Add(sum);
 			rpt.Sections["PageFooter"].Controls.Add(Field("txtTitle", "param:Title", 0f));
+			ReportInfo info = new ReportInfo();
+			info.Name = "riNew";
+			rpt.Sections["PageFooter"].Controls.Add(info);
 			Parameter p = new Parameter();
 			p.Key = "Title";
 			p.DefaultValue = "Orders";
@@ -125,6 +128,8 @@ namespace ReportEngine.Tests
 			Assert.Equal(SummaryType.SubTotal, sum.SummaryType);
 			Assert.Equal("ghCountry", sum.SummaryGroup);
 			Assert.IsType<Line>(second.Sections["PageHeader"].Controls["lineTop"]);
+			// A new ReportInfo is multiline by default, so nothing is written for it.
+			Assert.True(((ReportInfo)second.Sections["PageFooter"].Controls["riNew"]).MultiLine);
 			Assert.Equal("Orders", second.Parameters["Title"].DefaultValue);
 			Assert.Equal("=Qty * Price", second.CalculatedFields["Total"].Formula);
 			OleDBDataSource ds = (OleDBDataSource)second.DataSource;

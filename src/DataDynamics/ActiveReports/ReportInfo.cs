@@ -28,11 +28,11 @@ namespace DataDynamics.ActiveReports{
 		private const string pageNumberInfo="{PageNumber}";
 		private const string pageCountInfo="{PageCount}";
 		private const string dateTimeInfo="{RunDateTime";
-		private bool AutoInit=false;
+		private bool AutoInit=true;
 		private string _ClassName;
 		private string text;
 		private string formatString;
-		private bool multiLn=false;
+		private bool multiLn=true;
 		private bool rtl=false;
 		private bool _canGrow=true;
 		private bool _canShrink=false;
