@@ -419,6 +419,13 @@ namespace ReportEngine.Tests
 			MemoryStream saved = new MemoryStream();
 			rpt.SaveLayout(saved);
 			Assert.Contains(">QUJD</Control>", System.Text.Encoding.UTF8.GetString(saved.ToArray()));
+			// A snapshot of an object with no data clears the data of the one it is loaded into.
+			Snapshot(new OleObject(), ole);
+			Assert.Null(ole.Value);
+			// A custom control whose type is not found keeps its image type.
+			ActiveReport3 lost = new ActiveReport3();
+			lost.LoadLayout(new MemoryStream(System.Text.Encoding.UTF8.GetBytes(layout.Replace("AR.OleObject\"", "AR.CustomControl\" ControlType=\"No.Such\" Assembly=\"NoSuch\" ImageType=\"1\""))));
+			Assert.Equal(ImageTypes.PNG, ((CustomControl)lost.Sections["Detail"].Controls["ole"]).ImageType);
 
 			Bitmap img = (Bitmap)Items(rpt, "cc", PageItemKind.Image).Single().Value.Image;
 			Assert.Equal(Color.Yellow.ToArgb(), img.GetPixel(img.Width - 3, img.Height - 3).ToArgb());

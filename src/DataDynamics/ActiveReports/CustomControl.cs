@@ -257,6 +257,9 @@ namespace DataDynamics.ActiveReports
 					}
 				}						
 			}	
+			int imgType = 0;
+			XmlAttributeReader.jnn(controlNode, "ImageType", ref imgType);
+			m_imageType = (ImageTypes)imgType;
 			if (asmobjectforWindow == null)
 			{
 				m_typeAssemblyName = ctrlAsm;
@@ -273,10 +276,6 @@ namespace DataDynamics.ActiveReports
 			{				
 				CreateObject(m_type);
 			}
-
-			int imgType = 0;
-			XmlAttributeReader.jnn(controlNode, "ImageType", ref imgType);
-			m_imageType = (ImageTypes)imgType;
 
 			if (changeService != null)
 				changeService.OnComponentChanged(this, null, null, null);	

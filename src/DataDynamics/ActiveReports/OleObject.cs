@@ -896,6 +896,8 @@ namespace DataDynamics.ActiveReports
 					Value = buffer;
 				}
 			}
+			else
+				Value = null;
 		}
 	}
 }
