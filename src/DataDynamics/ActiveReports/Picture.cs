@@ -925,6 +925,7 @@ namespace DataDynamics.ActiveReports
 					{
 						Image img = ImageFromPictureBytes( (byte[])byteArray );
 						this.DDImage = new PictureImage( img );
+						_bDoNotDisposePic = false;
 					}
 					catch( Exception e2 )
 					{
