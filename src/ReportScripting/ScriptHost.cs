@@ -359,6 +359,7 @@ namespace ReportScripting
 			if (context.Expressions != null)
 			{
 				context.Expressions.Clear();
+				context.ExpressionNames.Clear();
 			}
 			context.ContextObject = null;
 		}
@@ -539,10 +540,10 @@ namespace ReportScripting
 				int count = (context.Expressions == null) ? 0 : context.Expressions.Count;
 				for (int idx = 0; idx < count; idx++)
 				{
-					source.AppendFormat("public Sub {0}()\r\n", (string)context.ExpressionNames[idx]);
+					source.AppendFormat("public Function {0}()\r\n", (string)context.ExpressionNames[idx]);
 					source.Append("\r\n");
 					source.AppendFormat("\treturn {0}\r\n", (string)context.Expressions[idx]);
-					source.Append("End Sub\r\n");
+					source.Append("End Function\r\n");
 				}
                 itemStartLine = count * 4 + 15;
 				count = (context.Items == null) ? 0 : context.Items.Count;

@@ -391,6 +391,15 @@ namespace ReportEngine.Tests
 			Assert.Contains("line 3", ex.Message);
 			Assert.Equal(ActiveReport3.ReportState.Completed, rpt.State);
 
+			// After a Reset a new expression is compiled under its own name, not a dropped one.
+			ReportScripting.ScriptHost h = new ReportScripting.ScriptHost();
+			h.SetContext(rpt);
+			h.AddExpression("exprA", "1");
+			h.Reset();
+			h.SetContext(rpt);
+			h.AddExpression("exprB", "\"b\"");
+			Assert.Equal("b", h.InvokeMethod("exprB"));
+
 			// An item added by its type name compiles as a field of that type.
 			ReportScripting.ScriptHost host = new ReportScripting.ScriptHost();
 			host.SetContext(rpt);
