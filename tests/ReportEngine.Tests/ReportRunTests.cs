@@ -167,10 +167,15 @@ namespace ReportEngine.Tests
 			info.FormatString = "Page {PageNumber} of {PageCount}";
 			info.Size = new SizeF(3f, 0.2f);
 			rpt.Sections["PageFooter"].Controls.Add(info);
+			TextBox groupPages = Box(rpt.Sections["GroupFooter1"], "txtPages", "");
+			groupPages.SummaryType = SummaryType.PageCount;
+			groupPages.SummaryGroup = "GroupHeader1";
 			rpt.Run();
 			List<List<string>> pages = Texts(rpt);
 			Assert.Equal(new[] { "Page 1 of 2" }, Section(pages[0], "PageFooter"));
 			Assert.Equal(new[] { "Page 2 of 2" }, Section(pages[1], "PageFooter"));
+			// Group A lies on page 1, B on pages 1 and 2, C on page 2.
+			Assert.Equal(new[] { "1", "2", "1" }, Section(pages.SelectMany(p => p).ToList(), "GroupFooter1"));
 		}
 
 		[Fact]

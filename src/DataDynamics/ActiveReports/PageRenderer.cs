@@ -725,6 +725,8 @@ namespace DataDynamics.ActiveReports
 				items.Add(item);
 				if (held != null && item.jtx == SectionType.GroupFooter && last && section.pageIndex == heldGroup)
 					DrawHeld();
+				if (item.jtx == SectionType.GroupFooter && last)
+					layout.ProcessRunningSummary(item.jtu, section.pageIndex, false);
 				if ((section.anchorFlags & 2) != 0 && !section.underlayNext)
 					y += end - start;
 				if (columnar)
