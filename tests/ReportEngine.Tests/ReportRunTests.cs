@@ -496,6 +496,13 @@ namespace ReportEngine.Tests
 			Assert.True(items[0].Bounds.Height > 0.5f);
 			Assert.Equal(items[0].Bounds.Bottom + 0.1f, items[1].Bounds.Top, 3);
 
+			// A page footer without a page header shows its bound field from the first page on.
+			rpt = Banded(ThreeGroups());
+			rpt.Sections.Remove(rpt.Sections["PageHeader"]);
+			Box(rpt.Sections["PageFooter"], "txtFoot", "Name");
+			rpt.Run();
+			Assert.Equal(new[] { "P0" }, Section(Texts(rpt)[0], "PageFooter"));
+
 			// A report header taller than a page is cut between its controls and goes on over the next pages.
 			rpt = Banded(Products(1));
 			Section header = rpt.Sections["ReportHeader"];

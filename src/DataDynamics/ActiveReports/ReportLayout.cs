@@ -807,8 +807,6 @@ namespace DataDynamics.ActiveReports
                 {
                     // First set up to collect summary function information
                     Report.ige.BindControls( PageHeaderSection );
-                    if (PageFooterSection != null)
-                        Report.ige.BindControls( PageFooterSection );
                     pageHeaderFields = new DataFieldCache();
                     pageHeaderFields.CollectDataFields( PageHeaderSection );
                     pageHeaderFields.LoadFieldValues(Report);
@@ -816,6 +814,7 @@ namespace DataDynamics.ActiveReports
 
                 if (PageFooterSection != null)
                 {
+                    Report.ige.BindControls( PageFooterSection );
                     pageFooterFields = new DataFieldCache();
                     pageFooterFields.CollectDataFields( PageFooterSection );
                     pageFooterFields.LoadFieldValues(Report);
