@@ -295,8 +295,12 @@ namespace ReportEngine.Tests
 			rpt.PageEnd += (s, e) => events.Add("PageEnd");
 			rpt.ReportEnd += (s, e) => events.Add("ReportEnd");
 			rpt.NoData += (s, e) => events.Add("NoData");
-			rpt.Sections["Detail"].Format += (s, e) => events.Add("Format");
+			int removed = 0;
+			rpt.Sections["ReportFooter"].ControlRemoved += (s, e) => removed++;
+			// Clearing controls while the report runs throws before any removal is announced.
+			rpt.Sections["Detail"].Format += (s, e) => { events.Add("Format"); Assert.Throws<ReportException>(() => rpt.Sections["ReportFooter"].Controls.Clear()); };
 			rpt.Run();
+			Assert.Equal(0, removed);
 			List<string> all = Texts(rpt).SelectMany(p => p).ToList();
 			Assert.Equal(Enumerable.Range(0, 10).Select(i => "U" + i), Section(all, "Detail"));
 			List<string> steps = events.Where((e, i) => i == 0 || events[i - 1] != e).ToList();

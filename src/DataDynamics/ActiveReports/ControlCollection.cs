@@ -151,8 +151,7 @@ namespace DataDynamics.ActiveReports
 		public void Clear() 
 		{ 
 
-			// Removal is announced to the section for every control before the running-state
-			// check, so a running report still sends these notifications before the check throws.
+			checkRunningState();
 			int len = Count;
             for (int i = 0; i < len; i++)
             {
@@ -160,7 +159,6 @@ namespace DataDynamics.ActiveReports
                 if (_parent != null)
                     _parent.OnControlRemoved(new ARControlEventArgs(ctrl));
             }
-			checkRunningState();
 
 			// List.Clear raises OnClear on the base collection, which can notify removal a second
 			// time when the section is sited with a designer host.
