@@ -230,8 +230,7 @@ namespace DataDynamics.ActiveReports
 
 		public override string ToString() 
 		{
-			// The label says FieldValue, but the formula is what gets printed.
-			return string.Format("Name: {0}, FieldValue {1}, FieldType {2}, DefaultValue {3}", this.fieldName, this.formula, this.fieldType, 
+			return string.Format("Name: {0}, FieldValue {1}, FieldType {2}, DefaultValue {3}", this.fieldName, this.fieldValue, this.fieldType, 
 																												this.defaultValue);
 		}
 
