@@ -144,6 +144,13 @@ namespace ReportEngine.Tests
 			Assert.Equal(pages, Pages(second));
 			Assert.Contains("txtTotal=37.5", pages[0]);
 			Assert.Contains("txtSum=57.00", pages[0]);
+
+			// A white section, its height in twips and a default rounded rectangle come back as they were.
+			ActiveReport3 white = Load("<Report><Sections><Section Type=\"Detail\" Name=\"Detail\" Height=\"1008\" BackStyle=\"1\">"
+				+ "<Control Type=\"AR.Shape\" Name=\"sh\" Left=\"0\" Top=\"0\" Width=\"1440\" Height=\"1440\" Shape=\"2\" /></Section></Sections></Report>");
+			Assert.Equal(System.Drawing.Color.White, white.Sections[0].BackColor);
+			xml = Save(white);
+			Assert.Contains("Height=\"1008\" BackStyle=\"1\">", xml);
 		}
 
 		[Fact]

@@ -2708,7 +2708,7 @@ namespace DataDynamics.ActiveReports
 				}
 				else
 				{
-					prop.SetValue(this, Color.Transparent);
+					prop.SetValue(this, Color.White);
 				}
 			}
 			newPage = NewPage.None;
@@ -2791,8 +2791,7 @@ namespace DataDynamics.ActiveReports
 				XmlAttributeWriter.ikz(sectionNode, "Visible", m_bVisible);
 			if(printAtBottom)
 				XmlAttributeWriter.ikz(sectionNode, "PrintAtBottom", printAtBottom);
-			// Height is cut down to whole twips, so up to 1/1440 in is lost on each save.
-			XmlAttributeWriter.ila(sectionNode, "Height", ((int)(Height * 1440d)).ToString(CultureInfo.InvariantCulture));
+			XmlAttributeWriter.ila(sectionNode, "Height", ((int)Math.Round(Height * 1440d)).ToString(CultureInfo.InvariantCulture));
 
 			if(this.Type == SectionType.Detail)
 			{
