@@ -181,6 +181,12 @@ namespace ReportEngine.Tests
 			// A group header without its footer is refused with the sections' own error.
 			ReportException bad = Assert.Throws<ReportException>(() => Load("<Report><Sections><Section Type=\"GroupHeader\" Name=\"gh\" /><Section Type=\"Detail\" Name=\"Detail\" /></Sections></Report>"));
 			Assert.Contains("Invalid Report Layout Structure", bad.Message);
+			// Loaded into a report holding only a report header and footer, the detail goes between them.
+			rpt = new ActiveReport3();
+			rpt.Sections.InsertReportHF();
+			rpt.LoadLayout(new MemoryStream(Encoding.UTF8.GetBytes("<Report><Sections><Section Type=\"ReportHeader\" Name=\"RH\" />"
+				+ "<Section Type=\"Detail\" Name=\"Det\" /><Section Type=\"ReportFooter\" Name=\"RF\" /></Sections></Report>")));
+			Assert.Equal(SectionType.Detail, rpt.Sections["Det"].Type);
 		}
 
 		[Fact]

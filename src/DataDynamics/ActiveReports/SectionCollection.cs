@@ -1345,7 +1345,7 @@ namespace DataDynamics.ActiveReports
 					{
 						string detailName = names[idx] as string;
 
-						if(idx != detailIndex)
+						if(detailIndex != 0)
 							this.Insert(detailIndex, SectionType.Detail, detailName);
 						else
 							this.Add(SectionType.Detail, detailName);
