@@ -156,6 +156,12 @@ namespace ReportEngine.Tests
 			List<string> all = Texts(rpt).SelectMany(p => p).ToList();
 			Assert.Equal(new[] { 9d, 3d, 13.5d, 2d, 9d, 1d }.Select(v => v.ToString()), Section(all, "GroupFooter1"));
 			Assert.Equal(new[] { 31.5d.ToString() }, Section(all, "ReportFooter"));
+			// Retracting the last value gives back the Min and Max from before it.
+			SummaryCalculator.SummaryAccumulator acc = new SummaryCalculator.SummaryAccumulator();
+			foreach (double v in new[] { 5d, 3d, 4d })
+				acc.Accumulate(v);
+			acc.Retract(4d);
+			Assert.Equal(new[] { 3d, 5d }, new[] { acc.Min, acc.Max });
 		}
 
 		[Fact]

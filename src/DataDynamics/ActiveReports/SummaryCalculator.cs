@@ -635,16 +635,14 @@ namespace DataDynamics.ActiveReports
 					this.Sum += val;
 					this.Count++;
 
+					this.PreviousMin = this.Min;
+					this.PreviousMax = this.Max;
 					if (val < this.Min)
 					{
-						// Only one earlier extreme is kept, so Retract can undo just the most
-						// recent change to Min or Max.
-						this.PreviousMin = this.Min;
 						this.Min = val;
 					}
 					if (val > this.Max)
 					{
-						this.PreviousMax = this.Max;
 						this.Max = val;
 					}
 				}
