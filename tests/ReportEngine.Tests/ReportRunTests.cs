@@ -182,6 +182,17 @@ namespace ReportEngine.Tests
 			Assert.Equal(new[] { "Page 2 of 2" }, Section(pages[1], "PageFooter"));
 			// Group A lies on page 1, B on pages 1 and 2, C on page 2.
 			Assert.Equal(new[] { "1", "2", "1" }, Section(pages.SelectMany(p => p).ToList(), "GroupFooter1"));
+
+			// A row waiting for the page count is drawn as formatted: a border side set on a later row is not on it.
+			rpt = Banded(Products());
+			Box(rpt.Sections["Detail"], "txtCount", "").SummaryType = SummaryType.PageCount;
+			Label lbl = (Label)rpt.Sections["Detail"].Controls["lblDetail"];
+			lbl.Border.LeftStyle = BorderLineStyle.Solid;
+			int row = 0;
+			rpt.Sections["Detail"].Format += (s, e) => lbl.Border.RightStyle = row++ == 5 ? BorderLineStyle.Solid : BorderLineStyle.None;
+			rpt.Run();
+			IEnumerable<PageItem> borders = rpt.Document.Pages[0].Items.Where(i => i.Kind == PageItemKind.Border).OrderBy(i => i.Bounds.Top);
+			Assert.Equal(new[] { 0, 0, 0, 0, 0, 1 }, borders.Select(i => (int)i.Border.RightStyle));
 		}
 
 		[Fact]

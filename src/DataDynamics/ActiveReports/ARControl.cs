@@ -356,9 +356,7 @@ namespace DataDynamics.ActiveReports
 			}
 			set
 			{
-				// Location is set straight to the field, so no location notification fires here,
-				// unlike SetBounds; the size still goes through the Size setter.
-				location = value.Location;
+				Location = value.Location;
 				Size = value.Size;
 			}
 		}
@@ -810,16 +808,13 @@ namespace DataDynamics.ActiveReports
 			byte borderMask = 0;
 
 			borderMask = binReader.ReadByte();
-			// A zero mask clears all four sides; otherwise sides whose bit is clear keep their
-			// current style and color.
+			// Every side is cleared first; only the sides whose bit is set are read back.
+			Border.LeftStyle = BorderLineStyle.None;
+			Border.RightStyle = BorderLineStyle.None;
+			Border.TopStyle = BorderLineStyle.None;
+			Border.BottomStyle = BorderLineStyle.None;
 			if (borderMask == 0)
-			{
-				Border.LeftStyle = BorderLineStyle.None;
-				Border.RightStyle = BorderLineStyle.None;
-				Border.TopStyle = BorderLineStyle.None;
-				Border.BottomStyle = BorderLineStyle.None;
 				return;
-			}
 			if ((borderMask & 1) !=0)
 			{
 				// The style byte is cast with no range check, so an unknown value is kept as an
