@@ -151,6 +151,7 @@ namespace ReportEngine.Tests
 			Assert.Equal(System.Drawing.Color.White, white.Sections[0].BackColor);
 			xml = Save(white);
 			Assert.Contains("Height=\"1008\" BackStyle=\"1\">", xml);
+			Assert.DoesNotContain("RoundingRadius", xml);
 		}
 
 		[Fact]

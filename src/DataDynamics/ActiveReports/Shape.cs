@@ -79,7 +79,7 @@ namespace DataDynamics.ActiveReports
             {
                 // The value is converted to a fraction before the range check. Setting 50 stores
                 // 0.5, and anything outside 0 to 100 throws.
-                float v = value * 0.01F;
+                float v = value / 100F;
                 // An unchanged value returns before validation, so setting the same value again
                 // never throws.
                 if (_roundingRadius == v)
