@@ -418,6 +418,8 @@ namespace ReportEngine.Tests
 			rpt.LoadLayout(new MemoryStream(System.Text.Encoding.UTF8.GetBytes(layout)));
 			Section d = rpt.Sections["Detail"];
 			CustomControl cc = Add(d, new CustomControl(), "cc", 2f, 0f, 1f, 0.5f);
+			// A custom control with no type yet can be saved.
+			rpt.SaveLayout(new MemoryStream());
 			cc.ImageType = ImageTypes.PNG;
 			cc.Type = typeof(Hello);
 			rpt.Run();

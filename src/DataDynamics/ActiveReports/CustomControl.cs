@@ -293,11 +293,11 @@ namespace DataDynamics.ActiveReports
 			XmlAttributeWriter.ilg(controlNode, location, size);
 			if (m_typeName!=null)
 				XmlAttributeWriter.ila(controlNode, "ControlType", m_typeName);
-			else
+			else if (m_type!=null)
 				XmlAttributeWriter.ila(controlNode, "ControlType", m_type.FullName);
 			if (m_typeAssemblyName!=null)
 				XmlAttributeWriter.ila(controlNode, "Assembly", m_typeAssemblyName);
-			else
+			else if (m_type!=null)
 				XmlAttributeWriter.ila(controlNode, "Assembly", m_type.Assembly.FullName);
 			XmlAttributeWriter.ilb(controlNode, "ImageType", (int)m_imageType);
 			return true;
