@@ -508,7 +508,7 @@ get
 	/// </summary>
 	DataDynamics.ActiveReports.ILayoutItem DataDynamics.ActiveReports.ILayoutItem.ShallowClone()
 	{
-		TableCell cell = new TableCell(false);
+		TableCell cell = new TableCell(_isHtmlCell);
 		cell.Options = Options;
 		cell._attributes = _attributes;
 		cell.Margins = Margins;
@@ -525,7 +525,7 @@ get
 	/// </summary>
 	DataDynamics.ActiveReports.ITableCell DataDynamics.ActiveReports.ITableCell.Clone()
 	{
-		TableCell cell = new TableCell();
+		TableCell cell = new TableCell(_isHtmlCell);
 		cell._options = _options.Clone() as CellFormat;
 		cell._options.Flags = 0;
 		cell._attributes = _attributes;
@@ -753,6 +753,10 @@ get
 				{
 					format.FormatFlags |= System.Drawing.StringFormatFlags.DirectionRightToLeft;
 				}
+				else
+				{
+					format.FormatFlags &= ~System.Drawing.StringFormatFlags.DirectionRightToLeft;
+				}
 
 				// A piece index of -1 means text; any other value draws an embedded object through
 				// Context.knq.
@@ -928,8 +932,8 @@ get
 					pieceRect.Y += line.fqu - fragment.frj;
 					if ((line.fqw != 1) && (line.fqw != 2))
 					{
-						// The piece background is overwritten with the cell back color, so every
-						// text piece fills the whole cell bounds and not just its own area.
+						// The piece background is overwritten with the cell back color, and each
+						// text piece fills only its own area with it.
 						fragment.frr =  this.BackColor;
 						if (fragment.frr != System.Drawing.Color.Empty)
 						{
@@ -938,7 +942,7 @@ get
 								page.BackColor = fragment.frr;
 							}
 
-							page.FillRect(this._bounds);
+							page.FillRect(pieceRect.Left, pieceRect.Top, fragment.fro, pieceRect.Height);
 						}
 
 						if (page.ForeColor != fragment.frq)
@@ -970,7 +974,7 @@ get
 							{
 								page.BackColor = fragment.frr;
 							}
-							page.FillRect(this._bounds);
+							page.FillRect(pieceRect.Left, pieceRect.Top, fragment.fro, pieceRect.Height);
 
 						}
 
@@ -1005,7 +1009,7 @@ get
 								page.BackColor = fragment.frr;
 							}
 
-							page.FillRect(this._bounds);
+							page.FillRect(pieceRect.Left + (rect.Width - line.fqx - idtLeft) / 2, pieceRect.Top, fragment.fro, pieceRect.Height);
 						}
 						string text = fragment.frp.TrimEnd();
 						if (text.Length != 0)

@@ -297,6 +297,23 @@ namespace ReportEngine.Tests
 				Assert.True(dark > 50);
 			}
 
+			// A right-to-left line does not turn the left-to-right line after it right-to-left.
+			TextDocument mixed = Load(@"{\rtf1\ansi\pard\rtlpar WWW\par\pard\ltrpar WWW\par}");
+			using (Bitmap bmp = new Bitmap(400, 100))
+			{
+				using (Graphics g = Graphics.FromImage(bmp))
+				{
+					g.Clear(Color.White);
+					mixed.DrawText(g, new PointF(0.1f, 0.1f), 3f, 0f, 0.9f);
+				}
+				int right = 0;
+				for (int x = 0; x < bmp.Width; x++)
+					for (int y = 0; y < bmp.Height; y++)
+						if (bmp.GetPixel(x, y).R < 128)
+							right = Math.Max(right, x);
+				Assert.True(right > 40, "text ends at " + right);
+			}
+
 			// A transparent cell leaves what is under it, even in copy mode.
 			TableCell cell = new TableCell();
 			cell.BackColor = Color.Transparent;
