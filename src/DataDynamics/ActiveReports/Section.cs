@@ -902,6 +902,7 @@ namespace DataDynamics.ActiveReports
 			data.jtj = height;
 			data.jtf = anchorFlags;
 			data.jta = groupValue;
+			data.jti = newPage;
 
 			data.jtl.Seek(0, SeekOrigin.Begin);
 			SaveControls(data.jtl);
